@@ -48,7 +48,7 @@ namespace RoadTrip2017
             // closing with any other result changes nothing.
             dialogRateUs.OnClose((dialog) =>
             {
-                if (dialog.Result == DialogRateUs.RateUsResult.Now)
+                if (dialog.Result == DialogRateUs.RateUsResult.Yes)
                 {
                     RequestReview();
                 }

@@ -1,16 +1,12 @@
 using GameKit.Misc;
-using GameKit.Networking;
 using RoadTrip2017.Audio;
 using RoadTrip2017.Views;
 using Newtonsoft.Json;
 using UnityEngine;
 using UnityEngine.UI;
 using Zenject;
-using GameKit.Gameplay;
 using System.Diagnostics;
 using UnityEngine.SceneManagement;
-using UnityEngine.Networking;
-using GameKit.Storage;
 using DG.Tweening;
 using Debug = UnityEngine.Debug;
 using TMPro;

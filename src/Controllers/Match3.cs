@@ -7,7 +7,6 @@ using DG.Tweening;
 using I2.Loc;
 using GameKit;
 using GameKit.Misc;
-using GameKit.Utils;
 using RoadTrip2017.MiniGames.Match3;
 using RoadTrip2017.Views;
 using UnityEngine;

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using DG.Tweening;
 using GameKit.Collections;
-using GameKit.Utilities;
 using I2.Loc;
 using RoadTrip2017.Game;
 using TMPro;

@@ -2,7 +2,6 @@ namespace RoadTrip2017.MiniGames.Match3
 {
     using System.Collections.Generic;
     using System.Linq;
-    using TypeReferences;
     using UnityEngine;
     #region Enums
     #endregion

@@ -3,7 +3,6 @@ namespace RoadTrip2017.MiniGames.Match3
     using System;
     using System.Collections.Generic;
     using System.Linq;
-    using TypeReferences;
     using UnityEngine;
     #region Enums
     #endregion

@@ -1,0 +1,229 @@
+// One run of the game, as the player runs it: the host's commands (frames, wait, click, drag, key, slider, type,
+// screen, quit) drive the frame loop and the input; the log goes to a writer and is kept for reading back.
+using System;
+using System.Collections.Generic;
+using System.Globalization;
+using System.IO;
+using System.Linq;
+using System.Text;
+using TMPro;
+using UnityEngine;
+using UnityEngine.EventSystems;
+using UnityEngine.SceneManagement;
+using UnityEngine.UI;
+
+namespace Host
+{
+    public class GameHost
+    {
+        private readonly TextWriter echo;
+        private readonly StringBuilder log = new StringBuilder();
+
+        public string DataPath { get; }
+        public string Log => log.ToString();
+        public bool HasQuit { get; private set; }
+
+        public GameHost(string dataPath, TextWriter echo = null)
+        {
+            this.echo = echo;
+            DataPath = System.IO.Path.GetFullPath(dataPath);
+            PlayerLoop.Reset();
+            Application.SetPaths(System.IO.Path.Combine(AppContext.BaseDirectory, "Data"), DataPath);
+            Application.logMessageReceived += OnLog;
+            Scenes.RegisterAll();
+            SceneManager.LoadScene("splash");
+        }
+
+        private void OnLog(string message, string stackTrace, LogType type)
+        {
+            var line = (type == LogType.Log ? "" : type + ": ") + message + (type == LogType.Exception ? "\n" + stackTrace : "");
+            log.AppendLine(line);
+            echo?.WriteLine(line);
+        }
+
+        /// <summary>Runs one command line and returns what it prints.</summary>
+        public string Run(string command)
+        {
+            var parts = command.Trim().Split(' ', 2, StringSplitOptions.RemoveEmptyEntries);
+            if (parts.Length == 0) return "";
+            var arg = parts.Length > 1 ? parts[1].Trim() : "";
+            switch (parts[0])
+            {
+                case "frames": Frames(int.Parse(arg)); return "";
+                case "wait": Frames((int)Math.Ceiling(float.Parse(arg, CultureInfo.InvariantCulture) / PlayerLoop.FrameTime)); return "";
+                case "click": return Click(arg);
+                case "drag": var names = arg.Split(' '); return Drag(names[0], names[1]);
+                case "key": Input.PressKey((KeyCode)Enum.Parse(typeof(KeyCode), arg, true)); Frames(1); return "";
+                case "slider": return Slide(arg);
+                case "type": return Type(arg);
+                case "screen": return Screen();
+                case "quit": Quit(); return "";
+                default: return "unknown command: " + command + "\n";
+            }
+        }
+
+        public void Frames(int count)
+        {
+            for (var i = 0; i < count && !HasQuit; i++)
+            {
+                PlayerLoop.Step();
+                if (PlayerLoop.QuitRequested) Quit();
+            }
+        }
+
+        /// <summary>Sends OnApplicationQuit, as the player does when it closes, and saves PlayerPrefs.</summary>
+        public void Quit()
+        {
+            if (HasQuit) return;
+            HasQuit = true;
+            foreach (var mb in UnityEngine.Object.FindObjectsOfType<MonoBehaviour>()) Messages.Send(mb, "OnApplicationQuit");
+            PlayerPrefs.Save();
+            Application.logMessageReceived -= OnLog;
+        }
+
+        /// <summary>The active objects of the loaded scenes with that name, or "parent/child" path.</summary>
+        public static List<GameObject> FindAll(string name) =>
+            SceneManager.LoadedScenes.SelectMany(s => s.GetRootGameObjects())
+                .SelectMany(r => r.GetComponentsInChildren<Transform>())
+                .Where(t => t.name == name || (name.Contains('/') && ($"/{PathOf(t)}").EndsWith("/" + name)))
+                .Select(t => t.gameObject).ToList();
+
+        private static string PathOf(Transform t) => t.parent == null ? t.name : PathOf(t.parent) + "/" + t.name;
+
+        private static GameObject Find(string name)
+        {
+            var all = FindAll(name);
+            return all.FirstOrDefault(g => g.GetComponent<Selectable>() is Selectable s && s.IsInteractable()) ?? all.FirstOrDefault();
+        }
+
+        private string Click(string name)
+        {
+            var go = Find(name);
+            if (go == null) return "not found: " + name + "\n";
+            var result = "";
+            if (go.GetComponent<Button>() is Button button)
+            {
+                if (!button.Click()) result = "not interactable: " + name + "\n";
+            }
+            else if (go.GetComponent<Toggle>() is Toggle toggle)
+            {
+                if (!toggle.Click()) result = "not interactable: " + name + "\n";
+            }
+            else
+            {
+                var at = ScreenPoint(go);
+                Input.SetMouseButton(0, true, at);
+                Send(go, "OnMouseDown");
+                Pointer<IPointerDownHandler>(go, h => h.OnPointerDown(Event(at)));
+                Frames(1);
+                Input.SetMouseButton(0, false, at);
+                Send(go, "OnMouseUp");
+                Send(go, "OnMouseUpAsButton");
+                Pointer<IPointerUpHandler>(go, h => h.OnPointerUp(Event(at)));
+                Pointer<IPointerClickHandler>(go, h => h.OnPointerClick(Event(at)));
+            }
+            Frames(1);
+            return result;
+        }
+
+        private string Drag(string from, string to)
+        {
+            var a = Find(from);
+            var b = Find(to);
+            if (a == null || b == null) return "not found: " + (a == null ? from : to) + "\n";
+            Vector3 start = ScreenPoint(a), end = ScreenPoint(b);
+            Input.SetMouseButton(0, true, start);
+            Send(a, "OnMouseDown");
+            Pointer<IPointerDownHandler>(a, h => h.OnPointerDown(Event(start)));
+            Pointer<IBeginDragHandler>(a, h => h.OnBeginDrag(Event(start)));
+            Frames(1);
+            const int steps = 5;
+            for (var i = 1; i <= steps; i++)
+            {
+                Input.mousePosition = Vector3.Lerp(start, end, i / (float)steps);
+                Send(a, "OnMouseDrag");
+                Pointer<IDragHandler>(a, h => h.OnDrag(Event(Input.mousePosition)));
+                Frames(1);
+            }
+            Input.SetMouseButton(0, false, end);
+            Send(a, "OnMouseUp");
+            Pointer<IEndDragHandler>(a, h => h.OnEndDrag(Event(end)));
+            Pointer<IPointerUpHandler>(a, h => h.OnPointerUp(Event(end)));
+            Frames(1);
+            return "";
+        }
+
+        private string Slide(string arg)
+        {
+            var i = arg.LastIndexOf(' ');
+            var go = Find(arg.Substring(0, i));
+            var slider = go?.GetComponent<Slider>();
+            if (slider == null) return "not found: " + arg + "\n";
+            if (!slider.Slide(float.Parse(arg.Substring(i + 1), CultureInfo.InvariantCulture))) return "not interactable: " + arg + "\n";
+            Frames(1);
+            return "";
+        }
+
+        private string Type(string arg)
+        {
+            var i = arg.IndexOf(' ');
+            var name = i < 0 ? arg : arg.Substring(0, i);
+            var field = FindAll(name).Select(g => g.GetComponent<TMP_InputField>()).FirstOrDefault(f => f != null);
+            if (field == null) return "not found: " + name + "\n";
+            if (!field.SimulateType(i < 0 ? "" : arg.Substring(i + 1))) return "not interactable: " + name + "\n";
+            Frames(1);
+            return "";
+        }
+
+        private static Vector3 ScreenPoint(GameObject go)
+        {
+            var camera = Camera.main;
+            return camera == null || go.GetComponentInParent<Canvas>() != null ? go.transform.position : camera.WorldToScreenPoint(go.transform.position);
+        }
+
+        private static PointerEventData Event(Vector3 at) => new PointerEventData(EventSystem.current) { position = at };
+
+        private static void Send(GameObject go, string message)
+        {
+            foreach (var mb in go.GetComponents<MonoBehaviour>()) Messages.Send(mb, message);
+        }
+
+        private static void Pointer<T>(GameObject go, Action<T> handle) where T : class
+        {
+            foreach (var h in go.GetComponents<T>()) handle(h);
+        }
+
+        /// <summary>Each loaded scene's active objects, with their texts, images' fill, toggles, sliders and buttons.</summary>
+        public string Screen()
+        {
+            var sb = new StringBuilder();
+            foreach (var scene in SceneManager.LoadedScenes)
+            {
+                sb.AppendLine("[" + scene.name + "]");
+                foreach (var root in scene.GetRootGameObjects()) Describe(root.transform, 1, sb);
+            }
+            return sb.ToString();
+        }
+
+        private static void Describe(Transform t, int depth, StringBuilder sb)
+        {
+            if (!t.gameObject.activeInHierarchy) return;
+            var parts = new List<string> { t.name };
+            foreach (var c in t.GetComponents<Component>())
+            {
+                switch (c)
+                {
+                    case TMP_Text text: parts.Add("\"" + text.text + "\""); break;
+                    case Text text: parts.Add("\"" + text.text + "\""); break;
+                    case TMP_InputField input: parts.Add("input \"" + input.text + "\""); break;
+                    case Image image when image.type == Image.Type.Filled: parts.Add("fill " + image.fillAmount.ToString("0.##", CultureInfo.InvariantCulture)); break;
+                    case Button button: parts.Add(button.IsInteractable() ? "[button]" : "[button, not interactable]"); break;
+                    case Toggle toggle: parts.Add(toggle.isOn ? "[on]" : "[off]"); break;
+                    case Slider slider: parts.Add("slider " + slider.value.ToString("0.##", CultureInfo.InvariantCulture)); break;
+                }
+            }
+            sb.Append(new string(' ', depth * 2)).AppendLine(string.Join(" ", parts));
+            foreach (Transform child in t) Describe(child, depth + 1, sb);
+        }
+    }
+}

@@ -1,0 +1,364 @@
+// Stand-in for Unity's player loop: a fixed frame time; each frame, in Unity's order, Start of new behaviours,
+// FixedUpdate, Update, coroutines, Invoke, tweens, animation and particles, LateUpdate, end-of-frame coroutines,
+// then deferred destroys. Messages (Awake, OnEnable, Update, ...) are found by name, public or not, as Unity does.
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.Linq;
+using System.Reflection;
+using UnityEngine.SceneManagement;
+
+namespace UnityEngine
+{
+    public static partial class PlayerLoop
+    {
+        /// <summary>The fixed frame time, in seconds.</summary>
+        public const float FrameTime = 1f / 30f;
+        /// <summary>While above zero (a scene being built), new objects get no Awake until the scene is injected.</summary>
+        internal static int deferAwake;
+        private static List<MonoBehaviour> pendingStart = new List<MonoBehaviour>();
+        private static List<Coroutine> running = new List<Coroutine>();
+        private static List<Invocation> invocations = new List<Invocation>();
+        private static List<(Object target, float at)> destroyQueue = new List<(Object, float)>();
+
+        /// <summary>Set by Application.Quit; the host ends when it sees it.</summary>
+        public static bool QuitRequested { get; internal set; }
+
+        private class Invocation
+        {
+            public MonoBehaviour target; public string method; public float at, repeat;
+        }
+
+        /// <summary>Runs one frame.</summary>
+        public static void Step()
+        {
+            Time.Advance(FrameTime);
+            SceneManager.StepOperations();
+            foreach (var mb in pendingStart.ToArray())
+            {
+                if (mb.destroyed || mb.started || !mb.isActiveAndEnabled) continue;
+                pendingStart.Remove(mb);
+                mb.started = true;
+                if (Messages.Send(mb, "Start") is IEnumerator routine) mb.StartCoroutine(routine);
+            }
+            pendingStart.RemoveAll(mb => mb.destroyed || mb.started);
+            var behaviours = Running();
+            foreach (var mb in behaviours) SendIfRunning(mb, "FixedUpdate");
+            Physics2D.Step();
+            ResumeCoroutines(co => co.waitingFor is WaitForFixedUpdate);
+            foreach (var mb in behaviours) SendIfRunning(mb, "Update");
+            ResumeCoroutines(Ready);
+            foreach (var inv in invocations.Where(i => i.at <= Time.time).ToArray())
+            {
+                if (inv.target.destroyed) { invocations.Remove(inv); continue; }
+                if (inv.repeat > 0) inv.at += inv.repeat; else invocations.Remove(inv);
+                Messages.Send(inv.target, inv.method);
+            }
+            DG.Tweening.DOTween.Step(Time.deltaTime, Time.unscaledDeltaTime);
+            Animator.StepAll(Time.deltaTime);
+            ParticleSystem.StepAll(Time.deltaTime);
+            foreach (var mb in Running()) SendIfRunning(mb, "LateUpdate");
+            ResumeCoroutines(co => co.waitingFor is WaitForEndOfFrame);
+            foreach (var d in destroyQueue.Where(d => d.at <= Time.time).ToArray())
+            {
+                destroyQueue.Remove(d);
+                Object.DestroyImmediate(d.target);
+            }
+            Input.EndFrame();
+        }
+
+        private static void SendIfRunning(MonoBehaviour mb, string message)
+        {
+            if (mb.started && !mb.destroyed && mb.isActiveAndEnabled) Messages.Send(mb, message);
+        }
+
+        /// <summary>The started, enabled behaviours of the loaded scenes, in hierarchy order.</summary>
+        private static List<MonoBehaviour> Running() =>
+            SceneManager.LoadedRoots().SelectMany(r => r.GetComponentsInChildren<MonoBehaviour>(false)).Where(mb => mb.started).ToList();
+
+        private static bool Ready(Coroutine co)
+        {
+            switch (co.waitingFor)
+            {
+                case WaitForSeconds _: return Time.time >= co.resumeAt;
+                case WaitForSecondsRealtime _: return Time.realtimeSinceStartup >= co.resumeAt;
+                case WaitForEndOfFrame _: return false;
+                case WaitForFixedUpdate _: return false;
+                case Coroutine c: return c.done;
+                case AsyncOperation op: return op.isDone;
+                default: return true;
+            }
+        }
+
+        private static void ResumeCoroutines(Func<Coroutine, bool> ready)
+        {
+            foreach (var co in running.ToArray())
+            {
+                if (co.done || co.owner.destroyed) { running.Remove(co); continue; }
+                if (co.startedFrame == Time.frameCount && !(co.waitingFor is WaitForEndOfFrame)) continue;
+                if (!ready(co)) continue;
+                co.Advance();
+                if (co.done) running.Remove(co);
+            }
+        }
+
+        internal static void StartCoroutine(Coroutine co)
+        {
+            co.startedFrame = Time.frameCount;
+            co.Advance();
+            if (!co.done) running.Add(co);
+        }
+
+        internal static void StopCoroutines(MonoBehaviour mb)
+        {
+            foreach (var co in mb.coroutines.ToArray()) co.Stop();
+        }
+
+        internal static void QueueStart(MonoBehaviour mb)
+        {
+            if (!mb.started && !pendingStart.Contains(mb)) pendingStart.Add(mb);
+        }
+
+        internal static void QueueDestroy(Object target, float delay)
+        {
+            destroyQueue.Add((target, Time.time + delay));
+        }
+
+        internal static void Invoke(MonoBehaviour target, string method, float delay, float repeat) =>
+            invocations.Add(new Invocation { target = target, method = method, at = Time.time + delay, repeat = repeat });
+        internal static void CancelInvoke(MonoBehaviour target, string method) =>
+            invocations.RemoveAll(i => i.target == target && (method == null || i.method == method));
+        internal static bool IsInvoking(MonoBehaviour target, string method) =>
+            invocations.Any(i => i.target == target && (method == null || i.method == method));
+
+        /// <summary>Ends every scene and forgets all state, for a fresh start in the same process.</summary>
+        public static void Reset()
+        {
+            SceneManager.Reset();
+            pendingStart = new List<MonoBehaviour>();
+            running = new List<Coroutine>();
+            invocations = new List<Invocation>();
+            destroyQueue = new List<(Object, float)>();
+            QuitRequested = false;
+            deferAwake = 0;
+            Time.Reset();
+            Input.EndFrame();
+            PlayerPrefs.Reset();
+            Resources.Reset();
+            Screen.Reset();
+            QualitySettings.Reset();
+            Physics2D.Reset();
+            Animator.Reset();
+            ParticleSystem.Reset();
+            AudioSource.Reset();
+            DG.Tweening.DOTween.Reset();
+            Zenject.SceneContext.Reset();
+            I2.Loc.LocalizationManager.Reset();
+        }
+    }
+
+    /// <summary>Awake, OnEnable and OnDisable as objects become active or inactive.</summary>
+    internal static class Activation
+    {
+        public static void Activate(GameObject go)
+        {
+            if (PlayerLoop.deferAwake > 0 && !go.InLoadedScene) return;
+            foreach (var c in go.components.ToArray())
+            {
+                if (c is MonoBehaviour mb && !mb.destroyed)
+                {
+                    if (!mb.awoken) Awaken(mb); else if (mb.enabled) Enable(mb);
+                }
+            }
+            foreach (var child in go.transform.children.ToArray())
+            {
+                if (child.gameObject.activeSelf && !child.destroyed) Activate(child.gameObject);
+            }
+        }
+
+        public static void Awaken(Component c)
+        {
+            if (!(c is MonoBehaviour mb) || mb.awoken) return;
+            if (PlayerLoop.deferAwake > 0 && !mb.gameObject.InLoadedScene) return;
+            mb.awoken = true;
+            Messages.Send(mb, "Awake");
+            if (mb.enabled && !mb.destroyed && mb.gameObject.activeInHierarchy) Enable(mb);
+        }
+
+        public static void Enable(MonoBehaviour mb)
+        {
+            Messages.Send(mb, "OnEnable");
+            PlayerLoop.QueueStart(mb);
+        }
+
+        public static void Deactivate(GameObject go)
+        {
+            foreach (var child in go.transform.children.ToArray())
+            {
+                if (child.gameObject.activeSelf) Deactivate(child.gameObject);
+            }
+            foreach (var c in go.components.ToArray())
+            {
+                if (c is MonoBehaviour mb && mb.awoken && !mb.destroyed)
+                {
+                    PlayerLoop.StopCoroutines(mb);
+                    if (mb.enabled) Messages.Send(mb, "OnDisable");
+                }
+            }
+        }
+    }
+
+    /// <summary>Finds and sends messages by name, as Unity does: any visibility, base classes included.</summary>
+    public static class Messages
+    {
+        private static readonly Dictionary<(Type, string), MethodInfo> cache = new Dictionary<(Type, string), MethodInfo>();
+
+        public static MethodInfo Find(Type type, string name)
+        {
+            if (cache.TryGetValue((type, name), out var found)) return found;
+            MethodInfo m = null;
+            for (var t = type; t != null && m == null; t = t.BaseType)
+            {
+                m = t.GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly)
+                    .Where(x => x.Name == name && x.GetParameters().Length <= 1 && !x.IsAbstract)
+                    .OrderBy(x => x.GetParameters().Length).FirstOrDefault();
+            }
+            return cache[(type, name)] = m;
+        }
+
+        /// <summary>Calls the method if the target has it; an exception is logged, as Unity does, and the game goes on.</summary>
+        public static object Send(object target, string name, object arg = null)
+        {
+            var m = Find(target.GetType(), name);
+            if (m == null) return null;
+            try
+            {
+                return m.Invoke(target, m.GetParameters().Length == 0 ? null : new[] { arg });
+            }
+            catch (TargetInvocationException e)
+            {
+                Debug.LogException(e.InnerException);
+                return null;
+            }
+        }
+    }
+
+    public class YieldInstruction { }
+
+    public sealed class Coroutine : YieldInstruction
+    {
+        internal readonly MonoBehaviour owner;
+        internal readonly IEnumerator Routine;
+        private readonly Stack<IEnumerator> stack = new Stack<IEnumerator>();
+        internal object waitingFor;
+        internal bool done;
+        internal int startedFrame;
+        internal float resumeAt;
+
+        internal Coroutine(MonoBehaviour owner, IEnumerator routine)
+        {
+            this.owner = owner;
+            Routine = routine;
+            stack.Push(routine);
+        }
+
+        internal void Advance()
+        {
+            while (stack.Count > 0 && !done)
+            {
+                var top = stack.Peek();
+                bool moved;
+                try
+                {
+                    moved = top.MoveNext();
+                }
+                catch (Exception e)
+                {
+                    Debug.LogException(e);
+                    Stop();
+                    return;
+                }
+                if (done) return;
+                if (!moved) { stack.Pop(); continue; }
+                var y = top.Current;
+                if (y is IEnumerator nested) { stack.Push(nested); continue; }
+                if (y is WaitForSeconds w) resumeAt = Time.time + w.seconds;
+                if (y is WaitForSecondsRealtime wr) resumeAt = Time.realtimeSinceStartup + wr.seconds;
+                waitingFor = y;
+                return;
+            }
+            Stop();
+        }
+
+        internal void Stop()
+        {
+            done = true;
+            owner.coroutines.Remove(this);
+        }
+    }
+
+    public sealed class WaitForSeconds : YieldInstruction
+    {
+        internal readonly float seconds;
+        public WaitForSeconds(float seconds) { this.seconds = seconds; }
+    }
+
+    public class WaitForSecondsRealtime : YieldInstruction
+    {
+        internal readonly float seconds;
+        public WaitForSecondsRealtime(float time) { seconds = time; }
+    }
+
+    public sealed class WaitForEndOfFrame : YieldInstruction { }
+    public sealed class WaitForFixedUpdate : YieldInstruction { }
+
+    public abstract class CustomYieldInstruction : IEnumerator
+    {
+        public abstract bool keepWaiting { get; }
+        public object Current => null;
+        public bool MoveNext() => keepWaiting;
+        public void Reset() { }
+    }
+
+    public sealed class WaitUntil : CustomYieldInstruction
+    {
+        private readonly Func<bool> predicate;
+        public WaitUntil(Func<bool> predicate) { this.predicate = predicate; }
+        public override bool keepWaiting => !predicate();
+    }
+
+    public sealed class WaitWhile : CustomYieldInstruction
+    {
+        private readonly Func<bool> predicate;
+        public WaitWhile(Func<bool> predicate) { this.predicate = predicate; }
+        public override bool keepWaiting => predicate();
+    }
+
+    public static class Time
+    {
+        public static float timeScale = 1;
+        public static float deltaTime { get; private set; }
+        public static float unscaledDeltaTime { get; private set; }
+        public static float time { get; private set; }
+        public static float unscaledTime { get; private set; }
+        public static float realtimeSinceStartup => unscaledTime;
+        public static float fixedDeltaTime = PlayerLoop.FrameTime;
+        public static float timeSinceLevelLoad => time;
+        public static int frameCount { get; private set; }
+        public static int renderedFrameCount => frameCount;
+
+        internal static void Advance(float dt)
+        {
+            frameCount++;
+            unscaledDeltaTime = dt;
+            deltaTime = dt * timeScale;
+            unscaledTime += dt;
+            time += deltaTime;
+        }
+
+        internal static void Reset()
+        {
+            timeScale = 1; deltaTime = unscaledDeltaTime = time = unscaledTime = 0; frameCount = 0;
+        }
+    }
+}

@@ -1,0 +1,234 @@
+// Stand-in for Unity's UnityEngine.Events: UnityAction delegates, UnityEventBase, UnityEvent and
+// UnityEvent<T0..T3>.
+//
+// Two kinds of listeners, as in Unity:
+//  - runtime listeners: AddListener / RemoveListener / RemoveAllListeners. Kept in a [NonSerialized]
+//    field, so Instantiate does not copy them (as Unity).
+//  - persistent listeners: what the inspector wires (a target UnityEngine.Object + a method name,
+//    optionally one fixed argument). Kept as [Serializable] data in serializable fields, so the
+//    core's Instantiate copies them and remaps the target into the clone.
+//    Host API (Unity has none at runtime):
+//      event.AddPersistentListener(target, "MethodName")            // gets the event's arguments if
+//                                                                    // the method takes them, else none
+//      event.AddPersistentListener(target, "MethodName", argument)  // fixed int/float/string/bool/Object
+//    Unity's read-only queries GetPersistentEventCount / GetPersistentTarget / GetPersistentMethodName
+//    are there too.
+// Invoke calls the persistent listeners first, then the runtime ones (Unity's order), on a snapshot
+// of the lists. A persistent call whose target is null or destroyed is skipped. Methods are found by
+// name via reflection (public or not, base classes included).
+using System;
+using System.Collections.Generic;
+using System.Reflection;
+using System.Runtime.ExceptionServices;
+
+namespace UnityEngine.Events
+{
+    public delegate void UnityAction();
+    public delegate void UnityAction<T0>(T0 arg0);
+    public delegate void UnityAction<T0, T1>(T0 arg0, T1 arg1);
+    public delegate void UnityAction<T0, T1, T2>(T0 arg0, T1 arg1, T2 arg2);
+    public delegate void UnityAction<T0, T1, T2, T3>(T0 arg0, T1 arg1, T2 arg2, T3 arg3);
+
+    /// <summary>What a persistent call passes to its method (Unity's enum).</summary>
+    public enum PersistentListenerMode { EventDefined, Void, Object, Int, Float, String, Bool }
+
+    /// <summary>One inspector-wired call: target, method name and an optional fixed argument.</summary>
+    [Serializable]
+    public class PersistentCall
+    {
+        [SerializeField] private Object m_Target;
+        [SerializeField] private string m_MethodName;
+        [SerializeField] private PersistentListenerMode m_Mode;
+        [SerializeField] private Object m_ObjectArgument;
+        [SerializeField] private int m_IntArgument;
+        [SerializeField] private float m_FloatArgument;
+        [SerializeField] private string m_StringArgument;
+        [SerializeField] private bool m_BoolArgument;
+
+        public PersistentCall() { }
+
+        public PersistentCall(Object target, string methodName)
+        {
+            m_Target = target;
+            m_MethodName = methodName;
+            m_Mode = PersistentListenerMode.EventDefined;
+        }
+
+        public PersistentCall(Object target, string methodName, object argument) : this(target, methodName)
+        {
+            switch (argument)
+            {
+                case null: m_Mode = PersistentListenerMode.Void; break;
+                case int i: m_Mode = PersistentListenerMode.Int; m_IntArgument = i; break;
+                case float f: m_Mode = PersistentListenerMode.Float; m_FloatArgument = f; break;
+                case string s: m_Mode = PersistentListenerMode.String; m_StringArgument = s; break;
+                case bool b: m_Mode = PersistentListenerMode.Bool; m_BoolArgument = b; break;
+                case Object o: m_Mode = PersistentListenerMode.Object; m_ObjectArgument = o; break;
+                default: throw new ArgumentException("Persistent argument must be int, float, string, bool or UnityEngine.Object: " + argument.GetType());
+            }
+        }
+
+        public Object target { get { return m_Target; } }
+        public string methodName { get { return m_MethodName; } }
+        public PersistentListenerMode mode { get { return m_Mode; } }
+
+        internal void Invoke(object[] eventArgs)
+        {
+            if (m_Target == null || string.IsNullOrEmpty(m_MethodName)) return;
+            object[] args;
+            switch (m_Mode)
+            {
+                case PersistentListenerMode.Void: args = Array.Empty<object>(); break;
+                case PersistentListenerMode.Int: args = new object[] { m_IntArgument }; break;
+                case PersistentListenerMode.Float: args = new object[] { m_FloatArgument }; break;
+                case PersistentListenerMode.String: args = new object[] { m_StringArgument }; break;
+                case PersistentListenerMode.Bool: args = new object[] { m_BoolArgument }; break;
+                case PersistentListenerMode.Object: args = new object[] { m_ObjectArgument == null ? null : m_ObjectArgument }; break;
+                default: args = eventArgs; break;
+            }
+
+            var method = FindMethod(m_Target.GetType(), m_MethodName, args);
+            if (method == null && m_Mode == PersistentListenerMode.EventDefined && args.Length > 0)
+            {
+                args = Array.Empty<object>();
+                method = FindMethod(m_Target.GetType(), m_MethodName, args);
+            }
+            if (method == null)
+            {
+                Debug.LogWarning("Persistent listener: no method " + m_Target.GetType().Name + "." + m_MethodName + " for the event's arguments");
+                return;
+            }
+
+            try
+            {
+                method.Invoke(m_Target, args);
+            }
+            catch (TargetInvocationException e) when (e.InnerException != null)
+            {
+                ExceptionDispatchInfo.Capture(e.InnerException).Throw();
+            }
+        }
+
+        private static MethodInfo FindMethod(Type type, string name, object[] args)
+        {
+            const BindingFlags flags = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly;
+            for (var t = type; t != null; t = t.BaseType)
+            {
+                foreach (var m in t.GetMethods(flags))
+                {
+                    if (m.Name != name || m.ContainsGenericParameters) continue;
+                    var ps = m.GetParameters();
+                    if (ps.Length != args.Length) continue;
+                    var ok = true;
+                    for (var i = 0; i < ps.Length && ok; i++)
+                    {
+                        var pt = ps[i].ParameterType;
+                        ok = args[i] == null ? !pt.IsValueType || Nullable.GetUnderlyingType(pt) != null : pt.IsInstanceOfType(args[i]);
+                    }
+                    if (ok) return m;
+                }
+            }
+            return null;
+        }
+    }
+
+    [Serializable]
+    public abstract class UnityEventBase
+    {
+        [SerializeField] private List<PersistentCall> m_PersistentCalls = new List<PersistentCall>();
+        [NonSerialized] private List<Delegate> m_RuntimeCalls;
+
+        private List<PersistentCall> Persistent { get { return m_PersistentCalls ?? (m_PersistentCalls = new List<PersistentCall>()); } }
+        private List<Delegate> Runtime { get { return m_RuntimeCalls ?? (m_RuntimeCalls = new List<Delegate>()); } }
+
+        // ---- host API: wire a listener as the inspector would ----
+        public void AddPersistentListener(Object target, string methodName)
+        {
+            Persistent.Add(new PersistentCall(target, methodName));
+        }
+
+        public void AddPersistentListener(Object target, string methodName, object argument)
+        {
+            Persistent.Add(new PersistentCall(target, methodName, argument));
+        }
+
+        // ---- Unity's queries ----
+        public int GetPersistentEventCount() { return Persistent.Count; }
+        public Object GetPersistentTarget(int index) { return Persistent[index].target; }
+        public string GetPersistentMethodName(int index) { return Persistent[index].methodName; }
+
+        /// <summary>Removes the runtime listeners only (as Unity).</summary>
+        public void RemoveAllListeners() { Runtime.Clear(); }
+
+        protected void AddCall(Delegate call)
+        {
+            if (call != null) Runtime.Add(call);
+        }
+
+        protected void RemoveCall(Delegate call)
+        {
+            Runtime.RemoveAll(d => d == call || Equals(d, call));
+        }
+
+        /// <summary>Persistent calls (given the event's arguments), then runtime calls.</summary>
+        protected void Dispatch(object[] args, Action<Delegate> invokeRuntime)
+        {
+            if (Persistent.Count > 0)
+            {
+                foreach (var call in Persistent.ToArray())
+                {
+                    call.Invoke(args);
+                }
+            }
+            if (Runtime.Count > 0)
+            {
+                foreach (var call in Runtime.ToArray())
+                {
+                    invokeRuntime(call);
+                }
+            }
+        }
+
+        public override string ToString() { return base.ToString() + " " + GetType().FullName; }
+    }
+
+    [Serializable]
+    public class UnityEvent : UnityEventBase
+    {
+        public void AddListener(UnityAction call) { AddCall(call); }
+        public void RemoveListener(UnityAction call) { RemoveCall(call); }
+        public void Invoke() { Dispatch(Array.Empty<object>(), d => ((UnityAction)d)()); }
+    }
+
+    [Serializable]
+    public class UnityEvent<T0> : UnityEventBase
+    {
+        public void AddListener(UnityAction<T0> call) { AddCall(call); }
+        public void RemoveListener(UnityAction<T0> call) { RemoveCall(call); }
+        public void Invoke(T0 arg0) { Dispatch(new object[] { arg0 }, d => ((UnityAction<T0>)d)(arg0)); }
+    }
+
+    [Serializable]
+    public class UnityEvent<T0, T1> : UnityEventBase
+    {
+        public void AddListener(UnityAction<T0, T1> call) { AddCall(call); }
+        public void RemoveListener(UnityAction<T0, T1> call) { RemoveCall(call); }
+        public void Invoke(T0 arg0, T1 arg1) { Dispatch(new object[] { arg0, arg1 }, d => ((UnityAction<T0, T1>)d)(arg0, arg1)); }
+    }
+
+    [Serializable]
+    public class UnityEvent<T0, T1, T2> : UnityEventBase
+    {
+        public void AddListener(UnityAction<T0, T1, T2> call) { AddCall(call); }
+        public void RemoveListener(UnityAction<T0, T1, T2> call) { RemoveCall(call); }
+        public void Invoke(T0 arg0, T1 arg1, T2 arg2) { Dispatch(new object[] { arg0, arg1, arg2 }, d => ((UnityAction<T0, T1, T2>)d)(arg0, arg1, arg2)); }
+    }
+
+    [Serializable]
+    public class UnityEvent<T0, T1, T2, T3> : UnityEventBase
+    {
+        public void AddListener(UnityAction<T0, T1, T2, T3> call) { AddCall(call); }
+        public void RemoveListener(UnityAction<T0, T1, T2, T3> call) { RemoveCall(call); }
+        public void Invoke(T0 arg0, T1 arg1, T2 arg2, T3 arg3) { Dispatch(new object[] { arg0, arg1, arg2, arg3 }, d => ((UnityAction<T0, T1, T2, T3>)d)(arg0, arg1, arg2, arg3)); }
+    }
+}
