@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using System;
+using GameKit.Misc;
 
 namespace RoadTrip2017.MiniGames.BlockSlide.Solver {
 
@@ -19,6 +20,10 @@ namespace RoadTrip2017.MiniGames.BlockSlide.Solver {
 				PreviousMove = null
 			});
 			while (exploreQueue.Count != 0) {
+				// An aborted worker (UnityThread.Abort) stops searching and finds nothing.
+				if (UnityThread.IsAbortRequested) {
+					return null;
+				}
 				BoardMove boardMove = exploreQueue.Dequeue();
 				if (boardMove.Board.GetIsCompleted()) {
 					// found the solution - stack up the paths.

@@ -1,0 +1,136 @@
+using System;
+using System.Linq;
+using System.Text.RegularExpressions;
+using RoadTrip2017.Game;
+using RoadTrip2017.MiniGames.BlockSlide;
+using RoadTrip2017.MiniGames.BlockSlide.Solver;
+using UnityEngine;
+using Xunit;
+using Block = RoadTrip2017.MiniGames.BlockSlide.Block;
+using Object = UnityEngine.Object;
+
+namespace Tests
+{
+    public class BlockSlideTests
+    {
+        [Fact]
+        public void HintsLeadTheKeyToTheExitAndSlidingItThroughCompletesThePuzzle()
+        {
+            using var play = Open("blockslide_1");
+            var view = Play.Find<RoadTrip2017.Views.BlockSlide>("blockSlideView");
+            for (var i = 0; i < 10 && !view.LightImage.gameObject.activeSelf; i++)
+            {
+                play.Run("click hintButton");
+                var hint = WaitFor(play, () => Object.FindObjectOfType<HintBlock>());
+                if (i == 0) Assert.Contains("label \"Solving...\"", play.Screen);
+                // the hint block starts over the block to move, its arrow showing the way
+                var block = Object.FindObjectsOfType<Block>().Single(b => b.transform.localPosition == hint.transform.localPosition);
+                var arrow = new[] { "Up", "Down", "Left", "Right" }.Single(a => hint.transform.Find("arrow" + a).gameObject.activeSelf);
+                Slide(play, block, arrow == "Up" ? Vector2.up : arrow == "Down" ? Vector2.down : arrow == "Left" ? Vector2.left : Vector2.right);
+            }
+
+            // the shortest way, solved once: later hints follow the cached solution
+            Assert.Contains("movesCount \"3\"", play.Screen);
+            Assert.Single(Regex.Matches(play.Game.Log, "solution in 3 steps"));
+            Assert.True(view.LightImage.gameObject.activeSelf);
+            Assert.False(view.HintButton.interactable);
+
+            play.Run("drag Key(Clone) exit\nwait 2");
+            Assert.Equal(7, Play.Find<Key>("Key(Clone)").Col);
+            Assert.Contains("unlock", AudioSource.history);
+            Assert.Contains("DialogPuzzleComplete(Clone)", play.Screen);
+            Assert.DoesNotContain("Exception", play.Game.Log);
+        }
+
+        [Fact]
+        public void ABlockSlidesAlongItsAxisUntilABlockOrTheEdgeStopsIt()
+        {
+            using var play = Open("blockslide_1");
+            var key = Play.Find<Key>("Key(Clone)");
+            var v2 = Play.Find<Block>("BlockV2(Clone)");
+            var h2 = Play.Find<Block>("BlockH2(Clone)");
+
+            Slide(play, v2, Vector2.up);
+            Assert.Equal(3, v2.Row);
+            Slide(play, h2, Vector2.up);
+            Slide(play, h2, Vector2.left);
+            Assert.Equal((5, 0), (h2.Row, h2.Col));
+            Slide(play, key, Vector2.right);
+            Assert.Equal(0, key.Col);
+            Assert.Equal(new Vector2(100, 350), key.RectTransform.anchoredPosition);
+            Assert.Contains("movesCount \"2\"", play.Screen);
+            Assert.False(Play.Find<RoadTrip2017.Views.BlockSlide>("blockSlideView").LightImage.gameObject.activeSelf);
+        }
+
+        [Fact]
+        public void RestartPutsEveryBlockBackAndZeroesTheMoves()
+        {
+            using var play = Open("blockslide_1");
+            var h2 = Play.Find<Block>("BlockH2(Clone)");
+            var v3 = Play.Find<Block>("BlockV3(Clone)");
+            Slide(play, h2, Vector2.left);
+            Slide(play, v3, Vector2.down);
+            Assert.Equal((0, 0), (h2.Col, v3.Row));
+
+            play.Run("click restartButton\nwait 1");
+            Assert.Equal((2, 3), (h2.Col, v3.Row));
+            Assert.Equal(new Vector2(300, 550), h2.RectTransform.anchoredPosition);
+            Assert.Equal(new Vector2(450, 450), v3.RectTransform.anchoredPosition);
+            Assert.Contains("movesCount \"0\"", play.Screen);
+        }
+
+        [Fact]
+        public void TheSolverFindsTheShortestSolution()
+        {
+            using var play = new Play(boot: false);
+            var board = new Board();
+            board.Populate(Resources.Load<BlockSlideLayout>("Puzzles/BlockSlide/blockslide_2"));
+
+            var solution = new Solver().Solve(board);
+
+            Assert.Equal(8, solution.MoveCount);
+            Assert.Equal(9, solution.Moves.Count);
+            Assert.True(solution.Moves.Last().GetIsCompleted());
+        }
+
+        /// <summary>Loads the puzzle of the layout as a level or bonus puzzle does, and waits for its fade-in.</summary>
+        private static Play Open(string layout)
+        {
+            var play = new Play();
+            Object.FindObjectOfType<GameManager>().LoadPuzzleMode(PuzzleMode.BlockSlide, "Assets/Resources/Puzzles/BlockSlide/" + layout + ".asset", null);
+            play.Run("wait 1");
+            return play;
+        }
+
+        /// <summary>The player's drag of a block: pressed on it, the pointer moving one cell's way, released.</summary>
+        private static void Slide(Play play, Block block, Vector2 direction)
+        {
+            var start = block.transform.position;
+            Input.SetMouseButton(0, true, start);
+            block.OnMouseDown();
+            play.Run("frames 1");
+            for (var i = 1; i <= 5; i++)
+            {
+                Input.mousePosition = start + (Vector3)(direction * (20 * i));
+                block.OnMouseDrag();
+                play.Run("frames 1");
+            }
+            Input.SetMouseButton(0, false, Input.mousePosition);
+            block.OnMouseUp();
+            play.Run("wait 1");
+        }
+
+        /// <summary>Runs frames until the thing shows (the hint's solver works on its own thread, in real time).</summary>
+        private static T WaitFor<T>(Play play, Func<T> find) where T : class
+        {
+            for (var i = 0; i < 300; i++)
+            {
+                var found = find();
+                if (found != null) return found;
+                System.Threading.Thread.Sleep(5);
+                play.Run("frames 1");
+            }
+            throw new TimeoutException();
+        }
+    }
+}
