@@ -12,7 +12,7 @@ namespace Host
 {
     public static partial class Scenes
     {
-        public const int BlockSlideExitRow = 3;
+        private const int BlockSlideExitRow = 3;
         private const float Cell = 100;
 
         static partial void RegisterBlockSlide()
@@ -29,9 +29,11 @@ namespace Host
         private static void BlockPrefab<T>(string name, Direction direction, int width, int height) where T : Block
         {
             var block = Prefab<T>(name);
-            block.gameObject.AddComponent<RectTransform>().sizeDelta = new Vector2(width * Cell, height * Cell);
+            var size = new Vector2(width * Cell, height * Cell);
+            block.gameObject.AddComponent<RectTransform>().sizeDelta = size;
             block.Set("direction", direction).Set("width", width).Set("height", height);
-            block.gameObject.AddComponent<BoxCollider2D>().size = new Vector2(width * Cell, height * Cell);
+            block.gameObject.AddComponent<BoxCollider2D>().size = size;
+            foreach (var image in new[] { "shadow", "normal", "over" }) ((Image)block.Get(image)).rectTransform.sizeDelta = size;
             ((Image)block.Get("shadow")).transform.localPosition = new Vector3(4, -4, 0);
             Resources.Register("Puzzles/BlockSlide/Blocks/" + name, block.gameObject);
         }
