@@ -74,10 +74,15 @@ namespace Host
             hockeyApp.Set("hockeyAppPrefab", Prefabs.Create("HockeyApp"));
         }
 
+        /// <summary>The landing view and its controller on one object, with the select-player dialog.</summary>
         private static void Landing(Scene scene)
         {
             var view = Root<Landing>("Landing");
             view.gameObject.AddComponent<Canvas>();
+            Label(view.StartButton, "START");
+            Label(view.ChangePlayerButton, "CHANGE_PLAYER");
+            var landing = view.gameObject.AddComponent<RoadTrip2017.Controllers.Landing>().Set("landingView", view);
+            SelectPlayer((RoadTrip2017.Controllers.DialogSelectPlayer)Prefabs.Fill(landing).Get("dialogSelectPlayer"));
         }
     }
 }

@@ -132,7 +132,7 @@ namespace RoadTrip2017.Views
             var langInfo = languageInfos.SingleOrDefault(m => m.Code == languageCode);
             if (langInfo != null)
             {
-                var index = languageInfos.IndexOf(langInfo);
+                var index = languageInfos.Where(GetShowLanguage).ToList().IndexOf(langInfo);
                 if (index != - 1)
                     horizontalScrollSnap.GotoScreen(index, true);
             }
@@ -141,7 +141,7 @@ namespace RoadTrip2017.Views
         public LanguageInfo GetSelectedLanguageInfo()
         {
             var curScreen = horizontalScrollSnap.CurrentScreen();
-            var langInfo = languageInfos[curScreen];
+            var langInfo = languageInfos.Where(GetShowLanguage).ToList()[curScreen];
             return langInfo;
         }
     }

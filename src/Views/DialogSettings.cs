@@ -83,9 +83,7 @@ namespace RoadTrip2017.Views
       var languageInfo = languageInfos.SingleOrDefault(langInfo => langInfo.Code == languageCode);
       if (languageInfo != null)
       {
-        // The index comes from the full list, not the filtered one, so pages match only when
-        // nothing is hidden.
-        var index = languageInfos.IndexOf(languageInfo);
+        var index = languageInfos.Where(GetShowLanguage).ToList().IndexOf(languageInfo);
         if (index != -1)
           horizontalScrollSnap.GotoScreen(index, true);
       }
@@ -93,8 +91,7 @@ namespace RoadTrip2017.Views
 
     public LanguageInfo GetSelectedLanguageInfo()
     {
-      // Indexes the full list with the page number, with the same filtering caveat.
-      return languageInfos[horizontalScrollSnap.CurrentScreen()];
+      return languageInfos.Where(GetShowLanguage).ToList()[horizontalScrollSnap.CurrentScreen()];
     }
   }
 }
