@@ -37,8 +37,17 @@ namespace RoadTrip2017
             set { SetBool("rateus.disabled", value); }
         }
 
+        /// <summary>
+        /// Prompts when the check for the moment passes: the launch check from launch, else the
+        /// day check; never right after a skipped puzzle.
+        /// </summary>
         public void AskForReview(bool isFromLaunch, bool isPuzzleSkipped = false)
         {
+            var shouldAsk = isFromLaunch ? ShouldAskForReviewAtLaunch() : ShouldAskForReview();
+            if (shouldAsk && !isPuzzleSkipped)
+            {
+                PromptForReview();
+            }
         }
 
         public void PromptForReview()
@@ -177,8 +186,21 @@ namespace RoadTrip2017
             log.LogFormat(LogType.Log, "remind in {0} days {1}", askLaterDays, date);
         }
 
+        /// <summary>
+        /// Opens the store page of this platform's app, where the player writes the review.
+        /// </summary>
         void RequestReview()
         {
+#if UNITY_IOS
+            string url = string.Format("itms-apps://itunes.apple.com/app/id{0}?action=write-review", iOSAppId);
+#elif UNITY_STANDALONE_OSX
+            string url = string.Format("macappstore://itunes.apple.com/app/id{0}?action=write-review", macOSAppId);
+#else
+            string url = string.Format("ms-windows-store://review/?ProductId={0}", windows10AppId);
+#endif
+            log.LogFormat(LogType.Log, "request review {0}", url);
+            Application.OpenURL(url);
+            OnReviewPromptCompleted();
         }
 
         /// <summary>

@@ -225,7 +225,7 @@ namespace RoadTrip2017.Views
             var result = new List<int>();
 
             const int max = 3;
-            var differece = max;
+            var differece = Math.Min(max, count);
 
             while (count > 0)
             {
