@@ -90,13 +90,13 @@ namespace Host
             scroll.viewport.sizeDelta = new Vector2(400, 100);
             scroll.content = Content(scroll);
             view.Set("content", scroll.content);
+            ((OptionsLanguage)view.Get("languagePrefab")).gameObject.AddComponent<RectTransform>();
             new GameObject("page").transform.SetParent(snap.Pagination.transform, false);
             view.Set("languageInfos", new List<LanguageInfo>
             {
                 new LanguageInfo().Set("code", "en").Set("term", "ENGLISH"),
                 new LanguageInfo().Set("code", "fr").Set("term", "FRENCH"),
             });
-            Close(view.CancelButton);
             controller.Set("dialogPrefab", DialogPrefab(view));
         }
 
