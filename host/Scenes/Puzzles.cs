@@ -32,7 +32,7 @@ namespace Host
         /// <summary>
         /// The common part of a puzzle scene: a root object with the controller T, its fields filled as the scene holds
         /// them; its view (the Views.MiniGameBase child) with its canvas group, fade overlay, skip timer and score
-        /// timings; the confirmation, puzzle-complete and settings dialogs with their prefabs; skip and fade timings.
+        /// timings, its title; the confirmation, puzzle-complete and settings dialogs with their prefabs; skip and fade timings.
         /// </summary>
         public static T PuzzleScene<T>(string name, params string[] prefabFields) where T : Controllers.MiniGameBase
         {
@@ -46,6 +46,8 @@ namespace Host
             disabled.type = Image.Type.Filled;
             disabled.fillAmount = 1f;
             view.Overlay.color = Color.black;
+            // the title is the term of the puzzle's mode (MATCH3, MAHJONG, BLOCKSLIDE), as the scene's label holds it
+            view.TitleText.gameObject.AddComponent<I2.Loc.Localize>().mTerm = typeof(T).Name.ToUpper();
 
             var confirmation = Prefab<RoadTrip2017.Views.DialogConfirmation>("DialogConfirmation");
             ((Controllers.DialogConfirmation)controller.Get("dialogConfirmation")).Set("dialogPrefab", DialogPrefab(confirmation));
