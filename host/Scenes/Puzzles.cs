@@ -31,8 +31,8 @@ namespace Host
 
         /// <summary>
         /// The common part of a puzzle scene: a root object with the controller T, its fields filled as the scene holds
-        /// them; its view (the Views.MiniGameBase child) with its canvas group, fade overlay, skip timer and score
-        /// timings, its title; the confirmation, puzzle-complete and settings dialogs with their prefabs; skip and fade timings.
+        /// them, its skip and fade timings; its view (the Views.MiniGameBase child) with its canvas group, fade overlay,
+        /// skip timer, title and score timings; the confirmation, puzzle-complete and settings dialogs with their prefabs.
         /// </summary>
         public static T PuzzleScene<T>(string name, params string[] prefabFields) where T : Controllers.MiniGameBase
         {
