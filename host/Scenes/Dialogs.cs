@@ -23,13 +23,13 @@ namespace Host
         private static LanguageInfo Language(string code, string term, bool isLocalized) =>
             new LanguageInfo().Set("code", code).Set("term", term).Set("spriteId", code).Set("isLocalized", isLocalized);
 
-        /// <summary>The settings dialog and the audio and video dialogs it opens.</summary>
-        public static Controllers.DialogSettings Settings(Controllers.DialogSettings settings)
+        /// <summary>The settings dialog (Options of the map, the bonus map and the game scenes) and its audio and video dialogs.</summary>
+        public static Controllers.DialogSettings SettingsDialog(Controllers.DialogSettings settings)
         {
             var view = View<DialogSettings>(settings, "DialogSettings", "SETTINGS");
             Label(view.AudioButton, "AUDIO");
             Label(view.VideoButton, "VIDEO");
-            view.Set("content", Pager((HorizontalScrollSnap)view.Get("horizontalScrollSnap"), (Component)view.Get("languagePrefab")));
+            view.Set("content", LanguagePager((HorizontalScrollSnap)view.Get("horizontalScrollSnap"), (Component)view.Get("languagePrefab")));
             view.Set("languageInfos", Languages());
 
             var audio = View<DialogSettingsAudio>((Component)settings.Get("dialogSettingsAudio"), "DialogSettingsAudio", "AUDIO");
@@ -37,9 +37,9 @@ namespace Host
             Label(audio.SfxSlider, "SFX");
 
             var video = View<DialogSettingsVideo>((Component)settings.Get("dialogSettingsVideo"), "DialogSettingsVideo", "VIDEO");
-            video.CancelButton.gameObject.AddComponent<UIButton>().Set("isClose", true);
+            ClosesDialog(video.CancelButton);
             Label(video.EnableFullScreen, "FULLSCREEN");
-            video.Set("qualityContent", Pager((HorizontalScrollSnap)video.Get("qualityScrollSnap")));
+            video.Set("qualityContent", Pager((HorizontalScrollSnap)video.Get("qualityScrollSnap"), 300));
             ((Component)video.Get("qualityTemplate")).gameObject.SetActive(false);
             ((Component)video.Get("screenResolutionsTemplate")).gameObject.SetActive(false);
             return settings;
@@ -49,13 +49,13 @@ namespace Host
         public static Controllers.DialogOptions Options(Controllers.DialogOptions options)
         {
             var view = View<DialogOptions>(options, "DialogOptions", "OPTIONS");
-            view.ExitButton.gameObject.AddComponent<UIButton>().Set("isClose", true);
+            ClosesDialog(view.ExitButton);
             Label(view.ExitButton, "EXIT");
             Label(view.CreditsButton, "CREDITS");
             Label(view.EnablePinchZoom, "PINCH_ZOOM");
             Label(view.MusicSlider, "MUSIC");
             Label(view.SfxSlider, "SFX");
-            view.Set("content", Pager(view.ScrollSnap, (Component)view.Get("languagePrefab")));
+            view.Set("content", LanguagePager(view.ScrollSnap, (Component)view.Get("languagePrefab")));
             view.Set("languageInfos", Languages());
             return options;
         }
@@ -67,7 +67,10 @@ namespace Host
             Label(view.CreateNewPlayerButton, "CREATE_NEW_PLAYER");
             Label(view.SelectPlayerButton, "SELECT_PLAYER");
             var scrollRect = (ScrollRect)view.Get("scrollRect");
-            view.Set("content", Viewport(scrollRect));
+            scrollRect.viewport = scrollRect.GetComponent<RectTransform>();
+            scrollRect.viewport.sizeDelta = new Vector2(400, 100);
+            scrollRect.vertical = false;
+            view.Set("content", scrollRect.content = Content(scrollRect));
 
             var player = (Player)selectPlayer.Get("playerPrefab");
             var input = (TMP_InputField)player.Get("inputField");
@@ -79,10 +82,11 @@ namespace Host
         /// <summary>The controller's dialog prefab holding the view, with its fade, open sound and title.</summary>
         private static T View<T>(Component controller, string name, string title) where T : Dialog
         {
-            var prefab = (GameObject)controller.Get("dialogPrefab");
+            var prefab = (GameObject)controller.Get("dialogPrefab") ?? Prefabs.Create(name);
+            controller.Set("dialogPrefab", prefab);
             prefab.name = name;
             var view = Build<T>(prefab, new string[0]).Set("duration", 0.25f).Set("openSfx", "click");
-            Label(view, title, "title");
+            Localized(Add<TextMeshProUGUI>(view.transform, "title"), title);
             if (view is DialogSettingsBase buttons)
             {
                 Label(buttons.ApplyButton, "APPLY");
@@ -92,30 +96,16 @@ namespace Host
         }
 
         /// <summary>A text child showing the term in the current language.</summary>
-        private static TextMeshProUGUI Label(Component parent, string term, string name = "label")
+        private static void Label(Component parent, string term)
         {
-            var label = Add<TextMeshProUGUI>(parent.transform, name);
-            label.gameObject.AddComponent<Localize>().mTerm = term;
-            return label;
+            Localized(Add<TextMeshProUGUI>(parent.transform, "label"), term);
         }
 
-        /// <summary>A viewport 400 wide under the scroll rect, and the content it scrolls; returns the content.</summary>
-        private static RectTransform Viewport(ScrollRect scrollRect)
+        /// <summary>A language pager (one page 400 wide a language); the language pages are UI objects.</summary>
+        private static RectTransform LanguagePager(HorizontalScrollSnap pager, Component languagePrefab)
         {
-            var viewport = Add<RectTransform>(scrollRect.transform, "viewport");
-            viewport.sizeDelta = new Vector2(400, 100);
-            scrollRect.viewport = viewport;
-            scrollRect.content = Add<RectTransform>(viewport, "content");
-            scrollRect.vertical = false;
-            return scrollRect.content;
-        }
-
-        /// <summary>A pager's scroll rect and its pagination, whose first toggle is cloned per page; pages are UI objects.</summary>
-        private static RectTransform Pager(HorizontalScrollSnap pager, Component pagePrefab = null)
-        {
-            pagePrefab?.gameObject.AddComponent<RectTransform>();
-            Add<Toggle>(pager.Pagination.transform, "page");
-            return Viewport(pager.GetComponent<ScrollRect>());
+            languagePrefab.gameObject.AddComponent<RectTransform>();
+            return Pager(pager, 400);
         }
     }
 }

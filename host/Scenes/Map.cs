@@ -83,33 +83,14 @@ namespace Host
         }
 
         /// <summary>
-        /// The settings dialog under parent (the one the scene's dialogSettings field holds, or a new one), with its view
-        /// prefab (the language pager: English, French) and the prefabs of its audio and video dialogs.
+        /// The settings dialog under parent (the one the scene's dialogSettings field holds, or a new one), with the
+        /// prefabs of its view and of its audio and video dialogs.
         /// </summary>
         public static Controllers.DialogSettings SettingsDialog(Transform parent)
         {
             var settings = parent.GetComponentInChildren<Controllers.DialogSettings>();
             if (settings == null) settings = Add<Controllers.DialogSettings>(parent, "dialogSettings");
-
-            var view = Prefab<RoadTrip2017.Views.DialogSettings>("DialogSettings");
-            view.Set("content", Pager((HorizontalScrollSnap)view.Get("horizontalScrollSnap"), 400));
-            ((OptionsLanguage)view.Get("languagePrefab")).gameObject.AddComponent<RectTransform>();
-            view.Set("languageInfos", new List<LanguageInfo>
-            {
-                new LanguageInfo().Set("code", "en").Set("term", "ENGLISH").Set("spriteId", "flag_en"),
-                new LanguageInfo().Set("code", "fr").Set("term", "FRENCH").Set("spriteId", "flag_fr"),
-            });
-            WithDialog(settings, view);
-
-            WithDialog(settings.Get("dialogSettingsAudio"), Prefab<RoadTrip2017.Views.DialogSettingsAudio>("DialogSettingsAudio"));
-
-            var video = Prefab<RoadTrip2017.Views.DialogSettingsVideo>("DialogSettingsVideo");
-            video.Set("qualityContent", Pager((HorizontalScrollSnap)video.Get("qualityScrollSnap"), 300));
-            ((Component)video.Get("qualityTemplate")).gameObject.SetActive(false);
-            ((Component)video.Get("screenResolutionsTemplate")).gameObject.SetActive(false);
-            ClosesDialog(video.CancelButton);
-            WithDialog(settings.Get("dialogSettingsVideo"), video);
-            return settings;
+            return SettingsDialog(settings);
         }
 
         /// <summary>A view's canvas group on its own object, as the prefabs hold it.</summary>

@@ -82,26 +82,6 @@ namespace Host
             button.gameObject.AddComponent<UIButton>().Set("isClose", true);
         }
 
-        // TODO: switch to the map's settings-dialog helper once it is in main
-        private static void SettingsDialog(Controllers.DialogSettings controller)
-        {
-            var view = Prefab<RoadTrip2017.Views.DialogSettings>("DialogSettings");
-            var snap = (HorizontalScrollSnap)view.Get("horizontalScrollSnap");
-            var scroll = snap.GetComponent<ScrollRect>();
-            scroll.viewport = snap.GetComponent<RectTransform>();
-            scroll.viewport.sizeDelta = new Vector2(400, 100);
-            scroll.content = Content(scroll);
-            view.Set("content", scroll.content);
-            ((OptionsLanguage)view.Get("languagePrefab")).gameObject.AddComponent<RectTransform>();
-            new GameObject("page").transform.SetParent(snap.Pagination.transform, false);
-            view.Set("languageInfos", new List<LanguageInfo>
-            {
-                new LanguageInfo().Set("code", "en").Set("term", "ENGLISH"),
-                new LanguageInfo().Set("code", "fr").Set("term", "FRENCH"),
-            });
-            controller.Set("dialogPrefab", DialogPrefab(view));
-        }
-
         /// <summary>The scroll rect's content object.</summary>
         private static RectTransform Content(ScrollRect scroll)
         {
