@@ -41,6 +41,24 @@ namespace Tests
         }
 
         [Fact]
+        public void StartOpensTheMapFromTheLaunchWithItsHelpOncePerPlayer()
+        {
+            string data;
+            using (var play = new Play())
+            {
+                data = play.Data;
+                play.Run("click startButton\nwait 3");
+                Assert.Contains("[map]", play.Screen);
+                Assert.DoesNotContain("[landing]", play.Screen);
+                Assert.Contains("titleLabel \"The map\"", play.Screen);
+            }
+            using var again = new Play(data);
+            again.Run("click startButton\nwait 3");
+            Assert.Contains("[map]", again.Screen);
+            Assert.DoesNotContain("DialogHelp", again.Screen);
+        }
+
+        [Fact]
         public void OnlyPlayersNotSelectedCanBeDeleted()
         {
             using var play = new Play();
