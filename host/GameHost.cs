@@ -52,7 +52,7 @@ namespace Host
                 case "frames": Frames(int.Parse(arg)); return "";
                 case "wait": Frames((int)Math.Ceiling(float.Parse(arg, CultureInfo.InvariantCulture) / PlayerLoop.FrameTime)); return "";
                 case "click": return Click(arg);
-                case "drag": var names = arg.Split(' '); return Drag(names[0], names[1]);
+                case "drag": var names = TwoNames(arg); return Drag(names.Item1, names.Item2);
                 case "key": Input.PressKey((KeyCode)Enum.Parse(typeof(KeyCode), arg, true)); Frames(1); return "";
                 case "slider": return Slide(arg);
                 case "type": return Type(arg);
@@ -124,6 +124,18 @@ namespace Host
             }
             Frames(1);
             return result;
+        }
+
+        /// <summary>The two names of "A B"; names may hold spaces (e.g. "R0 C1"): split where both halves name objects.</summary>
+        private static (string, string) TwoNames(string arg)
+        {
+            var words = arg.Split(' ', StringSplitOptions.RemoveEmptyEntries);
+            for (var i = 1; i < words.Length - 1; i++)
+            {
+                string from = string.Join(" ", words.Take(i)), to = string.Join(" ", words.Skip(i));
+                if (Find(from) != null && Find(to) != null) return (from, to);
+            }
+            return (words[0], string.Join(" ", words.Skip(1)));
         }
 
         private string Drag(string from, string to)

@@ -1,6 +1,6 @@
 // Stand-in for Unity's player loop: a fixed frame time; each frame, in Unity's order, Start of new behaviours,
-// FixedUpdate, Update, coroutines, Invoke, tweens, animation and particles, LateUpdate, end-of-frame coroutines,
-// then deferred destroys. Messages (Awake, OnEnable, Update, ...) are found by name, public or not, as Unity does.
+// FixedUpdate, mouse events, Update, coroutines, Invoke, tweens, animation and particles, LateUpdate, end-of-frame
+// coroutines, then deferred destroys. Messages (Awake, OnEnable, Update, ...) are found by name, public or not, as Unity does.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -46,6 +46,7 @@ namespace UnityEngine
             foreach (var mb in behaviours) SendIfRunning(mb, "FixedUpdate");
             Physics2D.Step();
             ResumeCoroutines(co => co.waitingFor is WaitForFixedUpdate);
+            SendMouseEvents.Step();
             foreach (var mb in behaviours) SendIfRunning(mb, "Update");
             ResumeCoroutines(Ready);
             foreach (var inv in invocations.Where(i => i.at <= Time.time).ToArray())
@@ -148,6 +149,7 @@ namespace UnityEngine
             Screen.Reset();
             QualitySettings.Reset();
             Physics2D.Reset();
+            SendMouseEvents.Reset();
             Animator.Reset();
             ParticleSystem.Reset();
             AudioSource.Reset();

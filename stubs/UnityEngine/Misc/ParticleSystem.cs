@@ -3,6 +3,7 @@
 // is stopped and no longer alive. Time runs in ParticleSystem.StepAll (called by the player loop) by deltaTime x
 // simulationSpeed for the systems of active objects; playOnAwake systems start when their object becomes active, and a
 // system whose object is deactivated is stopped and cleared, as in Unity.
+// A system whose stop action is Destroy destroys its object when it stops.
 // Defaults differ from Unity's editor defaults (5 s, looping) to suit one-shot effects: 1 s, not looping, lifetime 1 s.
 using System;
 using System.Collections.Generic;
@@ -12,6 +13,7 @@ using UnityEngine.SceneManagement;
 namespace UnityEngine
 {
     public enum ParticleSystemStopBehavior { StopEmittingAndClear = 0, StopEmitting = 1 }
+    public enum ParticleSystemStopAction { None = 0, Disable = 1, Destroy = 2, Callback = 3 }
     public enum ParticleSystemCurveMode { Constant = 0, Curve = 1, TwoCurves = 2, TwoConstants = 3 }
 
     [RequireComponent(typeof(ParticleSystemRenderer))]
@@ -50,6 +52,7 @@ namespace UnityEngine
             public float startLifetimeMultiplier { get => ps.m_StartLifetime.constantMax; set => ps.m_StartLifetime = value; }
             public float simulationSpeed { get => ps.m_SimulationSpeed; set => ps.m_SimulationSpeed = value; }
             public int maxParticles { get => ps.m_MaxParticles; set => ps.m_MaxParticles = value; }
+            public ParticleSystemStopAction stopAction { get => ps.m_StopAction; set => ps.m_StopAction = value; }
         }
 
         [SerializeField] private float m_Duration = 1f;
@@ -59,6 +62,7 @@ namespace UnityEngine
         [SerializeField] private MinMaxCurve m_StartLifetime = new MinMaxCurve(1f);
         [SerializeField] private float m_SimulationSpeed = 1f;
         [SerializeField] private int m_MaxParticles = 1000;
+        [SerializeField] private ParticleSystemStopAction m_StopAction;
 
         [NonSerialized] private bool playing, paused, emitting;
         [NonSerialized] private float systemTime, emitEnd;
@@ -138,7 +142,9 @@ namespace UnityEngine
             systemTime += dt;
             var end = m_StartDelay.constantMax + m_Duration;
             if (emitting && !m_Loop && systemTime >= end) { emitting = false; emitEnd = end; }
-            if (!emitting && systemTime >= emitEnd + m_StartLifetime.constantMax) Finish();
+            if (emitting || systemTime < emitEnd + m_StartLifetime.constantMax) return;
+            Finish();
+            if (m_StopAction == ParticleSystemStopAction.Destroy) Object.Destroy(gameObject);
         }
 
         /// <summary>Advances the systems of the active objects in the loaded scenes; starts playOnAwake ones newly active.</summary>
