@@ -1,49 +1,181 @@
+using System;
+using System.Collections.Generic;
 using System.Linq;
 using RoadTrip2017.Game;
 using RoadTrip2017.MiniGames.Match3;
+using Host;
 using UnityEngine;
 using Xunit;
-using Xunit.Abstractions;
 
 namespace Tests
 {
     public class Match3Tests
     {
-        private readonly ITestOutputHelper output;
-        public Match3Tests(ITestOutputHelper output) { this.output = output; }
+        // A board tile is named after its type, and a drag starts on the first tile of that name (the first laid
+        // out); it ends on a grid cell ("R1 C2"), and the swap is with the neighbour the pointer first comes over.
 
-        /// <summary>Boots and opens the Match3 puzzle of that layout as the bonus map does, and waits for its fade-in.</summary>
-        private static Play Open(string layout, int seed = 1)
+        [Fact]
+        public void PlaysTheDinerLevelToItsGoalThroughDrags()
+        {
+            using var play = Open("match3_1");
+            var screen = play.Screen;
+            Assert.Contains("goalText \"Score 150 points in 3 moves\"", screen);
+            Assert.Contains("targetCounter \"150\"", screen);
+            Assert.Contains("movesCounter \"3\"", screen);
+            play.Run("wait 5");
+            Assert.Contains("hint", play.Screen);
+
+            play.Run("drag tire R1 C2\nwait 2");
+            Assert.Contains("movesCounter \"2\"", play.Screen);
+            Assert.Contains("scoreCounter \"50\"", play.Screen);
+            play.Run("drag map R1 C4\nwait 2\ndrag key R1 C3\nwait 3");
+            Assert.Contains("scoreCounter \"150\"", play.Screen);
+            Assert.Contains("dialogPuzzleComplete(Clone)", play.Screen);
+            Assert.DoesNotContain("Exception", play.Game.Log);
+        }
+
+        [Fact]
+        public void ASwapWithoutAMatchSwapsBackAndCostsNoMove()
+        {
+            using var play = Open("match3_1");
+            var before = Board();
+            play.Run("drag cup R1 C0\nwait 1");
+            Assert.Contains("SWAP cup r0 c0 <-> map r1 c0", play.Game.Log);
+            Assert.Contains("SWAP cup r1 c0 <-> map r0 c0", play.Game.Log);
+            Assert.Equal(before, Board());
+            Assert.Contains("movesCounter \"3\"", play.Screen);
+            Assert.Contains("scoreCounter \"0\"", play.Screen);
+        }
+
+        [Theory]
+        [InlineData(MatchType.MatchH, 0, 2, "tire R0 C2", ". . t . / t t c t")]
+        [InlineData(MatchType.MatchV, 1, 0, "cup R1 C1", "t . / t . / c t / t .")]
+        [InlineData(MatchType.MatchAll, 1, 2, "cup R0 C2", ". . t . / . . t . / t t c t / k m t s")]
+        [InlineData(MatchType.MatchBomb, 0, 2, "cup R1 C2", "k m t s k / t t c t t")]
+        [InlineData(MatchType.MatchNuke, 0, 0, "key R2 C3", ". . t t . . / . . k m . . / . . m k . . / t t m k t t")]
+        public void EachPowerUpComesFromItsMatchShape(MatchType powerUp, int row, int col, string drag, string rows)
+        {
+            using var play = Open(Layout(rows));
+            play.Run("drag " + drag);
+            Until(play, () => Tiles().Any(t => t.IsPowerUp));
+            var tile = Tiles().Single(t => t.IsPowerUp);
+            Assert.Equal((powerUp, row, col), (tile.MatchType, tile.Row, tile.Col));
+        }
+
+        [Fact]
+        public void AMatchedPowerUpFiresAndClearsItsLine()
+        {
+            using var play = Open(Layout(". k . / . m . / t t2 c / s k t"));
+            play.Run("drag cup R0 C2\nwait 1");
+            Assert.Equal(". . .\n. . .\n. . .\ns . c", Board());
+            Assert.Contains("scoreCounter \"150\"", play.Screen);
+        }
+
+        [Fact]
+        public void ALockComesOffOnlyAsItsRuleSays()
+        {
+            using var play = Open(Layout(". m# k . / k k# c s~"));
+            play.Run("drag map R1 C2\nwait 1");
+            Assert.DoesNotContain("SWAP", play.Game.Log);
+
+            // the barrier on the matched key comes off but the key stays; the one beside the match stays on; the oil
+            // slick comes off with the match beside it
+            play.Run("drag cup R1 C2\nwait 1");
+            Assert.Equal(". m# . .\n. k c s", Board());
+            Assert.Single(GameHost.FindAll("barrierLockPrefab(Clone)"));
+            Assert.Empty(GameHost.FindAll("oldSlickLockPrefab(Clone)"));
+        }
+
+        [Fact]
+        public void RunningOutOfMovesBelowTheTargetOpensNoMoreMoves()
+        {
+            using var play = Open(Layout(". t . . . . . / t c t s s k s", moves: 1));
+            play.Run("drag cup R1 C1\nwait 3");
+            Assert.Contains("movesCounter \"0\"", play.Screen);
+            Assert.Contains("title \"Out of moves!\"", play.Screen);
+            Assert.DoesNotContain("dialogPuzzleComplete(Clone)", play.Screen);
+        }
+
+        [Fact]
+        public void WithNoMoveLeftTheBoardClearsAndRefills()
+        {
+            using var play = Open(Layout("t c m / c m t / m t c", dropIn: true));
+            Until(play, () => play.Screen.Contains("\"No more matches!\""));
+            Until(play, () => Tiles().Count() == 9 && Tiles().All(t => !t.IsMoving) && Board() != "t c m\nc m t\nm t c");
+        }
+
+        [Fact]
+        public void CheatCCompletesThePuzzle()
+        {
+            using var play = new Play(boot: false);
+            PlayerPrefs.SetInt("cheats.enabled", 1);
+            play.Run("wait 4");
+            Open(play, "match3_1");
+            play.Run("key C\nwait 2");
+            Assert.Contains("dialogPuzzleComplete(Clone)", play.Screen);
+        }
+
+        private static readonly Dictionary<char, string> Types = new Dictionary<char, string>
+            { ['t'] = "tire", ['c'] = "cup", ['m'] = "map", ['k'] = "key", ['s'] = "sign" };
+
+        /// <summary>
+        /// A layout asset of these rows (top row first, split by '/'; t c m k s tiles or '.'; after a letter '#' a
+        /// barrier, '~' an oil slick, a digit its power-up), laid out from the top row, with the score goal of 1000 in
+        /// those moves; with dropIn, drops above each column fill the board at the start.
+        /// </summary>
+        private static string Layout(string rows, int moves = 5, bool dropIn = false)
+        {
+            var cells = rows.Split('/').Select(r => r.Trim().Split(' ')).ToArray();
+            int n = cells.Length, m = cells[0].Length;
+            var grid = Enumerable.Range(0, n * m).Select(i => $"{{\"row\":{i / m},\"col\":{i % m}}}");
+            var tiles = Enumerable.Range(0, n * m).Select(i => (r: n - 1 - i / m, c: i % m, s: cells[i / m][i % m]))
+                .Where(x => x.s != ".").Select(x => $"{{\"row\":{x.r},\"col\":{x.c},\"tileType\":\"{Types[x.s[0]]}\"," +
+                    $"\"lockType\":{(x.s.EndsWith("#") ? 1 : x.s.EndsWith("~") ? 2 : 0)}," +
+                    $"\"matchType\":{(x.s.Length > 1 && char.IsDigit(x.s[1]) ? x.s[1] - '0' : 0)}}}");
+            var drops = Enumerable.Range(0, dropIn ? m : 0).Select(c => $"{{\"row\":{n},\"col\":{c}}}");
+            var json = $"{{\"gridLayout\":[{string.Join(",", grid)}],\"boardLayout\":[{string.Join(",", tiles)}]," +
+                $"\"dropsLayout\":[{string.Join(",", drops)}],\"tileTypes\":[\"tire\",\"cup\",\"map\"],\"numMoves\":{moves}," +
+                $"\"animateDropIn\":{(dropIn ? "true" : "false")}," +
+                $"\"targetScore\":1000,\"maxRows\":{n},\"maxCols\":{m},\"goal\":{{\"$type\":\"MinScoreInNumMovesGoal\"," +
+                "\"goalTerm\":\"MATCH3_GOAL_SCORE\",\"targetLabelTerm\":\"MATCH3_TARGET_SCORE\"}}";
+            var layout = ScriptableObject.CreateInstance<Layout>();
+            JsonUtility.FromJsonOverwrite(json, layout);
+            var name = "test_" + Guid.NewGuid().ToString("N");
+            Resources.Register("Puzzles/Match3/" + name, layout);
+            return name;
+        }
+
+        /// <summary>Boots, then opens the Match3 puzzle of that layout as a puzzle level does, Random seeded.</summary>
+        private static Play Open(string layout)
         {
             var play = new Play();
-            Random.InitState(seed);
-            Play.Find<GameManager>("gameManager").LoadPuzzleMode(PuzzleMode.Match3, "Assets/Resources/Puzzles/Match3/" + layout + ".asset", null);
-            play.Run("wait 2");
+            Open(play, layout);
             return play;
         }
 
+        private static void Open(Play play, string layout)
+        {
+            UnityEngine.Random.InitState(1);
+            Play.Find<GameManager>("gameManager").LoadPuzzleMode(PuzzleMode.Match3, "Assets/Resources/Puzzles/Match3/" + layout + ".asset", null);
+            play.Run("wait 2");
+        }
+
+        private static IEnumerable<BoardTile> Tiles() => GameHost.FindAll("board").Single().GetComponentsInChildren<BoardTile>()
+            .Where(t => Play.Find<Board>("board").GetTileAt(t.Row, t.Col) == t);
+
+        /// <summary>The board, top row first: each cell's first letter of its type ('.' none), '#' or '~' if locked.</summary>
         private static string Board()
         {
             var board = Play.Find<Board>("board");
             var grid = Play.Find<RoadTrip2017.MiniGames.Match3.Grid>("grid");
-            var rows = Enumerable.Range(0, grid.MaxRows).Reverse().Select(r => string.Join(" ",
-                Enumerable.Range(0, grid.MaxCols).Select(c => board.GetTileAt(r, c) is BoardTile t ? t.name.Substring(0, 1) + (t.IsLocked ? "*" : t.IsPowerUp ? "+" : "") : ".")));
-            return string.Join("\n", rows);
+            return string.Join("\n", Enumerable.Range(0, grid.MaxRows).Reverse().Select(r => string.Join(" ", Enumerable.Range(0, grid.MaxCols)
+                .Select(c => board.GetTileAt(r, c) is BoardTile t ? t.name.Substring(0, 1) + (t.LockTile is BarrierLockTile ? "#" : t.IsLocked ? "~" : "") : "."))));
         }
 
-        [Fact]
-        public void Scratch()
+        private static void Until(Play play, Func<bool> done)
         {
-            using var play = Open("match3_1");
-            output.WriteLine(Board());
-            foreach (var move in new[] { "tire R1 C2", "map R1 C4", "key R1 C3" })
-            {
-                output.WriteLine(play.Run("drag " + move + "\nwait 1.5"));
-                output.WriteLine(move + "\n" + Board() + "\n");
-            }
-            play.Run("wait 2");
-            output.WriteLine(play.Screen);
-            output.WriteLine(play.Game.Log);
+            for (var i = 0; i < 300 && !done(); i++) play.Run("frames 1");
+            Assert.True(done());
         }
     }
 }
