@@ -15,10 +15,20 @@ namespace Tests
         // out); it ends on a grid cell ("R1 C2"), and the swap is with the neighbour the pointer first comes over.
 
         [Fact]
-        public void PlaysTheDinerLevelToItsGoalThroughDrags()
+        public void PlaysTheDinersMatch3LevelFromTheMapToItsGoalThroughDrags()
         {
-            using var play = Open("match3_1");
+            using var play = new Play();
+            // the diner's first two levels played; its third is the Match3 puzzle
+            var levels = Play.Find<CacheSceneLevels>("cachedSceneLevels");
+            levels.OnGameModeComplete("diner", play.ProfileFolder);
+            levels.OnGameModeComplete("diner", play.ProfileFolder);
+            var gameManager = Play.Find<GameManager>("gameManager");
+            gameManager.LoadMap("map", () => gameManager.UnloadMap("landing"));
+            play.Run("wait 2");
+            UnityEngine.Random.InitState(1);
+            play.Run("click diner/playButton\nwait 3");
             var screen = play.Screen;
+            Assert.Contains("titleText \"Match 3\"", screen);
             Assert.Contains("goalText \"Score 150 points in 3 moves\"", screen);
             Assert.Contains("targetCounter \"150\"", screen);
             Assert.Contains("movesCounter \"3\"", screen);
@@ -30,7 +40,12 @@ namespace Tests
             Assert.Contains("scoreCounter \"50\"", play.Screen);
             play.Run("drag map R1 C4\nwait 2\ndrag key R1 C3\nwait 3");
             Assert.Contains("scoreCounter \"150\"", play.Screen);
-            Assert.Contains("dialogPuzzleComplete(Clone)", play.Screen);
+            Assert.Contains("DialogPuzzleComplete(Clone)", play.Screen);
+
+            play.Run("click homeButton\nwait 2");
+            // the diner's levels are all played: the map offers to start them over
+            Assert.Contains("titleLabel \"Diner: once more\"", play.Screen);
+            Assert.DoesNotContain("[match3]", play.Screen);
             Assert.DoesNotContain("Exception", play.Game.Log);
         }
 
@@ -82,18 +97,21 @@ namespace Tests
             // slick comes off with the match beside it
             play.Run("drag cup R1 C2\nwait 1");
             Assert.Equal(". m# . .\n. k c s", Board());
-            Assert.Single(GameHost.FindAll("barrierLockPrefab(Clone)"));
-            Assert.Empty(GameHost.FindAll("oldSlickLockPrefab(Clone)"));
+            Assert.Single(GameHost.FindAll("BarrierLock(Clone)"));
+            Assert.Empty(GameHost.FindAll("OilSlickLock(Clone)"));
         }
 
         [Fact]
-        public void RunningOutOfMovesBelowTheTargetOpensNoMoreMoves()
+        public void RunningOutOfMovesBelowTheTargetOpensNoMoreMovesThenBackToTheMap()
         {
             using var play = Open(Layout(". t . . . . . / t c t s s k s", moves: 1));
             play.Run("drag cup R1 C1\nwait 3");
             Assert.Contains("movesCounter \"0\"", play.Screen);
             Assert.Contains("title \"Out of moves!\"", play.Screen);
-            Assert.DoesNotContain("dialogPuzzleComplete(Clone)", play.Screen);
+            Assert.DoesNotContain("DialogPuzzleComplete(Clone)", play.Screen);
+            play.Run("click okButton\nwait 2");
+            Assert.Contains("[bonusMap]", play.Screen);
+            Assert.DoesNotContain("[match3]", play.Screen);
         }
 
         [Fact]
@@ -112,7 +130,7 @@ namespace Tests
             play.Run("wait 4");
             Open(play, "match3_1");
             play.Run("key C\nwait 2");
-            Assert.Contains("dialogPuzzleComplete(Clone)", play.Screen);
+            Assert.Contains("DialogPuzzleComplete(Clone)", play.Screen);
         }
 
         private static readonly Dictionary<char, string> Types = new Dictionary<char, string>
@@ -145,7 +163,7 @@ namespace Tests
             return name;
         }
 
-        /// <summary>Boots, then opens the Match3 puzzle of that layout as a puzzle level does, Random seeded.</summary>
+        /// <summary>Boots, then opens the Match3 puzzle of that layout as the bonus map does, Random seeded.</summary>
         private static Play Open(string layout)
         {
             var play = new Play();
@@ -156,7 +174,9 @@ namespace Tests
         private static void Open(Play play, string layout)
         {
             UnityEngine.Random.InitState(1);
-            Play.Find<GameManager>("gameManager").LoadPuzzleMode(PuzzleMode.Match3, "Assets/Resources/Puzzles/Match3/" + layout + ".asset", null);
+            var gameManager = Play.Find<GameManager>("gameManager");
+            gameManager.Map = "bonusMap";
+            gameManager.LoadPuzzleMode(PuzzleMode.Match3, "Assets/Resources/Puzzles/Match3/" + layout + ".asset", null);
             play.Run("wait 2");
         }
 
