@@ -33,7 +33,7 @@ namespace Tests
             Assert.Contains("targetCounter \"150\"", screen);
             Assert.Contains("movesCounter \"3\"", screen);
             play.Run("wait 5");
-            Assert.Contains("hint", play.Screen);
+            Assert.Matches(@"hint[HV]\(Clone\)", play.Screen);
 
             play.Run("drag tire R1 C2\nwait 2");
             Assert.Contains("movesCounter \"2\"", play.Screen);

@@ -1,6 +1,7 @@
 // Stand-in for Unity's player loop: a fixed frame time; each frame, in Unity's order, Start of new behaviours,
 // FixedUpdate, mouse events, Update, coroutines, Invoke, tweens, animation and particles, LateUpdate, end-of-frame
-// coroutines, then deferred destroys. Messages (Awake, OnEnable, Update, ...) are found by name, public or not, as Unity does.
+// coroutines, then deferred destroys. Messages (Awake, OnEnable, Update, ...) are found by name, public or not, as
+// Unity does.
 using System;
 using System.Collections;
 using System.Collections.Generic;
