@@ -46,8 +46,9 @@ namespace UnityEngine
                 if (!(type == typeof(GameObject) || typeof(Component).IsAssignableFrom(type)) || type.IsAbstract) continue;
                 if (f.GetValue(component) is Object o && o != null) continue;
                 if (type == typeof(Transform) || type == typeof(RectTransform) || path.Contains(type)) continue;
-                // a toggle's group stays empty, as a scene leaves it unless it groups toggles
-                if (type == typeof(UI.ToggleGroup)) continue;
+                // an engine component's links to other parts of the scene (a toggle's group, a canvas's camera) stay
+                // empty, as a scene leaves them unless it wires them
+                if ((type == typeof(UI.ToggleGroup) || type == typeof(Camera)) && component.GetType().Assembly == typeof(Prefabs).Assembly) continue;
                 var name = f.Name.TrimStart('_');
                 var isPrefab = name.EndsWith("Prefab") || prefabFields.Contains(f.Name);
                 var go = isPrefab ? Create(name) : new GameObject(name);
