@@ -1,4 +1,5 @@
 using System;
+using System.IO;
 using System.Linq;
 using System.Text.RegularExpressions;
 using RoadTrip2017.Game;
@@ -16,7 +17,11 @@ namespace Tests
         [Fact]
         public void HintsLeadTheKeyToTheExitAndSlidingItThroughCompletesThePuzzle()
         {
-            using var play = Open("blockslide_1");
+            using var play = new Play();
+            // the motel's first level played; its second is the block-slide puzzle
+            Play.Find<CacheSceneLevels>("cachedSceneLevels").OnGameModeComplete("motel", play.ProfileFolder);
+            play.Run("click startButton\nwait 3\nclick DialogHelp(Clone)/exitButton\nwait 1\nclick motel/playButton\nwait 2");
+            Assert.Contains("titleText \"Block Slide\"", play.Screen);
             var view = Play.Find<RoadTrip2017.Views.BlockSlide>("blockSlideView");
             for (var i = 0; i < 10 && !view.LightImage.gameObject.activeSelf; i++)
             {
@@ -39,6 +44,10 @@ namespace Tests
             Assert.Equal(7, Play.Find<Key>("Key(Clone)").Col);
             Assert.Contains("unlock", AudioSource.history);
             Assert.Contains("DialogPuzzleComplete(Clone)", play.Screen);
+            play.Run("click homeButton\nwait 2");
+            Assert.DoesNotContain("[blockSlide]", play.Screen);
+            Assert.Contains("[map]", play.Screen);
+            Assert.Contains("\"levelCount\": 2", File.ReadAllText(Path.Combine(play.ProfileFolder, "motel_levels.json")));
             Assert.DoesNotContain("Exception", play.Game.Log);
         }
 

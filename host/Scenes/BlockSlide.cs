@@ -2,7 +2,6 @@
 // with a gap beside the key's row, where the "exit" trigger sits; the block prefabs that the layouts name by Resources
 // path, the hint block and the "solving" popup.
 using RoadTrip2017.MiniGames.BlockSlide;
-using RoadTrip2017.UI;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
@@ -40,7 +39,7 @@ namespace Host
 
         private static void BlockSlide(UnityEngine.SceneManagement.Scene scene)
         {
-            var controller = BlockSlideFrame(Root<Controllers.BlockSlide>("BlockSlide", "popupMatch3"));
+            var controller = PuzzleScene<Controllers.BlockSlide>("BlockSlide", "popupMatch3");
             controller.Set("layout", Resources.Load<BlockSlideLayout>("Puzzles/BlockSlide/blockslide_1"))
                 .Set("blockSize", new Vector2(Cell, Cell)).Set("duration", 0.1f).Set("easing", DG.Tweening.Ease.OutQuad);
 
@@ -75,23 +74,6 @@ namespace Host
             popup.gameObject.AddComponent<RectTransform>();
             popup.Set("from", new Vector2(0, 600)).Set("centre", new Vector2(0, 0)).Set("to", new Vector2(0, -600))
                 .Set("inDuration", 0.3f).Set("stayDuration", 0.5f).Set("outDelay", 0.2f).Set("outDuration", 0.3f);
-        }
-
-        // TODO: switch to the puzzle frame's PuzzleScene helper once it is in main
-        private static T BlockSlideFrame<T>(T controller) where T : Controllers.MiniGameBase
-        {
-            controller.Set("skipDuration", 30f).Set("fadeInDuration", 0.5f).Set("fadeOutDuration", 0.5f);
-            var view = controller.GetComponentInChildren<RoadTrip2017.Views.MiniGameBase>();
-            Object.DestroyImmediate(((CanvasGroup)view.Get("canvasGroup")).gameObject);
-            view.Set("canvasGroup", view.gameObject.AddComponent<CanvasGroup>());
-            view.gameObject.AddComponent<Canvas>();
-            var disabled = (Image)view.Get("disabled");
-            disabled.type = Image.Type.Filled;
-            disabled.fillAmount = 1f;
-            var complete = Prefab<RoadTrip2017.Views.DialogPuzzleComplete>("DialogPuzzleComplete").Set("duration", 0.3f);
-            complete.HomeButton.gameObject.AddComponent<UIButton>().Set("isClose", true);
-            ((Controllers.DialogPuzzleComplete)controller.Get("dialogPuzzleComplete")).Set("dialogPrefab", complete.gameObject);
-            return controller;
         }
     }
 }

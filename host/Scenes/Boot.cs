@@ -67,6 +67,7 @@ namespace Host
             var scores = (ScoreFloatManager)ui.Get("scoreFloatManager");
             scores.Set("canvas", views.GetComponent<Canvas>());
             ((ScoreFloat)scores.Get("scoreFloatPrefab")).Set("floatDistance", 50f).Set("duration", 1f).Set("minFontSize", 24f);
+            ((ScoreFloat)scores.Get("scoreFloatPrefab")).gameObject.AddComponent<RectTransform>();
 
             context.Installers.AddRange(new MonoInstaller[] { installer, audio, ui });
 
@@ -74,10 +75,15 @@ namespace Host
             hockeyApp.Set("hockeyAppPrefab", Prefabs.Create("HockeyApp"));
         }
 
+        /// <summary>The landing view and its controller on one object, with the select-player dialog.</summary>
         private static void Landing(Scene scene)
         {
             var view = Root<Landing>("Landing");
             view.gameObject.AddComponent<Canvas>();
+            Label(view.StartButton, "START");
+            Label(view.ChangePlayerButton, "CHANGE_PLAYER");
+            var landing = view.gameObject.AddComponent<RoadTrip2017.Controllers.Landing>().Set("landingView", view);
+            SelectPlayer((RoadTrip2017.Controllers.DialogSelectPlayer)Prefabs.Fill(landing).Get("dialogSelectPlayer"));
         }
     }
 }
