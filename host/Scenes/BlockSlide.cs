@@ -12,7 +12,7 @@ namespace Host
     public static partial class Scenes
     {
         private const int BlockSlideExitRow = 3;
-        private const float Cell = 100;
+        private const float BlockSlideCell = 100;
 
         static partial void RegisterBlockSlide()
         {
@@ -28,7 +28,7 @@ namespace Host
         private static void BlockPrefab<T>(string name, Direction direction, int width, int height) where T : Block
         {
             var block = Prefab<T>(name);
-            var size = new Vector2(width * Cell, height * Cell);
+            var size = new Vector2(width * BlockSlideCell, height * BlockSlideCell);
             block.gameObject.AddComponent<RectTransform>().sizeDelta = size;
             block.Set("direction", direction).Set("width", width).Set("height", height);
             block.gameObject.AddComponent<BoxCollider2D>().size = size;
@@ -41,7 +41,7 @@ namespace Host
         {
             var controller = PuzzleScene<Controllers.BlockSlide>("BlockSlide", "popupMatch3");
             controller.Set("layout", Resources.Load<BlockSlideLayout>("Puzzles/BlockSlide/blockslide_1"))
-                .Set("blockSize", new Vector2(Cell, Cell)).Set("duration", 0.1f).Set("easing", DG.Tweening.Ease.OutQuad);
+                .Set("blockSize", new Vector2(BlockSlideCell, BlockSlideCell)).Set("duration", 0.1f).Set("easing", DG.Tweening.Ease.OutQuad);
 
             var view = (RoadTrip2017.Views.BlockSlide)controller.Get("blockSlideView");
             view.Set("fadeDuration", 0.3f);
@@ -50,12 +50,12 @@ namespace Host
 
             var grid = new GameObject("grid", typeof(RectTransform)).GetComponent<RectTransform>();
             grid.SetParent(view.transform, false);
-            grid.sizeDelta = new Vector2(6 * Cell, 6 * Cell);
+            grid.sizeDelta = new Vector2(6 * BlockSlideCell, 6 * BlockSlideCell);
             controller.Set("grid", grid);
             // the grid's edge, open beside the key's row on the right
             var edge = new GameObject("edge", typeof(EdgeCollider2D)).GetComponent<EdgeCollider2D>();
             edge.transform.SetParent(grid, false);
-            float size = 6 * Cell, below = BlockSlideExitRow * Cell, above = below + Cell;
+            float size = 6 * BlockSlideCell, below = BlockSlideExitRow * BlockSlideCell, above = below + BlockSlideCell;
             edge.points = new[]
             {
                 new Vector2(size, above), new Vector2(size, size), new Vector2(0, size), new Vector2(0, 0),
@@ -64,8 +64,8 @@ namespace Host
             // the exit: a trigger beyond the gap, where the key slides to (column 7)
             var exit = new GameObject("exit", typeof(BoxCollider2D)).GetComponent<BoxCollider2D>();
             exit.transform.SetParent(grid, false);
-            exit.transform.localPosition = new Vector3(size + 1.5f * Cell, below + 0.5f * Cell, 0);
-            exit.size = new Vector2(3 * Cell, Cell);
+            exit.transform.localPosition = new Vector3(size + 1.5f * BlockSlideCell, below + 0.5f * BlockSlideCell, 0);
+            exit.size = new Vector2(3 * BlockSlideCell, BlockSlideCell);
             exit.isTrigger = true;
 
             var hint = (HintBlock)controller.Get("hintBlockPrefab");
