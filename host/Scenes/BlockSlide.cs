@@ -24,7 +24,7 @@ namespace Host
             SceneManager.Register("Assets/Scenes/Puzzles/blockSlide", BlockSlide);
         }
 
-        /// <summary>A block prefab under Resources "Puzzles/BlockSlide/Blocks/name": its collider the size of its cells.</summary>
+        /// <summary>A block prefab under Resources "Puzzles/BlockSlide/Blocks/name", its images and collider its size.</summary>
         private static void BlockPrefab<T>(string name, Direction direction, int width, int height) where T : Block
         {
             var block = Prefab<T>(name);
@@ -32,7 +32,10 @@ namespace Host
             block.gameObject.AddComponent<RectTransform>().sizeDelta = size;
             block.Set("direction", direction).Set("width", width).Set("height", height);
             block.gameObject.AddComponent<BoxCollider2D>().size = size;
-            foreach (var image in new[] { "shadow", "normal", "over" }) ((Image)block.Get(image)).rectTransform.sizeDelta = size;
+            foreach (var image in new[] { "shadow", "normal", "over" })
+            {
+                ((Image)block.Get(image)).rectTransform.sizeDelta = size;
+            }
             ((Image)block.Get("shadow")).transform.localPosition = new Vector3(4, -4, 0);
             Resources.Register("Puzzles/BlockSlide/Blocks/" + name, block.gameObject);
         }
@@ -41,7 +44,8 @@ namespace Host
         {
             var controller = PuzzleScene<Controllers.BlockSlide>("BlockSlide", "popupMatch3");
             controller.Set("layout", Resources.Load<BlockSlideLayout>("Puzzles/BlockSlide/blockslide_1"))
-                .Set("blockSize", new Vector2(BlockSlideCell, BlockSlideCell)).Set("duration", 0.1f).Set("easing", DG.Tweening.Ease.OutQuad);
+                .Set("blockSize", new Vector2(BlockSlideCell, BlockSlideCell))
+                .Set("duration", 0.1f).Set("easing", DG.Tweening.Ease.OutQuad);
 
             var view = (RoadTrip2017.Views.BlockSlide)controller.Get("blockSlideView");
             view.Set("fadeDuration", 0.3f);
