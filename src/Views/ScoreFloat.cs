@@ -8,6 +8,7 @@ namespace RoadTrip2017.Views
     /// A score pop-up: shows its text, then floats up or fades out and destroys itself. The setters
     /// return the pop-up so they chain.
     /// </summary>
+    [RequireComponent(typeof(RectTransform))]
     public class ScoreFloat : MonoBehaviour
     {
         [SerializeField]
