@@ -177,6 +177,7 @@ namespace Host
             controller.Set("pausePrefab", pause);
 
             var flashlight = (Flashlight)controller.Get("flashlightPrefab");
+            flashlight.gameObject.AddComponent<RectTransform>();
             var pointer = new GameObject("pointer").AddComponent<RectTransform>();
             pointer.SetParent(flashlight.transform, false);
             flashlight.Set("pointer", pointer);

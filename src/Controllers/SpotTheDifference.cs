@@ -46,8 +46,8 @@ namespace RoadTrip2017.Controllers
         private int hintIndex;
         private Coroutine inactiveTimerCoroutine;
         private Coroutine showHintCoroutine;
-        private Scene leftScene;
-        private Scene rightScene;
+        private Game.Scene leftScene;
+        private Game.Scene rightScene;
         private GameObject hintFx;
         private float top;
         private float bottom;

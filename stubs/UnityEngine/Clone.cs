@@ -142,7 +142,9 @@ namespace UnityEngine
             }
             var type = value.GetType();
             if (type.IsPrimitive || type.IsEnum || (type.IsValueType && type.Namespace == "UnityEngine")) return value;
-            var copy = type.IsValueType ? value : Activator.CreateInstance(type, true);
+            // as Unity's serializer, a class without a parameterless constructor is made without running one
+            var copy = type.IsValueType ? value : type.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null) != null
+                ? Activator.CreateInstance(type, true) : System.Runtime.CompilerServices.RuntimeHelpers.GetUninitializedObject(type);
             CopyFields(value, copy, map);
             return copy;
         }
