@@ -183,6 +183,7 @@ namespace Host
             flashlight.Set("pointer", pointer);
 
             DialogSceneComplete((RoadTrip2017.Controllers.DialogSceneComplete)controller.Get("dialogSceneComplete"));
+            SettingsDialog(controller.transform);
         }
 
         /// <summary>The scene-complete dialog's prefab: the values counting up, a shield and checkmark per shield to find, Home.</summary>

@@ -1,11 +1,11 @@
 // The spot-the-difference puzzle scene: two cameras side by side, each showing a copy of the map scene's Game.Scene
 // (the "Scenes/<scene>" prefab) in its half of the screen, the view over them, and the region that takes the clicks.
 // The UI camera sees both halves as the two cameras show them, so a scene object's screen point is where it shows.
-using RoadTrip2017.UI;
 using RoadTrip2017.Views;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
+using Controllers = RoadTrip2017.Controllers;
 
 namespace Host
 {
@@ -24,13 +24,8 @@ namespace Host
             ui.tag = "MainCamera";
             ui.orthographicSize = size;
             ui.transform.position = new Vector3(left + width / 2, 0, -10);
-            var leftCamera = Root<Camera>("leftCamera");
-            leftCamera.rect = new Rect(0, 0, 0.5f, 1);
-            leftCamera.transform.position = new Vector3(left, 0, -10);
-            var rightCamera = Root<Camera>("rightCamera");
-            rightCamera.rect = new Rect(0.5f, 0, 0.5f, 1);
-            rightCamera.transform.position = new Vector3(left + width, 0, -10);
 
+            // the two pictures, and the region over them, on a canvas that the UI camera shows
             var canvas = new GameObject("Canvas").AddComponent<Canvas>();
             canvas.renderMode = RenderMode.ScreenSpaceCamera;
             canvas.worldCamera = ui;
@@ -38,32 +33,23 @@ namespace Host
             var leftSide = Picture(canvas.transform, "leftSide", -480);
             var rightSide = Picture(canvas.transform, "rightSide", 480);
 
-            var region = new GameObject("spotTheDifferenceCursorRegion").AddComponent<SpotTheDifferenceCursorRegion>();
+            var controller = PuzzleScene<Controllers.SpotTheDifference>("SpotTheDifference", "foundFx", "hintEffect");
+            // the visible part of a picture: the items must lie inside it (left = 1 - 912/960, top = 1026/1080)
+            controller.Set("foundFx", Effect("foundFx", 0.5f)).Set("hintEffect", Effect("hintEffect", 3f))
+                .Set("leftSide", leftSide).Set("rightSide", rightSide).Set("clip", new Vector2(912, 1026)).Set("hintInactiveTimer", 10f);
+            foreach (var (camera, x, rect) in new[] { ("leftCamera", left, new Rect(0, 0, 0.5f, 1)), ("rightCamera", left + width, new Rect(0.5f, 0, 0.5f, 1)) })
+            {
+                var c = (Camera)controller.Get(camera);
+                c.rect = rect;
+                c.transform.position = new Vector3(x, 0, -10);
+            }
+            var region = (SpotTheDifferenceCursorRegion)controller.Get("spotTheDifferenceCursorRegion");
             region.transform.SetParent(canvas.transform, false);
             region.Set("leftSide", leftSide).Set("rightSide", rightSide)
                 .Set("leftCursor", Picture(region.transform, "leftCursor", 0, 64)).Set("rightCursor", Picture(region.transform, "rightCursor", 0, 64));
-
-            var view = Add<SpotTheDifference>(canvas.transform, "SpotTheDifference").Set("punchScale", new Vector3(0.2f, 0.2f, 0))
-                .Set("punchDuration", 0.3f).Set("scoreDuration", 0.5f);
-            view.Set("canvasGroup", view.gameObject.AddComponent<CanvasGroup>());
-            Prefabs.Fill(view);
-            ((Image)view.Get("disabled")).type = Image.Type.Filled;
-
-            var controller = new GameObject("SpotTheDifference").AddComponent<RoadTrip2017.Controllers.SpotTheDifference>()
-                .Set("stdView", view).Set("leftCamera", leftCamera).Set("rightCamera", rightCamera).Set("spotTheDifferenceCursorRegion", region);
-            Prefabs.Fill(controller, "foundFx", "hintEffect");
-            // the visible part of a picture: the items must lie inside it (left = 1 - 912/960, top = 1026/1080)
-            controller.Set("foundFx", Effect("foundFx", 0.5f)).Set("hintEffect", Effect("hintEffect", 3f))
-                .Set("leftSide", leftSide).Set("rightSide", rightSide).Set("clip", new Vector2(912, 1026)).Set("hintInactiveTimer", 10f)
-                .Set("skipDuration", 60f).Set("fadeInDuration", 0.5f).Set("fadeOutDuration", 0.5f);
-
-            var complete = Prefab<DialogPuzzleComplete>("DialogPuzzleComplete", "particlePrefab").Set("duration", 0.3f)
-                .Set("particlePrefab", Effect("fireworks", 2f));
-            complete.HomeButton.gameObject.AddComponent<UIButton>().Set("isClose", true);
-            ((RoadTrip2017.Controllers.DialogPuzzleComplete)controller.Get("dialogPuzzleComplete")).Set("dialogPrefab", complete.gameObject);
         }
 
-        /// <summary>A picture in the canvas: a panel of the given width (full height unless given), centred at x.</summary>
+        /// <summary>A picture in the canvas, centred at x: half the screen, or a square of the given size.</summary>
         private static RectTransform Picture(Transform parent, string name, float x, float size = 0)
         {
             var rt = new GameObject(name, typeof(RawImage)).GetComponent<RectTransform>();
