@@ -114,12 +114,10 @@ namespace Tests
             Assert.DoesNotContain("[diner]", play.Screen);
         }
 
-        /// <summary>From the landing screen to the map, as its Start button does it.</summary>
+        /// <summary>From the landing screen to the map, past the help it shows on launch.</summary>
         internal static Play ToMap(Play play)
         {
-            var gameManager = Play.Find<RoadTrip2017.Game.GameManager>("gameManager");
-            gameManager.LoadMap("map", () => gameManager.UnloadMap("landing"));
-            play.Run("wait 2");
+            play.Run("click startButton\nwait 3\nclick DialogHelp(Clone)/exitButton\nwait 1");
             return play;
         }
 
