@@ -161,12 +161,12 @@ namespace Host
             hud.ItemListWord.Set("itemLabels", labels).gameObject.SetActive(false);
             hud.ItemListSilhouette.Set("itemSilhouettes", silhouettes).gameObject.SetActive(false);
 
-            var controller = new GameObject("Scene").AddComponent<RoadTrip2017.Controllers.Scene>().Set("sceneView", hud);
-            Prefabs.Fill(controller, "hintEffect", "itemFoundEffect", "specialTtemFoundEffect", "missClickEffect");
-            controller.Set("hintEffect", Effect("hintEffect", 2f)).Set("itemFoundEffect", Effect("itemFoundEffect", 0.5f))
+            var controller = new GameObject("Scene").AddComponent<RoadTrip2017.Controllers.Scene>().Set("sceneView", hud)
+                .Set("hintEffect", Effect("hintEffect", 2f)).Set("itemFoundEffect", Effect("itemFoundEffect", 0.5f))
                 .Set("specialTtemFoundEffect", Effect("specialTtemFoundEffect", 0.5f)).Set("missClickEffect", Effect("missClickEffect", 0.5f))
-                .Set("trailPrefab", Prefabs.Create("trail", typeof(TrailRenderer)))
-                .Set("minSize", 0.5f).Set("hintTimer", 10f).Set("missClickTimer", 1f)
+                .Set("trailPrefab", Prefabs.Create("trail", typeof(TrailRenderer)));
+            Prefabs.Fill(controller);
+            controller.Set("minSize", 0.5f).Set("hintTimer", 10f).Set("missClickTimer", 1f)
                 .Set("itemScore", 100).Set("specialItemScore", 500).Set("hiddenItemScore", 1000).Set("accuracyBonus", 1000)
                 .Set("speedBonusTime", 5f).Set("speedBonusInc", 50).Set("speedBonusMax", 250);
 
