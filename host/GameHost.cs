@@ -138,12 +138,19 @@ namespace Host
             return (words[0], string.Join(" ", words.Skip(1)));
         }
 
+        /// <summary>A drag's way when it names no object: 100 screen units up, down, left or right.</summary>
+        private static readonly Dictionary<string, Vector3> Ways = new Dictionary<string, Vector3>
+        {
+            { "up", new Vector3(0, 100, 0) }, { "down", new Vector3(0, -100, 0) },
+            { "left", new Vector3(-100, 0, 0) }, { "right", new Vector3(100, 0, 0) },
+        };
+
         private string Drag(string from, string to)
         {
             var a = Find(from);
             var b = Find(to);
-            if (a == null || b == null) return "not found: " + (a == null ? from : to) + "\n";
-            Vector3 start = ScreenPoint(a), end = ScreenPoint(b);
+            if (a == null || (b == null && !Ways.ContainsKey(to))) return "not found: " + (a == null ? from : to) + "\n";
+            Vector3 start = ScreenPoint(a), end = b != null ? ScreenPoint(b) : start + Ways[to];
             Input.SetMouseButton(0, true, start);
             Send(a, "OnMouseDown");
             Pointer<IPointerDownHandler>(a, h => h.OnPointerDown(Event(start)));

@@ -31,7 +31,7 @@ namespace Tests
                 // the hint block starts over the block to move, its arrow showing the way
                 var block = Object.FindObjectsOfType<Block>().Single(b => b.transform.localPosition == hint.transform.localPosition);
                 var arrow = new[] { "Up", "Down", "Left", "Right" }.Single(a => hint.transform.Find("arrow" + a).gameObject.activeSelf);
-                Slide(play, block, arrow == "Up" ? Vector2.up : arrow == "Down" ? Vector2.down : arrow == "Left" ? Vector2.left : Vector2.right);
+                play.Run("drag " + block.name + " " + arrow.ToLower() + "\nwait 1");
             }
 
             // the shortest way, solved once: later hints follow the cached solution
@@ -40,7 +40,7 @@ namespace Tests
             Assert.True(view.LightImage.gameObject.activeSelf);
             Assert.False(view.HintButton.interactable);
 
-            play.Run("drag Key(Clone) exit\nwait 2");
+            play.Run("drag Key(Clone) right\nwait 2");
             Assert.Equal(7, Play.Find<Key>("Key(Clone)").Col);
             Assert.Contains("unlock", AudioSource.history);
             Assert.Contains("DialogPuzzleComplete(Clone)", play.Screen);
@@ -59,12 +59,11 @@ namespace Tests
             var v2 = Play.Find<Block>("BlockV2(Clone)");
             var h2 = Play.Find<Block>("BlockH2(Clone)");
 
-            Slide(play, v2, Vector2.up);
+            play.Run("drag BlockV2(Clone) up\nwait 1");
             Assert.Equal(3, v2.Row);
-            Slide(play, h2, Vector2.up);
-            Slide(play, h2, Vector2.left);
+            play.Run("drag BlockH2(Clone) up\nwait 1\ndrag BlockH2(Clone) left\nwait 1");
             Assert.Equal((5, 0), (h2.Row, h2.Col));
-            Slide(play, key, Vector2.right);
+            play.Run("drag Key(Clone) right\nwait 1");
             Assert.Equal(0, key.Col);
             Assert.Equal(new Vector2(100, 350), key.RectTransform.anchoredPosition);
             Assert.Contains("movesCount \"2\"", play.Screen);
@@ -77,8 +76,7 @@ namespace Tests
             using var play = Open("blockslide_1");
             var h2 = Play.Find<Block>("BlockH2(Clone)");
             var v3 = Play.Find<Block>("BlockV3(Clone)");
-            Slide(play, h2, Vector2.left);
-            Slide(play, v3, Vector2.down);
+            play.Run("drag BlockH2(Clone) left\nwait 1\ndrag BlockV3(Clone) down\nwait 1");
             Assert.Equal((0, 0), (h2.Col, v3.Row));
 
             play.Run("click restartButton\nwait 1");
@@ -109,24 +107,6 @@ namespace Tests
             Object.FindObjectOfType<GameManager>().LoadPuzzleMode(PuzzleMode.BlockSlide, "Assets/Resources/Puzzles/BlockSlide/" + layout + ".asset", null);
             play.Run("wait 1");
             return play;
-        }
-
-        /// <summary>The player's drag of a block: pressed on it, the pointer moving one cell's way, released.</summary>
-        private static void Slide(Play play, Block block, Vector2 direction)
-        {
-            var start = block.transform.position;
-            Input.SetMouseButton(0, true, start);
-            block.OnMouseDown();
-            play.Run("frames 1");
-            for (var i = 1; i <= 5; i++)
-            {
-                Input.mousePosition = start + (Vector3)(direction * (20 * i));
-                block.OnMouseDrag();
-                play.Run("frames 1");
-            }
-            Input.SetMouseButton(0, false, Input.mousePosition);
-            block.OnMouseUp();
-            play.Run("wait 1");
         }
 
         /// <summary>Runs frames until the thing shows (the hint's solver works on its own thread, in real time).</summary>
