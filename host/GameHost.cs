@@ -195,8 +195,10 @@ namespace Host
 
         private static PointerEventData Event(Vector3 at) => new PointerEventData(EventSystem.current) { position = at };
 
+        /// <summary>Mouse messages, as Unity sends them: only to an object with an enabled collider.</summary>
         private static void Send(GameObject go, string message)
         {
+            if (!(go.GetComponent<Collider2D>() is Collider2D collider) || !collider.enabled) return;
             foreach (var mb in go.GetComponents<MonoBehaviour>()) Messages.Send(mb, message);
         }
 

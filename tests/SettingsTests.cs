@@ -27,7 +27,7 @@ namespace Tests
         public void PlayerChangesVolumeQualityAndLanguageThroughTheSettingsDialogs()
         {
             using var play = ToSettings();
-            Assert.Contains("label \"English <sprite name=\"en\">\"", play.Screen);
+            Assert.Contains("label \"English <sprite name=\"en-US\">\"", play.Screen);
             play.Run("click audioButton\nwait 1\nslider musicSlider 0.1");
             Assert.Equal(-80f, Play.Find<MusicPlayer>("musicPlayer").GetVolume(), 3);
             play.Run("click DialogSettingsAudio(Clone)/applyButton\nwait 1");
@@ -57,7 +57,7 @@ namespace Tests
             play.Run("click DialogSettings(Clone)/horizontalScrollSnap/nextButton\nwait 1\nclick DialogSettings(Clone)/cancelButton\nwait 1");
             Assert.DoesNotContain("DialogSettings", play.Screen);
             Assert.Contains("sceneName \"Diner\"", play.Screen);
-            Assert.Equal("en", I2.Loc.LocalizationManager.CurrentLanguageCode);
+            Assert.Equal("en-US", I2.Loc.LocalizationManager.CurrentLanguageCode);
             Assert.Equal(saved, File.ReadAllText(Path.Combine(play.ProfileFolder, "user_settings.json")));
         }
 

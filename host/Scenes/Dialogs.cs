@@ -17,7 +17,7 @@ namespace Host
         /// <summary>The language pages the prefabs list; German is for localized builds only.</summary>
         public static List<LanguageInfo> Languages() => new List<LanguageInfo>
         {
-            Language("de", "GERMAN", true), Language("en", "ENGLISH", false), Language("fr", "FRENCH", false)
+            Language("de", "GERMAN", true), Language("en-US", "ENGLISH", false), Language("fr", "FRENCH", false)
         };
 
         private static LanguageInfo Language(string code, string term, bool isLocalized) =>
