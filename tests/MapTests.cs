@@ -93,14 +93,10 @@ namespace Tests
             Assert.False(Asks(false));
         }
 
-        /// <summary>From the landing screen to the map, as its Start button does it.</summary>
+        /// <summary>From the landing screen to the map, by its Start button; the help is up on a first launch.</summary>
         private static Play ToMap(Play play, string before = "")
         {
-            play.Run(before);
-            var gameManager = Play.Find<GameManager>("gameManager");
-            gameManager.IsFromLaunch = true;
-            gameManager.LoadMap("map", () => gameManager.UnloadMap("landing"));
-            play.Run("wait 2");
+            play.Run(before + "\nclick startButton\nwait 2");
             return play;
         }
 
