@@ -15,6 +15,30 @@ namespace Tests
     public class MapTests
     {
         [Fact]
+        public void PickingASceneLoadsItsLevelUnloadsTheMapAndSavesSettings()
+        {
+            using var play = ToMap(new Play());
+            Assert.Contains("titleLabel \"The map\"", play.Screen);
+            play.Run("click nextButton\nwait 1");
+            Assert.Contains("titleLabel \"Hidden objects\"", play.Screen);
+            play.Run("click exitButton\nwait 1");
+            var screen = play.Screen;
+            Assert.DoesNotContain("DialogHelp", screen);
+            Assert.Contains("sceneName \"Diner\"", screen);
+            Assert.Contains("bonusCount \"Shields found: 0 of 15\"", screen);
+            Assert.Contains("bonusButton [button, not interactable]", screen);
+            Assert.Equal("Mahjong", Play.Find<SceneButton>("museum").ModeImage.sprite.name);
+
+            var settings = Path.Combine(play.ProfileFolder, "user_settings.json");
+            File.Delete(settings);
+            play.Run("click diner/playButton\nwait 2");
+            Assert.True(File.Exists(settings));
+            Assert.Contains("Loading progress", play.Game.Log);
+            Assert.Contains("[diner]", play.Screen);
+            Assert.DoesNotContain("[map]", play.Screen);
+        }
+
+        [Fact]
         public void BackFromDoneLevelsTheMapRestartsThemOrUnlocksBonusLevelsOnceAndAllShieldsBringTheFinale()
         {
             using var play = new Play(boot: false);
