@@ -67,6 +67,7 @@ namespace Host
             var scores = (ScoreFloatManager)ui.Get("scoreFloatManager");
             scores.Set("canvas", views.GetComponent<Canvas>());
             ((ScoreFloat)scores.Get("scoreFloatPrefab")).Set("floatDistance", 50f).Set("duration", 1f).Set("minFontSize", 24f);
+            ((ScoreFloat)scores.Get("scoreFloatPrefab")).gameObject.AddComponent<RectTransform>();
 
             context.Installers.AddRange(new MonoInstaller[] { installer, audio, ui });
 
