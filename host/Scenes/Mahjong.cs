@@ -47,12 +47,12 @@ namespace Host
             Prefabs.Fill(tile);
             foreach (var name in new[] { "highlight", "shade" }) tile.transform.Find(name).gameObject.SetActive(false);
 
-            var view = PuzzleView<RoadTrip2017.Views.Mahjong>("MahjongView", "MAHJONG_TITLE", "MAHJONG_GOAL");
+            var view = MahjongView<RoadTrip2017.Views.Mahjong>("MahjongView", "MAHJONG_TITLE", "MAHJONG_GOAL");
             var controller = new GameObject("Mahjong").AddComponent<RoadTrip2017.Controllers.Mahjong>();
             controller.Set("mahjongView", view).Set("grid", grid).Set("tileSets", tileSets).Set("tilePrefab", tile)
                 .Set("reshuffleAttempts", 100).Set("skipDuration", 60f).Set("fadeInDuration", 0.5f).Set("fadeOutDuration", 0.5f);
-            controller.Set("dialogPuzzleComplete", Dialog<RoadTrip2017.Controllers.DialogPuzzleComplete, RoadTrip2017.Views.DialogPuzzleComplete>(controller, "homeButton"));
-            var reshuffle = Dialog<RoadTrip2017.Controllers.DialogReshuffle, RoadTrip2017.Views.DialogReshuffle>(controller, "okButton");
+            controller.Set("dialogPuzzleComplete", MahjongDialog<RoadTrip2017.Controllers.DialogPuzzleComplete, RoadTrip2017.Views.DialogPuzzleComplete>(controller, "homeButton"));
+            var reshuffle = MahjongDialog<RoadTrip2017.Controllers.DialogReshuffle, RoadTrip2017.Views.DialogReshuffle>(controller, "okButton");
             var body = Add<TextMeshProUGUI>(((GameObject)reshuffle.Get("dialogPrefab")).transform, "body");
             body.gameObject.AddComponent<I2.Loc.Localize>().mTerm = "MAHJONG_RESHUFFLE";
             controller.Set("dialogReshuffle", reshuffle);
@@ -61,7 +61,7 @@ namespace Host
         }
 
         /// <summary>A puzzle's view on its own canvas, its CanvasGroup on its object, the skip timer's image filled, title and goal terms.</summary>
-        private static T PuzzleView<T>(string name, string title, string goal) where T : RoadTrip2017.Views.MiniGameBase
+        private static T MahjongView<T>(string name, string title, string goal) where T : RoadTrip2017.Views.MiniGameBase
         {
             var go = new GameObject(name, typeof(Canvas), typeof(CanvasGroup));
             var view = go.AddComponent<T>().Set("canvasGroup", go.GetComponent<CanvasGroup>());
@@ -76,7 +76,7 @@ namespace Host
         }
 
         /// <summary>A dialog controller under the parent, its prefab holding the view with a button that closes it.</summary>
-        private static TController Dialog<TController, TView>(Component parent, string closeButton)
+        private static TController MahjongDialog<TController, TView>(Component parent, string closeButton)
             where TController : Component where TView : RoadTrip2017.Views.Dialog
         {
             var view = Prefab<TView>(typeof(TView).Name);

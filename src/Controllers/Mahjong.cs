@@ -1,5 +1,5 @@
-using System.Collections.Generic;
 using System.Linq;
+using GameKit.Collections;
 using RoadTrip2017.MiniGames.Mahjong;
 using UnityEngine;
 using Grid = RoadTrip2017.MiniGames.Mahjong.Grid;
@@ -95,7 +95,7 @@ namespace RoadTrip2017.Controllers {
                 .ToList();
             var pairs = Enumerable.Range(0, faces.Count / 2)
                 .Select(i => new[] { faces[i * 2], faces[i * 2 + 1] })
-                .OrderBy(pair => random.Next())
+                .Shuffle(random)
                 .ToList();
             var tiles = tilesBase.GetAll().ToList();
             for (int i = 0; i + 1 < layout.PairIndices.Count; i += 2) {
