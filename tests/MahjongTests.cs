@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
 using Host;
 using RoadTrip2017.Game;
@@ -31,7 +32,12 @@ namespace Tests
             Assert.Empty(Tiles(play));
             Assert.Contains("tilesRemaining \"0\"", play.Screen);
             Assert.Contains($"scoreCounter \"{score:N0}\"", play.Screen);
-            Assert.Contains("DialogPuzzleComplete", play.Screen);
+            Assert.Contains("DialogPuzzleComplete(Clone)", play.Screen);
+
+            play.Run("click homeButton\nwait 2");
+            Assert.DoesNotContain("[mahjong]", play.Screen);
+            Assert.Contains("[map]", play.Screen);
+            Assert.Contains("\"levelCount\": 1", File.ReadAllText(Path.Combine(play.ProfileFolder, "museum_levels.json")));
             Assert.DoesNotContain("Exception", play.Game.Log);
         }
 
@@ -99,12 +105,11 @@ namespace Tests
             Assert.True(Play.Find<Tile>(free[0].Name).IsInteractable);
         }
 
-        /// <summary>Goes to the museum's first level, the Mahjong puzzle, as the map does, and waits for the fade-in.</summary>
+        /// <summary>From the start to the museum's first level, the Mahjong puzzle, through the map; waits for the fade-in.</summary>
         private static Play StartMuseum()
         {
             var play = new Play();
-            Play.Find<GameManager>("gameManager").LoadGameMode("museum", null);
-            play.Run("wait 2");
+            play.Run("click startButton\nwait 2\nclick exitButton\nwait 1\nclick museum/playButton\nwait 2");
             return play;
         }
 
