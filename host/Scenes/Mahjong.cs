@@ -47,6 +47,7 @@ namespace Host
                 .Set("lightSize", 0.2f).Set("lightMax", 1f).Set("lightDuration", 0.5f).Set("matchFadeOutDuration", 0.3f)
                 .Set("punchScaleDuration", 0.2f).Set("punchScale", new Vector3(0.2f, 0.2f, 0));
             tile.name = "Tile";
+            tile.gameObject.AddComponent<BoxCollider2D>();
             foreach (var name in new[] { "highlight", "shade" }) tile.transform.Find(name).gameObject.SetActive(false);
             var fx = ((GameObject)tile.Get("particlePrefab")).AddComponent<ParticleSystem>().main;
             fx.duration = 0.5f;
