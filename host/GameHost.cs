@@ -81,12 +81,21 @@ namespace Host
             Application.logMessageReceived -= OnLog;
         }
 
-        /// <summary>The active objects of the loaded scenes with that name, or "parent/child" path.</summary>
-        public static List<GameObject> FindAll(string name) =>
-            SceneManager.LoadedScenes.SelectMany(s => s.GetRootGameObjects())
+        /// <summary>
+        /// The active objects of the loaded scenes with that name, or "parent/child" path; "NAME#N" is the Nth of them
+        /// (from 1), for objects that share a name.
+        /// </summary>
+        public static List<GameObject> FindAll(string name)
+        {
+            var hash = name.LastIndexOf('#');
+            var nth = hash > 0 && int.TryParse(name.Substring(hash + 1), out var n) ? n : 0;
+            if (nth > 0) name = name.Substring(0, hash);
+            var all = SceneManager.LoadedScenes.SelectMany(s => s.GetRootGameObjects())
                 .SelectMany(r => r.GetComponentsInChildren<Transform>())
                 .Where(t => t.name == name || (name.Contains('/') && ($"/{PathOf(t)}").EndsWith("/" + name)))
                 .Select(t => t.gameObject).ToList();
+            return nth == 0 ? all : all.Skip(nth - 1).Take(1).ToList();
+        }
 
         private static string PathOf(Transform t) => t.parent == null ? t.name : PathOf(t.parent) + "/" + t.name;
 
