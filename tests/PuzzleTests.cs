@@ -25,24 +25,24 @@ namespace Tests
             protected override void OnFadeInComplete() => StartSkipTimer();
         }
 
-        private static Play Start(string puzzle)
+        /// <summary>The game with cheats on, on the map (as landing's Start does it), the puzzle scene of the frame alone.</summary>
+        private static Play ToMap(string puzzle)
         {
             var play = new Play(boot: false);
             PlayerPrefs.SetInt("cheats.enabled", 1);
             play.Run("wait 4");
             SceneManager.Register("Assets/Scenes/Puzzles/" + puzzle, s => Host.Scenes.PuzzleScene<FramePuzzle>("FramePuzzle"));
+            var gameManager = Play.Find<GameManager>("gameManager");
+            gameManager.LoadMap("map", () => gameManager.UnloadMap("landing"));
+            play.Run("wait 2");
             return play;
         }
 
         [Fact]
         public void SkipAsksNoResumesYesReturnsToTheMapWithTheLevelAdvanced()
         {
-            using var play = Start("mahjong");
-            SceneManager.Register("map", s => new GameObject("Map"));
-            var gameManager = Object.FindObjectOfType<GameManager>();
-            gameManager.Map = "map";
-            gameManager.LoadGameMode("museum", () => { });
-            play.Run("wait 1");
+            using var play = ToMap("mahjong");
+            play.Run("click museum/playButton\nwait 2");
             var puzzle = Object.FindObjectOfType<FramePuzzle>();
             Assert.Contains("skipButton [button, not interactable]", play.Screen);
 
@@ -54,7 +54,7 @@ namespace Tests
             Assert.Contains("skipButton [button]", play.Screen);
 
             play.Run("click skipButton\nwait 1\nclick yesButton\nwait 2");
-            Assert.True(gameManager.IsPuzzleSkipped);
+            Assert.True(Play.Find<GameManager>("gameManager").IsPuzzleSkipped);
             Assert.Contains("[map]", play.Screen);
             Assert.DoesNotContain("[mahjong]", play.Screen);
             Assert.Contains("\"levelCount\": 1", File.ReadAllText(Path.Combine(play.ProfileFolder, "museum_levels.json")));
@@ -63,9 +63,8 @@ namespace Tests
         [Fact]
         public void ABonusPuzzleWonIsRecordedAndShownAsPlayed()
         {
-            using var play = Start("match3");
-            Object.FindObjectOfType<GameManager>().LoadMap("bonusMap", () => { });
-            play.Run("wait 1");
+            using var play = ToMap("match3");
+            play.Run("key B\nwait 1\nclick bonusButton\nwait 2");
             Assert.DoesNotContain("played", play.Screen);
 
             play.Run("click playButton\nwait 2\nkey C\nwait 1");
@@ -75,6 +74,10 @@ namespace Tests
             Assert.Contains("\"Assets/Resources/Puzzles/Match3/match3_1.asset\"", File.ReadAllText(Path.Combine(play.ProfileFolder, "bonus_puzzles.json")));
             Assert.Single(Regex.Matches(play.Screen, @"played\s+puzzleName ""Match 3"""));
             Assert.Single(Regex.Matches(play.Screen, @"\bplayed\b"));
+
+            play.Run("click BonusMap/bonusMapView/homeButton\nwait 2");
+            Assert.Contains("[map]", play.Screen);
+            Assert.DoesNotContain("[bonusMap]", play.Screen);
         }
     }
 }

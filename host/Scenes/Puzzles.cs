@@ -1,9 +1,9 @@
 // The puzzle frame and the bonus map: the common part of every puzzle scene (its controller's view, the skip and
 // fade timings, the confirmation, puzzle-complete and settings dialogs) and the bonus map with its puzzle levels.
+using System;
 using System.Collections.Generic;
+using System.Linq;
 using RoadTrip2017.Game;
-using RoadTrip2017.UI;
-using RoadTrip2017.Views;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
@@ -50,64 +50,23 @@ namespace Host
             view.TitleText.gameObject.AddComponent<I2.Loc.Localize>().mTerm = typeof(T).Name.ToUpper();
 
             var confirmation = Prefab<RoadTrip2017.Views.DialogConfirmation>("DialogConfirmation");
-            ((Controllers.DialogConfirmation)controller.Get("dialogConfirmation")).Set("dialogPrefab", DialogPrefab(confirmation));
+            WithDialog(controller.Get("dialogConfirmation"), confirmation);
 
             var complete = Prefab<RoadTrip2017.Views.DialogPuzzleComplete>("DialogPuzzleComplete");
             complete.Set("openSfx", "dialog_puzzle_complete");
-            Close(complete.HomeButton);
-            ((Controllers.DialogPuzzleComplete)controller.Get("dialogPuzzleComplete")).Set("dialogPrefab", DialogPrefab(complete));
+            ClosesDialog(complete.HomeButton);
+            WithDialog(controller.Get("dialogPuzzleComplete"), complete);
 
-            SettingsDialog((Controllers.DialogSettings)controller.Get("dialogSettings"));
+            SettingsDialog(controller.transform);
             return controller;
         }
 
-        /// <summary>A view's canvas group on its own object, as the prefabs hold it, on a canvas.</summary>
-        private static void OwnCanvasGroup(Component view)
+        /// <summary>A puzzle view's canvas group on its own object, as the prefabs hold it, on a canvas.</summary>
+        private static void OwnCanvasGroup(RoadTrip2017.Views.MiniGameBase view)
         {
-            Object.DestroyImmediate(((CanvasGroup)view.Get("canvasGroup")).gameObject);
+            UnityEngine.Object.DestroyImmediate(((CanvasGroup)view.Get("canvasGroup")).gameObject);
             view.Set("canvasGroup", view.gameObject.AddComponent<CanvasGroup>());
             view.gameObject.AddComponent<Canvas>();
-        }
-
-        /// <summary>The dialog prefab's object, with the duration of its fades.</summary>
-        private static GameObject DialogPrefab(UIManager view)
-        {
-            view.Set("duration", 0.3f);
-            return view.gameObject;
-        }
-
-        /// <summary>A button that closes its dialog, as the prefab wires it (UIButton with isClose).</summary>
-        private static void Close(Button button)
-        {
-            button.gameObject.AddComponent<UIButton>().Set("isClose", true);
-        }
-
-        // TODO: switch to the map's settings-dialog helper once it is in main
-        private static void SettingsDialog(Controllers.DialogSettings controller)
-        {
-            var view = Prefab<RoadTrip2017.Views.DialogSettings>("DialogSettings");
-            var snap = (HorizontalScrollSnap)view.Get("horizontalScrollSnap");
-            var scroll = snap.GetComponent<ScrollRect>();
-            scroll.viewport = snap.GetComponent<RectTransform>();
-            scroll.viewport.sizeDelta = new Vector2(400, 100);
-            scroll.content = Content(scroll);
-            view.Set("content", scroll.content);
-            ((OptionsLanguage)view.Get("languagePrefab")).gameObject.AddComponent<RectTransform>();
-            new GameObject("page").transform.SetParent(snap.Pagination.transform, false);
-            view.Set("languageInfos", new List<LanguageInfo>
-            {
-                new LanguageInfo().Set("code", "en").Set("term", "ENGLISH"),
-                new LanguageInfo().Set("code", "fr").Set("term", "FRENCH"),
-            });
-            controller.Set("dialogPrefab", DialogPrefab(view));
-        }
-
-        /// <summary>The scroll rect's content object.</summary>
-        private static RectTransform Content(ScrollRect scroll)
-        {
-            var content = new GameObject("Content", typeof(RectTransform)).GetComponent<RectTransform>();
-            content.SetParent(scroll.transform, false);
-            return content;
         }
 
         private static void BonusMap(UnityEngine.SceneManagement.Scene scene)
@@ -121,18 +80,26 @@ namespace Host
                 levels.Add(new PuzzleLevelInfo().Set("puzzleMode", mode).Set("resourcePath", path));
             }
             bonusMap.Set("puzzleLevels", levels);
+            // blank placeholders for the mode icons' art, one per puzzle mode
+            bonusMap.Set("modeIcons", Enum.GetNames(typeof(PuzzleMode)).Select(mode =>
+            {
+                var sprite = Sprite.Create(null, new Rect(0, 0, 1, 1), new Vector2(0.5f, 0.5f));
+                sprite.name = mode;
+                return sprite;
+            }).ToArray());
 
             var view = (RoadTrip2017.Views.BonusMap)bonusMap.Get("bonusMapView");
-            OwnCanvasGroup(view);
-            view.Set("duration", 0.3f).Set("fadeInDuration", 0.5f);
+            OnOwnCanvasGroup(view).Set("duration", 0.3f).Set("fadeInDuration", 0.5f);
+            view.gameObject.AddComponent<Canvas>();
             var scroll = (ScrollRect)view.Get("scrollRect");
             scroll.viewport = scroll.GetComponent<RectTransform>();
             scroll.viewport.sizeDelta = new Vector2(1200, 660);
             view.Set("scrollRectRectTransform", scroll.viewport);
-            scroll.content = Content(scroll);
+            scroll.content = new GameObject("content", typeof(RectTransform)).GetComponent<RectTransform>();
+            scroll.content.SetParent(scroll.transform, false);
             scroll.content.sizeDelta = new Vector2(1200, 660);
 
-            SettingsDialog((Controllers.DialogSettings)bonusMap.Get("dialogSettings"));
+            SettingsDialog(bonusMap.transform);
         }
     }
 }
