@@ -2,72 +2,50 @@ using System.IO;
 using System.Text.RegularExpressions;
 using RoadTrip2017.Game;
 using UnityEngine;
-using UnityEngine.SceneManagement;
 using Xunit;
 
 namespace Tests
 {
     public class PuzzleTests
     {
-        /// <summary>A puzzle of the frame alone: set up, skip timer after the fade, cheat C wins.</summary>
-        public class FramePuzzle : RoadTrip2017.Controllers.MiniGameBase
-        {
-            [SerializeField] RoadTrip2017.Views.MiniGameBase puzzleView;
-
-            public void Start()
-            {
-                sceneName = userSettings.CurrentSceneName;
-                Setup(puzzleView, OnFadeInComplete, resumed => IsPaused = !resumed);
-                debugCheats.RemoveAllListeners();
-                debugCheats.AddListener(KeyCode.C, ShowPuzzleCompleteDialog);
-            }
-
-            protected override void OnFadeInComplete() => StartSkipTimer();
-        }
-
-        /// <summary>The game with cheats on, on the map (as landing's Start does it), the puzzle scene of the frame alone.</summary>
-        private static Play ToMap(string puzzle)
-        {
-            var play = new Play(boot: false);
-            PlayerPrefs.SetInt("cheats.enabled", 1);
-            play.Run("wait 4");
-            SceneManager.Register("Assets/Scenes/Puzzles/" + puzzle, s => Host.Scenes.PuzzleScene<FramePuzzle>("FramePuzzle"));
-            var gameManager = Play.Find<GameManager>("gameManager");
-            gameManager.LoadMap("map", () => gameManager.UnloadMap("landing"));
-            play.Run("wait 2");
-            return play;
-        }
-
         [Fact]
         public void SkipAsksNoResumesYesReturnsToTheMapWithTheLevelAdvanced()
         {
-            using var play = ToMap("mahjong");
-            play.Run("click museum/playButton\nwait 2");
-            var puzzle = Object.FindObjectOfType<FramePuzzle>();
+            using var play = new Play();
+            // the diner's first two levels played; its third is the Match3 puzzle
+            var levels = Play.Find<CacheSceneLevels>("cachedSceneLevels");
+            levels.OnGameModeComplete("diner", play.ProfileFolder);
+            levels.OnGameModeComplete("diner", play.ProfileFolder);
+            play.Run("click startButton\nwait 2\nclick exitButton\nwait 1\nclick diner/playButton\nwait 2");
             Assert.Contains("skipButton [button, not interactable]", play.Screen);
 
             play.Run("wait 30\nclick skipButton\nwait 1");
-            Assert.True(puzzle.IsPaused);
+            Assert.Contains("title \"Match 3\"", play.Screen);
             Assert.Contains("body \"Skip this puzzle?\"", play.Screen);
+            Assert.Contains("optionsButton [button, not interactable]", play.Screen);
             play.Run("click noButton\nwait 1");
-            Assert.False(puzzle.IsPaused);
+            Assert.Contains("optionsButton [button]", play.Screen);
             Assert.Contains("skipButton [button]", play.Screen);
 
             play.Run("click skipButton\nwait 1\nclick yesButton\nwait 2");
             Assert.True(Play.Find<GameManager>("gameManager").IsPuzzleSkipped);
             Assert.Contains("[map]", play.Screen);
-            Assert.DoesNotContain("[mahjong]", play.Screen);
-            Assert.Contains("\"levelCount\": 1", File.ReadAllText(Path.Combine(play.ProfileFolder, "museum_levels.json")));
+            Assert.DoesNotContain("[match3]", play.Screen);
+            // the level advanced past the diner's last: the map offers to start its levels over
+            Assert.Contains("titleLabel \"Diner: once more\"", play.Screen);
+            Assert.DoesNotContain("Exception", play.Game.Log);
         }
 
         [Fact]
         public void ABonusPuzzleWonIsRecordedAndShownAsPlayed()
         {
-            using var play = ToMap("match3");
-            play.Run("key B\nwait 1\nclick bonusButton\nwait 2");
+            using var play = new Play(boot: false);
+            PlayerPrefs.SetInt("cheats.enabled", 1);
+            play.Run("wait 4\nclick startButton\nwait 2\nclick exitButton\nwait 1\nkey B\nwait 1\nclick bonusButton\nwait 2");
+            Assert.Equal(2, Regex.Matches(play.Screen, "puzzleName \"Match 3\"").Count);
             Assert.DoesNotContain("played", play.Screen);
 
-            play.Run("click playButton\nwait 2\nkey C\nwait 1");
+            play.Run("click playButton\nwait 2\nkey C\nwait 2");
             Assert.Contains("DialogPuzzleComplete(Clone)", play.Screen);
             play.Run("click homeButton\nwait 2");
             Assert.DoesNotContain("[match3]", play.Screen);
@@ -78,6 +56,7 @@ namespace Tests
             play.Run("click BonusMap/bonusMapView/homeButton\nwait 2");
             Assert.Contains("[map]", play.Screen);
             Assert.DoesNotContain("[bonusMap]", play.Screen);
+            Assert.DoesNotContain("Exception", play.Game.Log);
         }
     }
 }

@@ -4,6 +4,8 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using RoadTrip2017.Game;
+using RoadTrip2017.UI;
+using RoadTrip2017.Views;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
@@ -50,23 +52,44 @@ namespace Host
             view.TitleText.gameObject.AddComponent<I2.Loc.Localize>().mTerm = typeof(T).Name.ToUpper();
 
             var confirmation = Prefab<RoadTrip2017.Views.DialogConfirmation>("DialogConfirmation");
-            WithDialog(controller.Get("dialogConfirmation"), confirmation);
+            ((Controllers.DialogConfirmation)controller.Get("dialogConfirmation")).Set("dialogPrefab", DialogPrefab(confirmation));
 
             var complete = Prefab<RoadTrip2017.Views.DialogPuzzleComplete>("DialogPuzzleComplete");
             complete.Set("openSfx", "dialog_puzzle_complete");
-            ClosesDialog(complete.HomeButton);
-            WithDialog(controller.Get("dialogPuzzleComplete"), complete);
+            Close(complete.HomeButton);
+            ((Controllers.DialogPuzzleComplete)controller.Get("dialogPuzzleComplete")).Set("dialogPrefab", DialogPrefab(complete));
 
-            SettingsDialog(controller.transform);
+            SettingsDialog((Controllers.DialogSettings)controller.Get("dialogSettings"));
             return controller;
         }
 
-        /// <summary>A puzzle view's canvas group on its own object, as the prefabs hold it, on a canvas.</summary>
-        private static void OwnCanvasGroup(RoadTrip2017.Views.MiniGameBase view)
+        /// <summary>A view's canvas group on its own object, as the prefabs hold it, on a canvas.</summary>
+        private static void OwnCanvasGroup(Component view)
         {
             UnityEngine.Object.DestroyImmediate(((CanvasGroup)view.Get("canvasGroup")).gameObject);
             view.Set("canvasGroup", view.gameObject.AddComponent<CanvasGroup>());
             view.gameObject.AddComponent<Canvas>();
+        }
+
+        /// <summary>The dialog prefab's object, with the duration of its fades.</summary>
+        private static GameObject DialogPrefab(UIManager view)
+        {
+            view.Set("duration", 0.3f);
+            return view.gameObject;
+        }
+
+        /// <summary>A button that closes its dialog, as the prefab wires it (UIButton with isClose).</summary>
+        private static void Close(Button button)
+        {
+            button.gameObject.AddComponent<UIButton>().Set("isClose", true);
+        }
+
+        /// <summary>The scroll rect's content object.</summary>
+        private static RectTransform Content(ScrollRect scroll)
+        {
+            var content = new GameObject("Content", typeof(RectTransform)).GetComponent<RectTransform>();
+            content.SetParent(scroll.transform, false);
+            return content;
         }
 
         private static void BonusMap(UnityEngine.SceneManagement.Scene scene)
@@ -89,17 +112,16 @@ namespace Host
             }).ToArray());
 
             var view = (RoadTrip2017.Views.BonusMap)bonusMap.Get("bonusMapView");
-            OnOwnCanvasGroup(view).Set("duration", 0.3f).Set("fadeInDuration", 0.5f);
-            view.gameObject.AddComponent<Canvas>();
+            OwnCanvasGroup(view);
+            view.Set("duration", 0.3f).Set("fadeInDuration", 0.5f);
             var scroll = (ScrollRect)view.Get("scrollRect");
             scroll.viewport = scroll.GetComponent<RectTransform>();
             scroll.viewport.sizeDelta = new Vector2(1200, 660);
             view.Set("scrollRectRectTransform", scroll.viewport);
-            scroll.content = new GameObject("content", typeof(RectTransform)).GetComponent<RectTransform>();
-            scroll.content.SetParent(scroll.transform, false);
+            scroll.content = Content(scroll);
             scroll.content.sizeDelta = new Vector2(1200, 660);
 
-            SettingsDialog(bonusMap.transform);
+            SettingsDialog((Controllers.DialogSettings)bonusMap.Get("dialogSettings"));
         }
     }
 }
