@@ -1,6 +1,8 @@
 // The puzzle frame and the bonus map: the common part of every puzzle scene (its controller's view, the skip and
 // fade timings, the confirmation, puzzle-complete and settings dialogs) and the bonus map with its puzzle levels.
+using System;
 using System.Collections.Generic;
+using System.Linq;
 using RoadTrip2017.Game;
 using RoadTrip2017.UI;
 using RoadTrip2017.Views;
@@ -64,7 +66,7 @@ namespace Host
         /// <summary>A view's canvas group on its own object, as the prefabs hold it, on a canvas.</summary>
         private static void OwnCanvasGroup(Component view)
         {
-            Object.DestroyImmediate(((CanvasGroup)view.Get("canvasGroup")).gameObject);
+            UnityEngine.Object.DestroyImmediate(((CanvasGroup)view.Get("canvasGroup")).gameObject);
             view.Set("canvasGroup", view.gameObject.AddComponent<CanvasGroup>());
             view.gameObject.AddComponent<Canvas>();
         }
@@ -101,6 +103,13 @@ namespace Host
                 levels.Add(new PuzzleLevelInfo().Set("puzzleMode", mode).Set("resourcePath", path));
             }
             bonusMap.Set("puzzleLevels", levels);
+            // blank placeholders for the mode icons' art, one per puzzle mode
+            bonusMap.Set("modeIcons", Enum.GetNames(typeof(PuzzleMode)).Select(mode =>
+            {
+                var sprite = Sprite.Create(null, new Rect(0, 0, 1, 1), new Vector2(0.5f, 0.5f));
+                sprite.name = mode;
+                return sprite;
+            }).ToArray());
 
             var view = (RoadTrip2017.Views.BonusMap)bonusMap.Get("bonusMapView");
             OwnCanvasGroup(view);
