@@ -11,16 +11,13 @@ namespace Tests
         [Fact]
         public void SkipAsksNoResumesYesReturnsToTheMapWithTheLevelAdvanced()
         {
+            // the museum's first level is the Mahjong puzzle
             using var play = new Play();
-            // the diner's first two levels played; its third is the Match3 puzzle
-            var levels = Play.Find<CacheSceneLevels>("cachedSceneLevels");
-            levels.OnGameModeComplete("diner", play.ProfileFolder);
-            levels.OnGameModeComplete("diner", play.ProfileFolder);
-            play.Run("click startButton\nwait 2\nclick exitButton\nwait 1\nclick diner/playButton\nwait 2");
+            play.Run("click startButton\nwait 2\nclick exitButton\nwait 1\nclick museum/playButton\nwait 2");
             Assert.Contains("skipButton [button, not interactable]", play.Screen);
 
             play.Run("wait 30\nclick skipButton\nwait 1");
-            Assert.Contains("title \"Match 3\"", play.Screen);
+            Assert.Contains("title \"Mahjong\"", play.Screen);
             Assert.Contains("body \"Skip this puzzle?\"", play.Screen);
             Assert.Contains("optionsButton [button, not interactable]", play.Screen);
             play.Run("click noButton\nwait 1");
@@ -30,9 +27,8 @@ namespace Tests
             play.Run("click skipButton\nwait 1\nclick yesButton\nwait 2");
             Assert.True(Play.Find<GameManager>("gameManager").IsPuzzleSkipped);
             Assert.Contains("[map]", play.Screen);
-            Assert.DoesNotContain("[match3]", play.Screen);
-            // the level advanced past the diner's last: the map offers to start its levels over
-            Assert.Contains("titleLabel \"Diner: once more\"", play.Screen);
+            Assert.DoesNotContain("[mahjong]", play.Screen);
+            Assert.Contains("\"levelCount\": 1", File.ReadAllText(Path.Combine(play.ProfileFolder, "museum_levels.json")));
             Assert.DoesNotContain("Exception", play.Game.Log);
         }
 
