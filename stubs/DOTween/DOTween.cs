@@ -1,9 +1,9 @@
 // Stand-in for DOTween (Demigiant): the tween engine. Tweeners interpolate a value from its start (read when
 // the tween starts, after its delay) to an end value over a duration, through an ease (Penner formulas),
-// with delays, loops (Restart, Yoyo, Incremental), callbacks, scaled or unscaled time (SetUpdate(true)),
-// and Sequences (Append, Insert, Join, AppendInterval, AppendCallback) that drive nested tweens on one
-// timeline. Tweens play on creation; the frame loop calls DOTween.Step once a frame. As in DOTween's safe
-// mode, a tween whose target was destroyed is killed, and an exception in a callback is logged as a warning.
+// with delays, loops (Restart, Yoyo), callbacks, and Sequences (Append, Insert, Join, AppendInterval,
+// AppendCallback) that drive nested tweens on one timeline. Tweens play on creation, on scaled time; the frame
+// loop calls DOTween.Step once a frame. As in DOTween's safe mode, a tween whose target was destroyed is
+// killed, and an exception in a callback is logged as a warning.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -22,16 +22,13 @@ namespace DG.Tweening
 
     public delegate void TweenCallback();
 
-    /// <summary>Same order (and so the same serialized numbers) as DOTween's Ease, up to InOutBounce.</summary>
+    /// <summary>The eases the game uses, with the same serialized numbers as DOTween's Ease.</summary>
     public enum Ease
     {
-        Unset, Linear, InSine, OutSine, InOutSine, InQuad, OutQuad, InOutQuad, InCubic, OutCubic, InOutCubic,
-        InQuart, OutQuart, InOutQuart, InQuint, OutQuint, InOutQuint, InExpo, OutExpo, InOutExpo,
-        InCirc, OutCirc, InOutCirc, InElastic, OutElastic, InOutElastic, InBack, OutBack, InOutBack,
-        InBounce, OutBounce, InOutBounce
+        Unset = 0, Linear = 1, InQuad = 5, OutQuad = 6
     }
 
-    public enum LoopType { Restart, Yoyo, Incremental }
+    public enum LoopType { Restart, Yoyo }
 
     public static class DOTween
     {
@@ -43,13 +40,13 @@ namespace DG.Tweening
         internal static void Add(Tween t) => tweens.Add(t);
         internal static void Remove(Tween t) => tweens.Remove(t);
 
-        /// <summary>Called by the frame loop once a frame: advances every playing top-level tween. Tweens
-        /// created during this step get their first update on the next one.</summary>
+        /// <summary>Called by the frame loop once a frame: advances every playing top-level tween by the scaled
+        /// <paramref name="deltaTime"/>. Tweens created during this step get their first update on the next one.</summary>
         internal static void Step(float deltaTime, float unscaledDeltaTime)
         {
             foreach (var t in tweens.ToArray())
             {
-                if (t.active) t.Update(t.isIndependentUpdate ? unscaledDeltaTime : deltaTime);
+                if (t.active) t.Update(deltaTime);
             }
         }
 
@@ -99,25 +96,6 @@ namespace DG.Tweening
             return n;
         }
 
-        public static int Play(object targetOrId)
-        {
-            int n = 0;
-            foreach (var t in tweens.ToArray())
-            {
-                if (t.active && t.Matches(targetOrId) && !t.isPlaying && !t.isComplete) { t.DoPlay(); n++; }
-            }
-            return n;
-        }
-
-        public static int TotalActiveTweens() => tweens.Count;
-
-        public static int TotalPlayingTweens()
-        {
-            int n = 0;
-            foreach (var t in tweens) if (t.isPlaying) n++;
-            return n;
-        }
-
         /// <summary>Runs a callback as DOTween's safe mode does: an exception is logged as a warning.</summary>
         internal static bool Fire(TweenCallback callback)
         {
@@ -142,12 +120,10 @@ namespace DG.Tweening
         internal int loops = 1;
         internal LoopType loopType = LoopType.Restart;
         internal Ease easeType;
-        internal bool isIndependentUpdate, autoKill = true;
         internal bool active = true, isPlaying = true, isSequenced, isComplete;
         internal bool startupDone, playedOnce, delayComplete;
         internal float elapsedDelay, fullPosition;
-        internal int completedLoops;
-        internal TweenCallback onStart, onPlay, onPause, onUpdate, onStepComplete, onComplete, onKill;
+        internal TweenCallback onUpdate, onComplete, onKill;
 
         internal Tween(Ease ease)
         {
@@ -173,7 +149,7 @@ namespace DG.Tweening
 
         internal float Evaluate(float t) => Eases.Evaluate(easeType, t);
 
-        /// <summary>Moves to a position on the whole (all loops) timeline, firing OnUpdate and OnStepComplete.</summary>
+        /// <summary>Moves to a position on the whole (all loops) timeline, firing OnUpdate.</summary>
         internal void GotoFull(float pos, bool fireUpdate = true)
         {
             float full = FullDuration;
@@ -189,8 +165,6 @@ namespace DG.Tweening
                 loopIndex = (int)(pos / duration);
                 loopPos = pos - loopIndex * duration;
             }
-            int prevCompleted = completedLoops;
-            completedLoops = pos >= full ? loops : loopIndex;
             if (loopType == LoopType.Yoyo && loopIndex % 2 == 1) loopPos = duration - loopPos;
             try
             {
@@ -204,7 +178,6 @@ namespace DG.Tweening
                 return;
             }
             if (fireUpdate && active) DOTween.Fire(onUpdate);
-            if (completedLoops > prevCompleted && active) DOTween.Fire(onStepComplete);
         }
 
         /// <summary>One frame of a top-level tween.</summary>
@@ -224,7 +197,7 @@ namespace DG.Tweening
             if (active && fullPosition >= FullDuration) Finish();
         }
 
-        /// <summary>Startup and OnStart the first time the tween plays; false if a callback killed it.</summary>
+        /// <summary>Startup the first time the tween plays; false if it was killed.</summary>
         internal bool BeginIfNeeded()
         {
             if (!startupDone)
@@ -232,11 +205,7 @@ namespace DG.Tweening
                 startupDone = true;
                 Startup();
             }
-            if (!playedOnce)
-            {
-                playedOnce = true;
-                DOTween.Fire(onStart);
-            }
+            playedOnce = true;
             return active;
         }
 
@@ -245,7 +214,7 @@ namespace DG.Tweening
             isComplete = true;
             isPlaying = false;
             DOTween.Fire(onComplete);
-            if (active && autoKill) DoKill(false);
+            if (active) DoKill(false);
         }
 
         /// <summary>Position of a tween nested in a sequence, set by the sequence.</summary>
@@ -285,28 +254,11 @@ namespace DG.Tweening
 
         internal virtual void KillNested() { }
 
-        internal void DoPause()
-        {
-            if (!isPlaying) return;
-            isPlaying = false;
-            DOTween.Fire(onPause);
-        }
+        internal void DoPause() => isPlaying = false;
 
         internal void DoPlay()
         {
-            if (isPlaying || isComplete) return;
-            isPlaying = true;
-            DOTween.Fire(onPlay);
-        }
-
-        internal void DoRewind()
-        {
-            if (startupDone) RenderRewind();
-            fullPosition = 0;
-            completedLoops = 0;
-            elapsedDelay = 0;
-            delayComplete = delay <= 0;
-            isComplete = false;
+            if (!isComplete) isPlaying = true;
         }
     }
 
@@ -325,7 +277,7 @@ namespace DG.Tweening
     {
         private readonly DOGetter<T> getter;
         private readonly DOSetter<T> setter;
-        /// <summary>The value at progress k (0..1, beyond 1 for Incremental loops) from start to end.</summary>
+        /// <summary>The value at progress k (0..1) from start to end.</summary>
         private readonly Func<T, T, float, T> interp;
         internal T startValue, endValue;
 
@@ -344,7 +296,6 @@ namespace DG.Tweening
         internal override void Render(float pos, int loopIndex)
         {
             float e = duration > 0 ? Evaluate(pos / duration) : 1f;
-            if (loopType == LoopType.Incremental) e += loopIndex;
             setter(interp(startValue, endValue, e));
         }
 
@@ -367,7 +318,6 @@ namespace DG.Tweening
             startupDone = true;
             if (newDuration > 0) duration = newDuration;
             fullPosition = 0;
-            completedLoops = 0;
             isComplete = false;
             if (!TargetDestroyed) setter(startValue);
             return this;
@@ -454,7 +404,6 @@ namespace DG.Tweening
                 if (t == null || !t.startupDone) continue;
                 if (!t.TargetDestroyed) t.RenderRewind();
                 t.fullPosition = 0;
-                t.completedLoops = 0;
                 t.isComplete = false;
             }
             lastPos = -1;
@@ -510,12 +459,6 @@ namespace DG.Tweening
                 }
             }
         }
-
-        internal void ResetTimeline()
-        {
-            lastPos = -1;
-            lastLoopIndex = -1;
-        }
     }
 
     /// <summary>Waits (in a coroutine) until a tween is complete or killed. A YieldInstruction, as DOTween's
@@ -559,25 +502,6 @@ namespace DG.Tweening
             return t;
         }
 
-        /// <summary>true: unscaled time (ignores Time.timeScale).</summary>
-        public static T SetUpdate<T>(this T t, bool isIndependentUpdate) where T : Tween
-        {
-            if (t != null) t.isIndependentUpdate = isIndependentUpdate;
-            return t;
-        }
-
-        public static T SetAutoKill<T>(this T t, bool autoKillOnCompletion = true) where T : Tween
-        {
-            if (t != null) t.autoKill = autoKillOnCompletion;
-            return t;
-        }
-
-        public static T SetTarget<T>(this T t, object target) where T : Tween
-        {
-            if (t != null) t.target = target;
-            return t;
-        }
-
         /// <summary>Tweens from the given end value to the current one; the target jumps to the given value now.</summary>
         public static T From<T>(this T t) where T : Tweener
         {
@@ -585,11 +509,7 @@ namespace DG.Tweening
             return t;
         }
 
-        public static T OnStart<T>(this T t, TweenCallback action) where T : Tween { if (t != null) t.onStart = action; return t; }
-        public static T OnPlay<T>(this T t, TweenCallback action) where T : Tween { if (t != null) t.onPlay = action; return t; }
-        public static T OnPause<T>(this T t, TweenCallback action) where T : Tween { if (t != null) t.onPause = action; return t; }
         public static T OnUpdate<T>(this T t, TweenCallback action) where T : Tween { if (t != null) t.onUpdate = action; return t; }
-        public static T OnStepComplete<T>(this T t, TweenCallback action) where T : Tween { if (t != null) t.onStepComplete = action; return t; }
         public static T OnComplete<T>(this T t, TweenCallback action) where T : Tween { if (t != null) t.onComplete = action; return t; }
         public static T OnKill<T>(this T t, TweenCallback action) where T : Tween { if (t != null) t.onKill = action; return t; }
 
@@ -637,11 +557,6 @@ namespace DG.Tweening
             if (t != null && t.active && !t.isSequenced) t.DoKill(complete);
         }
 
-        public static void Complete(this Tween t)
-        {
-            if (t != null && t.active && !t.isSequenced) t.DoComplete();
-        }
-
         public static void Pause(this Tween t)
         {
             if (t != null && t.active && !t.isSequenced) t.DoPause();
@@ -652,34 +567,9 @@ namespace DG.Tweening
             if (t != null && t.active && !t.isSequenced) t.DoPlay();
         }
 
-        /// <summary>Back to the start (delay included) and plays.</summary>
-        public static void Restart(this Tween t)
-        {
-            if (t == null || !t.active || t.isSequenced) return;
-            t.DoRewind();
-            if (t is Sequence s) s.ResetTimeline();
-            t.DoPlay();
-        }
-
-        public static void Rewind(this Tween t)
-        {
-            if (t == null || !t.active || t.isSequenced) return;
-            t.DoRewind();
-            if (t is Sequence s) s.ResetTimeline();
-            t.DoPause();
-        }
-
         public static bool IsActive(this Tween t) => t != null && t.active;
 
         public static bool IsPlaying(this Tween t) => t != null && t.active && t.isPlaying;
-
-        public static bool IsComplete(this Tween t) => t != null && t.active && t.isComplete;
-
-        public static float Duration(this Tween t, bool includeLoops = true) =>
-            t == null ? 0 : includeLoops ? t.FullDuration : t.duration;
-
-        public static float Elapsed(this Tween t, bool includeLoops = true) =>
-            t == null ? 0 : includeLoops ? t.fullPosition : t.fullPosition - t.completedLoops * t.duration;
 
         /// <summary>For a coroutine: <c>yield return tween.WaitForCompletion();</c> resumes once the tween
         /// has completed or was killed.</summary>
@@ -689,10 +579,6 @@ namespace DG.Tweening
     /// <summary>Robert Penner's easing equations; t in 0..1.</summary>
     internal static class Eases
     {
-        private const float PiOver2 = (float)(Math.PI / 2);
-        private const float TwoPi = (float)(Math.PI * 2);
-        private const float Overshoot = 1.70158f;
-
         internal static float Evaluate(Ease ease, float t)
         {
             if (t <= 0) t = 0;
@@ -701,80 +587,10 @@ namespace DG.Tweening
             {
                 case Ease.Unset: return Evaluate(DOTween.defaultEaseType == Ease.Unset ? Ease.OutQuad : DOTween.defaultEaseType, t);
                 case Ease.Linear: return t;
-                case Ease.InSine: return 1 - (float)Math.Cos(t * PiOver2);
-                case Ease.OutSine: return (float)Math.Sin(t * PiOver2);
-                case Ease.InOutSine: return -0.5f * ((float)Math.Cos(Math.PI * t) - 1);
                 case Ease.InQuad: return t * t;
                 case Ease.OutQuad: return -t * (t - 2);
-                case Ease.InOutQuad: t *= 2; if (t < 1) return 0.5f * t * t; t--; return -0.5f * (t * (t - 2) - 1);
-                case Ease.InCubic: return t * t * t;
-                case Ease.OutCubic: t--; return t * t * t + 1;
-                case Ease.InOutCubic: t *= 2; if (t < 1) return 0.5f * t * t * t; t -= 2; return 0.5f * (t * t * t + 2);
-                case Ease.InQuart: return t * t * t * t;
-                case Ease.OutQuart: t--; return -(t * t * t * t - 1);
-                case Ease.InOutQuart: t *= 2; if (t < 1) return 0.5f * t * t * t * t; t -= 2; return -0.5f * (t * t * t * t - 2);
-                case Ease.InQuint: return t * t * t * t * t;
-                case Ease.OutQuint: t--; return t * t * t * t * t + 1;
-                case Ease.InOutQuint: t *= 2; if (t < 1) return 0.5f * t * t * t * t * t; t -= 2; return 0.5f * (t * t * t * t * t + 2);
-                case Ease.InExpo: return t == 0 ? 0 : (float)Math.Pow(2, 10 * (t - 1));
-                case Ease.OutExpo: return t == 1 ? 1 : 1 - (float)Math.Pow(2, -10 * t);
-                case Ease.InOutExpo:
-                    if (t == 0 || t == 1) return t;
-                    t *= 2;
-                    if (t < 1) return 0.5f * (float)Math.Pow(2, 10 * (t - 1));
-                    return 0.5f * (2 - (float)Math.Pow(2, -10 * (t - 1)));
-                case Ease.InCirc: return -((float)Math.Sqrt(1 - t * t) - 1);
-                case Ease.OutCirc: t--; return (float)Math.Sqrt(1 - t * t);
-                case Ease.InOutCirc:
-                    t *= 2;
-                    if (t < 1) return -0.5f * ((float)Math.Sqrt(1 - t * t) - 1);
-                    t -= 2;
-                    return 0.5f * ((float)Math.Sqrt(1 - t * t) + 1);
-                case Ease.InElastic:
-                {
-                    if (t == 0 || t == 1) return t;
-                    const float p = 0.3f; const float s = p / 4;
-                    t -= 1;
-                    return -((float)Math.Pow(2, 10 * t) * (float)Math.Sin((t - s) * TwoPi / p));
-                }
-                case Ease.OutElastic:
-                {
-                    if (t == 0 || t == 1) return t;
-                    const float p = 0.3f; const float s = p / 4;
-                    return (float)Math.Pow(2, -10 * t) * (float)Math.Sin((t - s) * TwoPi / p) + 1;
-                }
-                case Ease.InOutElastic:
-                {
-                    if (t == 0 || t == 1) return t;
-                    const float p = 0.3f * 1.5f; const float s = p / 4;
-                    t = t * 2 - 1;
-                    if (t < 0) return -0.5f * (float)Math.Pow(2, 10 * t) * (float)Math.Sin((t - s) * TwoPi / p);
-                    return (float)Math.Pow(2, -10 * t) * (float)Math.Sin((t - s) * TwoPi / p) * 0.5f + 1;
-                }
-                case Ease.InBack: return t * t * ((Overshoot + 1) * t - Overshoot);
-                case Ease.OutBack: t--; return t * t * ((Overshoot + 1) * t + Overshoot) + 1;
-                case Ease.InOutBack:
-                {
-                    const float s = Overshoot * 1.525f;
-                    t *= 2;
-                    if (t < 1) return 0.5f * (t * t * ((s + 1) * t - s));
-                    t -= 2;
-                    return 0.5f * (t * t * ((s + 1) * t + s) + 2);
-                }
-                case Ease.InBounce: return 1 - OutBounce(1 - t);
-                case Ease.OutBounce: return OutBounce(t);
-                case Ease.InOutBounce: return t < 0.5f ? (1 - OutBounce(1 - t * 2)) * 0.5f : OutBounce(t * 2 - 1) * 0.5f + 0.5f;
                 default: return t;
             }
-        }
-
-        private static float OutBounce(float t)
-        {
-            if (t < 1 / 2.75f) return 7.5625f * t * t;
-            if (t < 2 / 2.75f) { t -= 1.5f / 2.75f; return 7.5625f * t * t + 0.75f; }
-            if (t < 2.5f / 2.75f) { t -= 2.25f / 2.75f; return 7.5625f * t * t + 0.9375f; }
-            t -= 2.625f / 2.75f;
-            return 7.5625f * t * t + 0.984375f;
         }
     }
 

@@ -179,7 +179,6 @@ namespace DG.Tweening
             startupDone = true;
             if (newDuration > 0) duration = newDuration;
             fullPosition = 0;
-            completedLoops = 0;
             isComplete = false;
             if (!TargetDestroyed) setter(startValue);
             return this;

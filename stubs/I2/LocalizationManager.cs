@@ -12,8 +12,8 @@
 // The file is read at first use, and again by Sources[0].Import_Google (the game's reimport cheat).
 // At first use the language stored in PlayerPrefs "I2 Language" (a language name, as I2 stores it)
 // is restored if the data has it; otherwise the first language is used (and nothing is stored).
-// Setting CurrentLanguage/CurrentLanguageCode to another known language stores its name under
-// "I2 Language" and re-localizes every active Localize component; an unknown one changes nothing.
+// Setting CurrentLanguageCode to another known language stores its name under "I2 Language" and
+// re-localizes every active Localize component; an unknown one changes nothing.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -48,13 +48,6 @@ namespace I2.Loc
             {
                 InitializeIfNeeded();
                 return currentLanguage;
-            }
-            set
-            {
-                InitializeIfNeeded();
-                var index = Source.FindLanguage(value);
-                if (index >= 0)
-                    SetLanguage(index, true);
             }
         }
 

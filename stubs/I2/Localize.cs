@@ -1,8 +1,8 @@
 // Stand-in for I2 Localization: the Localize component. It puts its term's text, in the current
 // language, into the TMPro.TMP_Text or UnityEngine.UI.Text on its GameObject when it is enabled,
-// when its term is set, and when the language changes or the terms are re-imported. With no term,
-// the label's own text at the first localization is used as the term (as I2 does). A term missing
-// from the data leaves the label's text unchanged.
+// and when the language changes or the terms are re-imported. With no term, the label's own text
+// at the first localization is used as the term (as I2 does). A term missing from the data leaves
+// the label's text unchanged.
 using UnityEngine;
 
 namespace I2.Loc
@@ -14,18 +14,6 @@ namespace I2.Loc
 
         [System.NonSerialized] private string termFromText;
         [System.NonSerialized] private string lastLanguage;
-
-        public string Term
-        {
-            get { return mTerm; }
-            set { SetTerm(value); }
-        }
-
-        public void SetTerm(string primary)
-        {
-            mTerm = primary ?? string.Empty;
-            OnLocalize(true);
-        }
 
         private void OnEnable()
         {

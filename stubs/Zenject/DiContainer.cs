@@ -23,8 +23,6 @@ namespace Zenject
 
         private readonly Dictionary<Type, Binding> bindings = new Dictionary<Type, Binding>();
 
-        public DiContainer() { }
-
         public DiContainer(DiContainer parent)
         {
             ParentContainer = parent;
@@ -77,22 +75,6 @@ namespace Zenject
         }
 
         // ---------------------------------------------------------------- resolving
-
-        public TContract Resolve<TContract>()
-        {
-            return (TContract)Resolve(typeof(TContract));
-        }
-
-        public object Resolve(Type contract)
-        {
-            object value;
-            if (!TryResolve(contract, out value))
-            {
-                throw new ZenjectException(string.Format(
-                    "Unable to resolve '{0}': it is not bound in this container or its parents.", contract.FullName));
-            }
-            return value;
-        }
 
         private bool TryResolve(Type contract, out object value)
         {
@@ -233,20 +215,14 @@ namespace Zenject
 
         // ---------------------------------------------------------------- prefabs
 
+        /// <summary>
+        /// Instantiates the prefab (at the root of the active scene), injects every MonoBehaviour of
+        /// the clone before any of them wakes, then lets the clone be as active as the prefab, so
+        /// Awake runs after injection. Returns the clone's component T (from its root object).
+        /// </summary>
         public T InstantiatePrefabForComponent<T>(UnityEngine.Object prefab)
         {
-            return InstantiatePrefabForComponent<T>(prefab, null);
-        }
-
-        /// <summary>
-        /// Instantiates the prefab (under parent if given, else at the root of the active scene),
-        /// injects every MonoBehaviour of the clone before any of them wakes, then lets the clone be
-        /// as active as the prefab, so Awake runs after injection. Returns the clone's component T
-        /// (from its root object).
-        /// </summary>
-        public T InstantiatePrefabForComponent<T>(UnityEngine.Object prefab, Transform parentTransform)
-        {
-            var clone = InstantiatePrefab(prefab, parentTransform);
+            var clone = InstantiatePrefab(prefab, null);
             var component = clone.GetComponent<T>();
             if (component == null)
             {

@@ -18,9 +18,6 @@ namespace Zenject
         /// <summary>The scene's installers, run in this order (the host fills the list).</summary>
         public List<MonoInstaller> Installers = new List<MonoInstaller>();
 
-        /// <summary>This scene's container, once the scene has been injected.</summary>
-        public DiContainer Container { get; private set; }
-
         /// <summary>Forgets the main container, for a fresh start in the same process (PlayerLoop.Reset).</summary>
         internal static void Reset()
         {
@@ -54,7 +51,6 @@ namespace Zenject
             if (context != null)
             {
                 container = new DiContainer(mainContainer);
-                context.Container = container;
                 if (mainContainer == null)
                 {
                     mainContainer = container;
