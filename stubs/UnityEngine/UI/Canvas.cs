@@ -1,5 +1,5 @@
 // Stand-in for Unity's UI pieces in namespace UnityEngine: Canvas, RenderMode, CanvasGroup,
-// CanvasRenderer, Font, RectTransformUtility, plus RectOffset and TextAnchor (layout values).
+// RectTransformUtility, plus RectOffset and TextAnchor (layout values).
 // No rendering. Geometry is the core RectTransform's: rect around the pivot, TransformPoint /
 // InverseTransformPoint between local and world space.
 //
@@ -12,29 +12,14 @@ using UnityEngine.EventSystems;
 
 namespace UnityEngine
 {
-    public enum RenderMode { ScreenSpaceOverlay = 0, ScreenSpaceCamera = 1, WorldSpace = 2 }
+    public enum RenderMode { ScreenSpaceCamera = 1, WorldSpace = 2 }
 
-    public enum TextAnchor { UpperLeft, UpperCenter, UpperRight, MiddleLeft, MiddleCenter, MiddleRight, LowerLeft, LowerCenter, LowerRight }
+    public enum TextAnchor { UpperLeft }
 
     [Serializable]
     public class RectOffset
     {
-        [SerializeField] private int m_Left;
-        [SerializeField] private int m_Right;
-        [SerializeField] private int m_Top;
-        [SerializeField] private int m_Bottom;
-
         public RectOffset() { }
-        public RectOffset(int left, int right, int top, int bottom) { m_Left = left; m_Right = right; m_Top = top; m_Bottom = bottom; }
-
-        public int left { get { return m_Left; } set { m_Left = value; } }
-        public int right { get { return m_Right; } set { m_Right = value; } }
-        public int top { get { return m_Top; } set { m_Top = value; } }
-        public int bottom { get { return m_Bottom; } set { m_Bottom = value; } }
-        public int horizontal { get { return m_Left + m_Right; } }
-        public int vertical { get { return m_Top + m_Bottom; } }
-
-        public override string ToString() { return string.Format("RectOffset (l:{0} r:{1} t:{2} b:{3})", m_Left, m_Right, m_Top, m_Bottom); }
     }
 
     public class Canvas : Behaviour
@@ -43,48 +28,13 @@ namespace UnityEngine
         [SerializeField] private Camera m_Camera;
         [SerializeField] private float m_PlaneDistance = 100f;
         [SerializeField] private float m_ScaleFactor = 1f;
-        [SerializeField] private bool m_OverrideSorting;
-        [SerializeField] private int m_SortingOrder;
-        [SerializeField] private string m_SortingLayerName = "Default";
-        [SerializeField] private bool m_PixelPerfect;
 
         public RenderMode renderMode { get { return m_RenderMode; } set { m_RenderMode = value; } }
         public Camera worldCamera { get { return m_Camera; } set { m_Camera = value; } }
-        public float planeDistance { get { return m_PlaneDistance; } set { m_PlaneDistance = value; } }
         public float scaleFactor { get { return m_ScaleFactor; } set { m_ScaleFactor = value > 0 ? value : 1f; } }
-        public bool overrideSorting { get { return m_OverrideSorting; } set { m_OverrideSorting = value; } }
-        public int sortingOrder { get { return m_SortingOrder; } set { m_SortingOrder = value; } }
-        public string sortingLayerName { get { return m_SortingLayerName; } set { m_SortingLayerName = value; } }
-        public bool pixelPerfect { get { return m_PixelPerfect; } set { m_PixelPerfect = value; } }
 
         /// <summary>The screen in pixels (the stand-in has one full-screen view).</summary>
         public Rect pixelRect { get { return new Rect(0, 0, Screen.width, Screen.height); } }
-
-        public bool isRootCanvas
-        {
-            get
-            {
-                for (var t = transform.parent; t != null; t = t.parent)
-                {
-                    if (t.GetComponent<Canvas>() != null) return false;
-                }
-                return true;
-            }
-        }
-
-        public Canvas rootCanvas
-        {
-            get
-            {
-                var root = this;
-                for (var t = transform.parent; t != null; t = t.parent)
-                {
-                    var c = t.GetComponent<Canvas>();
-                    if (c != null) root = c;
-                }
-                return root;
-            }
-        }
 
         /// <summary>Host: lay the root canvas over the screen as Unity does for screen-space canvases.</summary>
         public void FitToScreen()
@@ -115,34 +65,11 @@ namespace UnityEngine
     {
         [SerializeField] private float m_Alpha = 1f;
         [SerializeField] private bool m_Interactable = true;
-        [SerializeField] private bool m_BlocksRaycasts = true;
         [SerializeField] private bool m_IgnoreParentGroups;
 
         public float alpha { get { return m_Alpha; } set { m_Alpha = value < 0 ? 0 : value > 1 ? 1 : value; } }
         public bool interactable { get { return m_Interactable; } set { m_Interactable = value; } }
-        public bool blocksRaycasts { get { return m_BlocksRaycasts; } set { m_BlocksRaycasts = value; } }
         public bool ignoreParentGroups { get { return m_IgnoreParentGroups; } set { m_IgnoreParentGroups = value; } }
-    }
-
-    public class CanvasRenderer : Component
-    {
-        [NonSerialized] private float m_Alpha = 1f;
-        [NonSerialized] private Color m_Color = Color.white;
-
-        public bool cull { get; set; }
-        public void SetAlpha(float alpha) { m_Alpha = alpha; }
-        public float GetAlpha() { return m_Alpha; }
-        public void SetColor(Color color) { m_Color = color; }
-        public Color GetColor() { return m_Color; }
-        public void Clear() { }
-    }
-
-    public class Font : Object
-    {
-        public Font() { }
-        public Font(string name) { this.name = name; }
-        public int fontSize { get; set; }
-        public bool dynamic { get { return true; } }
     }
 
     public static class RectTransformUtility
@@ -174,11 +101,6 @@ namespace UnityEngine
             var local = UIGeometry.WorldToLocal(rect, world);
             localPoint = new Vector2(local.x, local.y);
             return true;
-        }
-
-        public static bool RectangleContainsScreenPoint(RectTransform rect, Vector2 screenPoint)
-        {
-            return RectangleContainsScreenPoint(rect, screenPoint, null);
         }
 
         public static bool RectangleContainsScreenPoint(RectTransform rect, Vector2 screenPoint, Camera cam)

@@ -1,5 +1,5 @@
 // Stand-in for Unity's UnityEngine.Events: UnityAction delegates, UnityEventBase, UnityEvent and
-// UnityEvent<T0..T3>.
+// UnityEvent<T0>.
 //
 // Two kinds of listeners, as in Unity:
 //  - runtime listeners: AddListener / RemoveListener / RemoveAllListeners. Kept in a [NonSerialized]
@@ -10,9 +10,6 @@
 //    Host API (Unity has none at runtime):
 //      event.AddPersistentListener(target, "MethodName")            // gets the event's arguments if
 //                                                                    // the method takes them, else none
-//      event.AddPersistentListener(target, "MethodName", argument)  // fixed int/float/string/bool/Object
-//    Unity's read-only queries GetPersistentEventCount / GetPersistentTarget / GetPersistentMethodName
-//    are there too.
 // Invoke calls the persistent listeners first, then the runtime ones (Unity's order), on a snapshot
 // of the lists. A persistent call whose target is null or destroyed is skipped. Methods are found by
 // name via reflection (public or not, base classes included).
@@ -26,8 +23,6 @@ namespace UnityEngine.Events
     public delegate void UnityAction();
     public delegate void UnityAction<T0>(T0 arg0);
     public delegate void UnityAction<T0, T1>(T0 arg0, T1 arg1);
-    public delegate void UnityAction<T0, T1, T2>(T0 arg0, T1 arg1, T2 arg2);
-    public delegate void UnityAction<T0, T1, T2, T3>(T0 arg0, T1 arg1, T2 arg2, T3 arg3);
 
     /// <summary>What a persistent call passes to its method (Unity's enum).</summary>
     public enum PersistentListenerMode { EventDefined, Void, Object, Int, Float, String, Bool }
@@ -53,24 +48,6 @@ namespace UnityEngine.Events
             m_MethodName = methodName;
             m_Mode = PersistentListenerMode.EventDefined;
         }
-
-        public PersistentCall(Object target, string methodName, object argument) : this(target, methodName)
-        {
-            switch (argument)
-            {
-                case null: m_Mode = PersistentListenerMode.Void; break;
-                case int i: m_Mode = PersistentListenerMode.Int; m_IntArgument = i; break;
-                case float f: m_Mode = PersistentListenerMode.Float; m_FloatArgument = f; break;
-                case string s: m_Mode = PersistentListenerMode.String; m_StringArgument = s; break;
-                case bool b: m_Mode = PersistentListenerMode.Bool; m_BoolArgument = b; break;
-                case Object o: m_Mode = PersistentListenerMode.Object; m_ObjectArgument = o; break;
-                default: throw new ArgumentException("Persistent argument must be int, float, string, bool or UnityEngine.Object: " + argument.GetType());
-            }
-        }
-
-        public Object target { get { return m_Target; } }
-        public string methodName { get { return m_MethodName; } }
-        public PersistentListenerMode mode { get { return m_Mode; } }
 
         internal void Invoke(object[] eventArgs)
         {
@@ -147,16 +124,6 @@ namespace UnityEngine.Events
             Persistent.Add(new PersistentCall(target, methodName));
         }
 
-        public void AddPersistentListener(Object target, string methodName, object argument)
-        {
-            Persistent.Add(new PersistentCall(target, methodName, argument));
-        }
-
-        // ---- Unity's queries ----
-        public int GetPersistentEventCount() { return Persistent.Count; }
-        public Object GetPersistentTarget(int index) { return Persistent[index].target; }
-        public string GetPersistentMethodName(int index) { return Persistent[index].methodName; }
-
         /// <summary>Removes the runtime listeners only (as Unity).</summary>
         public void RemoveAllListeners() { Runtime.Clear(); }
 
@@ -188,8 +155,6 @@ namespace UnityEngine.Events
                 }
             }
         }
-
-        public override string ToString() { return base.ToString() + " " + GetType().FullName; }
     }
 
     [Serializable]
@@ -204,31 +169,6 @@ namespace UnityEngine.Events
     public class UnityEvent<T0> : UnityEventBase
     {
         public void AddListener(UnityAction<T0> call) { AddCall(call); }
-        public void RemoveListener(UnityAction<T0> call) { RemoveCall(call); }
         public void Invoke(T0 arg0) { Dispatch(new object[] { arg0 }, d => ((UnityAction<T0>)d)(arg0)); }
-    }
-
-    [Serializable]
-    public class UnityEvent<T0, T1> : UnityEventBase
-    {
-        public void AddListener(UnityAction<T0, T1> call) { AddCall(call); }
-        public void RemoveListener(UnityAction<T0, T1> call) { RemoveCall(call); }
-        public void Invoke(T0 arg0, T1 arg1) { Dispatch(new object[] { arg0, arg1 }, d => ((UnityAction<T0, T1>)d)(arg0, arg1)); }
-    }
-
-    [Serializable]
-    public class UnityEvent<T0, T1, T2> : UnityEventBase
-    {
-        public void AddListener(UnityAction<T0, T1, T2> call) { AddCall(call); }
-        public void RemoveListener(UnityAction<T0, T1, T2> call) { RemoveCall(call); }
-        public void Invoke(T0 arg0, T1 arg1, T2 arg2) { Dispatch(new object[] { arg0, arg1, arg2 }, d => ((UnityAction<T0, T1, T2>)d)(arg0, arg1, arg2)); }
-    }
-
-    [Serializable]
-    public class UnityEvent<T0, T1, T2, T3> : UnityEventBase
-    {
-        public void AddListener(UnityAction<T0, T1, T2, T3> call) { AddCall(call); }
-        public void RemoveListener(UnityAction<T0, T1, T2, T3> call) { RemoveCall(call); }
-        public void Invoke(T0 arg0, T1 arg1, T2 arg2, T3 arg3) { Dispatch(new object[] { arg0, arg1, arg2, arg3 }, d => ((UnityAction<T0, T1, T2, T3>)d)(arg0, arg1, arg2, arg3)); }
     }
 }

@@ -1,7 +1,7 @@
 // Stand-in for Unity's UI (UnityEngine.UI) ScrollRect. The scroll position is real, as Unity
 // computes it: the normalized position is where the viewport sits over the content's hidden length
 // (content bounds taken in the viewport's space), and setting it moves content.localPosition on
-// that axis. Dragging (OnBeginDrag/OnDrag/OnEndDrag, e.g. sent with ExecuteEvents) moves
+// that axis. Dragging (OnBeginDrag/OnDrag/OnEndDrag, e.g. sent by the host) moves
 // content.anchoredPosition by the pointer's travel in the viewport's space. No inertia, elasticity
 // or scrollbars.
 using System;
@@ -12,16 +12,12 @@ namespace UnityEngine.UI
 {
     public class ScrollRect : UIBehaviour, IBeginDragHandler, IDragHandler, IEndDragHandler
     {
-        public enum MovementType { Unrestricted, Elastic, Clamped }
-
         [Serializable]
         public class ScrollRectEvent : UnityEvent<Vector2> { }
 
         [SerializeField] private RectTransform m_Content;
         [SerializeField] private bool m_Horizontal = true;
         [SerializeField] private bool m_Vertical = true;
-        [SerializeField] private MovementType m_MovementType = MovementType.Elastic;
-        [SerializeField] private bool m_Inertia = true;
         [SerializeField] private RectTransform m_Viewport;
         [SerializeField] private ScrollRectEvent m_OnValueChanged = new ScrollRectEvent();
 
@@ -32,11 +28,8 @@ namespace UnityEngine.UI
         public RectTransform content { get { return m_Content; } set { m_Content = value; } }
         public bool horizontal { get { return m_Horizontal; } set { m_Horizontal = value; } }
         public bool vertical { get { return m_Vertical; } set { m_Vertical = value; } }
-        public MovementType movementType { get { return m_MovementType; } set { m_MovementType = value; } }
-        public bool inertia { get { return m_Inertia; } set { m_Inertia = value; } }
         public RectTransform viewport { get { return m_Viewport; } set { m_Viewport = value; } }
         public ScrollRectEvent onValueChanged { get { return m_OnValueChanged ?? (m_OnValueChanged = new ScrollRectEvent()); } set { m_OnValueChanged = value; } }
-        public Vector2 velocity { get { return new Vector2(0, 0); } set { } }
 
         protected RectTransform viewRect { get { return m_Viewport != null ? m_Viewport : UIGeometry.RectOf(this); } }
 
@@ -61,8 +54,6 @@ namespace UnityEngine.UI
             get { return GetNormalizedPosition(1); }
             set { SetNormalizedPosition(value, 1); }
         }
-
-        public void StopMovement() { }
 
         public virtual void OnBeginDrag(PointerEventData eventData)
         {

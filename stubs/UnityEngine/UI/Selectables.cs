@@ -10,7 +10,6 @@
 // active and interactable, and returns whether it did:
 //  - Button.Click()          -> onClick.Invoke()   (also OnPointerClick, as Unity)
 //  - Toggle.Click()          -> isOn = !isOn       (also OnPointerClick)
-//  - Toggle.SetFromHost(v)   -> isOn = v
 //  - Slider.Slide(v)         -> value = v
 using System;
 using System.Collections.Generic;
@@ -21,16 +20,9 @@ namespace UnityEngine.UI
 {
     public class Selectable : UIBehaviour
     {
-        public enum Transition { None, ColorTint, SpriteSwap, Animation }
-
         [SerializeField] private bool m_Interactable = true;
-        [SerializeField] private Graphic m_TargetGraphic;
-        [SerializeField] private Transition m_Transition = Transition.ColorTint;
 
         public bool interactable { get { return m_Interactable; } set { m_Interactable = value; } }
-        public Graphic targetGraphic { get { return m_TargetGraphic; } set { m_TargetGraphic = value; } }
-        public Transition transition { get { return m_Transition; } set { m_Transition = value; } }
-        public Image image { get { return m_TargetGraphic as Image; } set { m_TargetGraphic = value; } }
 
         public virtual bool IsInteractable()
         {
@@ -53,16 +45,9 @@ namespace UnityEngine.UI
 
         /// <summary>True when a pointer could use this control now: active and interactable.</summary>
         protected bool CanUse() { return IsActive() && IsInteractable(); }
-
-        public virtual void Select()
-        {
-            var es = EventSystem.current;
-            if (es == null || es.alreadySelecting) return;
-            es.SetSelectedGameObject(gameObject);
-        }
     }
 
-    public class Button : Selectable, IPointerClickHandler, ISubmitHandler
+    public class Button : Selectable, IPointerClickHandler
     {
         [Serializable]
         public class ButtonClickedEvent : UnityEvent { }
@@ -88,33 +73,17 @@ namespace UnityEngine.UI
             if (eventData != null && eventData.button != PointerEventData.InputButton.Left) return;
             Click();
         }
-
-        public virtual void OnSubmit(BaseEventData eventData) { Click(); }
     }
 
-    public class Toggle : Selectable, IPointerClickHandler, ISubmitHandler
+    public class Toggle : Selectable, IPointerClickHandler
     {
-        public enum ToggleTransition { None, Fade }
-
         [Serializable]
         public class ToggleEvent : UnityEvent<bool> { }
 
         [SerializeField] private bool m_IsOn;
         [SerializeField] private ToggleGroup m_Group;
         [NonSerialized] private ToggleGroup m_Registered;
-        public ToggleTransition toggleTransition = ToggleTransition.Fade;
-        public Graphic graphic;
         public ToggleEvent onValueChanged = new ToggleEvent();
-
-        public ToggleGroup group
-        {
-            get { return m_Group; }
-            set
-            {
-                m_Group = value;
-                SetToggleGroup(m_Group, true);
-            }
-        }
 
         public bool isOn
         {
@@ -132,21 +101,11 @@ namespace UnityEngine.UI
             return true;
         }
 
-        /// <summary>Host: set isOn as a user would (only if active and interactable).</summary>
-        public bool SetFromHost(bool value)
-        {
-            if (!CanUse()) return false;
-            isOn = value;
-            return true;
-        }
-
         public virtual void OnPointerClick(PointerEventData eventData)
         {
             if (eventData != null && eventData.button != PointerEventData.InputButton.Left) return;
             Click();
         }
-
-        public virtual void OnSubmit(BaseEventData eventData) { Click(); }
 
         private void Set(bool value, bool sendCallback)
         {
@@ -220,42 +179,18 @@ namespace UnityEngine.UI
             return Toggles.Exists(t => t != null && t.isOn);
         }
 
-        public IEnumerable<Toggle> ActiveToggles()
-        {
-            return Toggles.FindAll(t => t != null && t.isOn);
-        }
-
-        public void SetAllTogglesOff(bool sendCallback = true)
-        {
-            var old = m_AllowSwitchOff;
-            m_AllowSwitchOff = true;
-            foreach (var t in Toggles.ToArray())
-            {
-                if (sendCallback) t.isOn = false;
-                else t.SetIsOnWithoutNotify(false);
-            }
-            m_AllowSwitchOff = old;
-        }
     }
 
     public class Slider : Selectable
     {
-        public enum Direction { LeftToRight, RightToLeft, BottomToTop, TopToBottom }
-
         [Serializable]
         public class SliderEvent : UnityEvent<float> { }
 
-        [SerializeField] private Direction m_Direction = Direction.LeftToRight;
         [SerializeField] private float m_MinValue;
         [SerializeField] private float m_MaxValue = 1f;
         [SerializeField] private bool m_WholeNumbers;
         [SerializeField] protected float m_Value;
         [SerializeField] private SliderEvent m_OnValueChanged = new SliderEvent();
-
-        public Direction direction { get { return m_Direction; } set { m_Direction = value; } }
-        public float minValue { get { return m_MinValue; } set { if (m_MinValue != value) { m_MinValue = value; Set(m_Value, true); } } }
-        public float maxValue { get { return m_MaxValue; } set { if (m_MaxValue != value) { m_MaxValue = value; Set(m_Value, true); } } }
-        public bool wholeNumbers { get { return m_WholeNumbers; } set { if (m_WholeNumbers != value) { m_WholeNumbers = value; Set(m_Value, true); } } }
 
         public SliderEvent onValueChanged
         {
@@ -268,14 +203,6 @@ namespace UnityEngine.UI
             get { return m_WholeNumbers ? (float)Math.Round(m_Value, MidpointRounding.ToEven) : m_Value; }
             set { Set(value, true); }
         }
-
-        public float normalizedValue
-        {
-            get { return m_MaxValue == m_MinValue ? 0f : Clamp01((value - m_MinValue) / (m_MaxValue - m_MinValue)); }
-            set { this.value = m_MinValue + (m_MaxValue - m_MinValue) * Clamp01(value); }
-        }
-
-        public virtual void SetValueWithoutNotify(float input) { Set(input, false); }
 
         /// <summary>Host: drag the slider to v (only if active and interactable).</summary>
         public bool Slide(float v)
@@ -300,7 +227,5 @@ namespace UnityEngine.UI
             if (m_WholeNumbers) v = (float)Math.Round(v, MidpointRounding.ToEven);
             return v;
         }
-
-        private static float Clamp01(float v) { return v < 0 ? 0 : v > 1 ? 1 : v; }
     }
 }
