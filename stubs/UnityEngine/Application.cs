@@ -9,8 +9,7 @@ using Newtonsoft.Json;
 
 namespace UnityEngine
 {
-    public enum LogType { Error, Assert, Warning, Log, Exception }
-    public enum RuntimePlatform { LinuxPlayer = 13 }
+    public enum LogType { Error = 0, Warning = 2, Log = 3, Exception = 4 }
 
     public static class Application
     {
@@ -24,10 +23,6 @@ namespace UnityEngine
         public static string version => "1.0";
         public static string unityVersion => "2017.4.0f1";
         public static bool isMobilePlatform => false;
-        public static bool isEditor => false;
-        public static bool isPlaying => true;
-        public static RuntimePlatform platform => RuntimePlatform.LinuxPlayer;
-        public static int targetFrameRate = -1;
 
         /// <summary>Sets the player's data folders (the host).</summary>
         public static void SetPaths(string dataFolder, string persistentFolder)
@@ -49,56 +44,33 @@ namespace UnityEngine
             logMessageReceived?.Invoke(message, stackTrace, type);
     }
 
-    public interface ILogHandler
+    public interface ILogger
     {
-        void LogFormat(LogType logType, Object context, string format, params object[] args);
-        void LogException(Exception exception, Object context);
-    }
-
-    public interface ILogger : ILogHandler
-    {
-        bool logEnabled { get; set; }
         void Log(LogType logType, object message);
-        void Log(LogType logType, object message, Object context);
         void Log(object message);
-        void Log(string tag, object message);
         void LogFormat(LogType logType, string format, params object[] args);
-        void LogWarning(string tag, object message);
-        void LogError(string tag, object message);
         void LogException(Exception exception);
     }
 
     public class Logger : ILogger
     {
-        public bool logEnabled { get; set; } = true;
+        public bool logEnabled { get; } = true;
         public void Log(LogType logType, object message) { if (logEnabled) Application.Log(logType, Str(message)); }
-        public void Log(LogType logType, object message, Object context) => Log(logType, message);
         public void Log(object message) => Log(LogType.Log, message);
-        public void Log(string tag, object message) => Log(LogType.Log, tag + ": " + Str(message));
-        public void LogWarning(string tag, object message) => Log(LogType.Warning, tag + ": " + Str(message));
-        public void LogError(string tag, object message) => Log(LogType.Error, tag + ": " + Str(message));
         public void LogFormat(LogType logType, string format, params object[] args) => Log(logType, string.Format(format, args));
-        public void LogFormat(LogType logType, Object context, string format, params object[] args) => LogFormat(logType, format, args);
         public void LogException(Exception exception) { if (logEnabled) Application.Log(LogType.Exception, exception.GetType().Name + ": " + exception.Message, exception.StackTrace); }
-        public void LogException(Exception exception, Object context) => LogException(exception);
         private static string Str(object message) => message == null ? "Null" : message is Exception e ? e.ToString() : message.ToString();
     }
 
     public static class Debug
     {
         public static ILogger unityLogger { get; } = new Logger();
-        public static ILogger logger => unityLogger;
         public static void Log(object message) => unityLogger.Log(LogType.Log, message);
-        public static void Log(object message, Object context) => Log(message);
         public static void LogFormat(string format, params object[] args) => unityLogger.LogFormat(LogType.Log, format, args);
         public static void LogWarning(object message) => unityLogger.Log(LogType.Warning, message);
-        public static void LogWarningFormat(string format, params object[] args) => unityLogger.LogFormat(LogType.Warning, format, args);
         public static void LogError(object message) => unityLogger.Log(LogType.Error, message);
-        public static void LogErrorFormat(string format, params object[] args) => unityLogger.LogFormat(LogType.Error, format, args);
         public static void LogException(Exception exception) => unityLogger.LogException(exception);
-        public static void Assert(bool condition, object message = null) { if (!condition) unityLogger.Log(LogType.Assert, message ?? "Assertion failed"); }
         public static void DrawRay(Vector3 start, Vector3 dir, Color color = default, float duration = 0) { }
-        public static void DrawLine(Vector3 start, Vector3 end, Color color = default, float duration = 0) { }
     }
 
     /// <summary>Keys kept in memory and written to one file under persistentDataPath on Save (and when the player quits).</summary>
@@ -126,16 +98,12 @@ namespace UnityEngine
 
         public static bool HasKey(string key) => Values.ContainsKey(key);
         public static void DeleteKey(string key) => Values.Remove(key);
-        public static void DeleteAll() => Values.Clear();
         public static void SetString(string key, string value) => Values[key] = value;
         public static void SetInt(string key, int value) => Values[key] = (long)value;
-        public static void SetFloat(string key, float value) => Values[key] = (double)value;
         public static string GetString(string key, string defaultValue = "") =>
             Values.TryGetValue(key, out var v) && v is string s ? s : defaultValue;
         public static int GetInt(string key, int defaultValue = 0) =>
             Values.TryGetValue(key, out var v) && v is long l ? (int)l : defaultValue;
-        public static float GetFloat(string key, float defaultValue = 0) =>
-            Values.TryGetValue(key, out var v) && v is double d ? (float)d : defaultValue;
         public static void Save()
         {
             Directory.CreateDirectory(Application.persistentDataPath);
@@ -147,11 +115,8 @@ namespace UnityEngine
     public class TextAsset : Object
     {
         private readonly byte[] data;
-        public TextAsset() : this("") { }
-        public TextAsset(string text) { data = System.Text.Encoding.UTF8.GetBytes(text); }
         internal TextAsset(byte[] data) { this.data = data; }
         public string text => System.Text.Encoding.UTF8.GetString(data);
-        public byte[] bytes => data;
     }
 
     public static class Resources
@@ -194,26 +159,19 @@ namespace UnityEngine
         public static T[] FindObjectsOfTypeAll<T>() where T : Object =>
             registered.Values.Concat(loaded.Values).OfType<T>().Where(o => o != null).Distinct().ToArray();
 
-        public static void UnloadAsset(Object asset) { }
-
         internal static void Reset() { loaded = new Dictionary<(string, Type), Object>(); }
     }
 
     public enum KeyCode
     {
-        None = 0, Backspace = 8, Tab = 9, Return = 13, Escape = 27, Space = 32,
-        Alpha0 = 48, Alpha1, Alpha2, Alpha3, Alpha4, Alpha5, Alpha6, Alpha7, Alpha8, Alpha9,
-        A = 97, B, C, D, E, F, G, H, I, J, K, L, M, N, O, P, Q, R, S, T, U, V, W, X, Y, Z,
-        UpArrow = 273, DownArrow, RightArrow, LeftArrow,
-        F1 = 282, F2, F3, F4, F5, F6, F7, F8, F9, F10, F11, F12,
-        Mouse0 = 323, Mouse1, Mouse2
+        B = 98, C = 99, L = 108, S = 115,
+        F6 = 287, F7 = 288
     }
 
-    public enum TouchPhase { Began, Moved, Stationary, Ended, Canceled }
+    public enum TouchPhase { Began, Moved, Stationary }
 
     public struct Touch
     {
-        public int fingerId;
         public Vector2 position, deltaPosition;
         public TouchPhase phase;
     }
@@ -221,22 +179,16 @@ namespace UnityEngine
     /// <summary>Input as the host sets it for one frame at a time.</summary>
     public static class Input
     {
-        private static readonly HashSet<KeyCode> keysDown = new HashSet<KeyCode>(), keysUp = new HashSet<KeyCode>(), keysHeld = new HashSet<KeyCode>();
-        private static readonly HashSet<int> buttonsDown = new HashSet<int>(), buttonsUp = new HashSet<int>(), buttonsHeld = new HashSet<int>();
+        private static readonly HashSet<KeyCode> keysDown = new HashSet<KeyCode>(), keysUp = new HashSet<KeyCode>();
+        private static readonly HashSet<int> buttonsDown = new HashSet<int>();
         private static readonly List<Touch> touchList = new List<Touch>();
 
         public static Vector3 mousePosition { get; set; }
-        public static bool multiTouchEnabled = true;
-        public static bool simulateMouseWithTouches = true;
         public static int touchCount => touchList.Count;
         public static Touch GetTouch(int index) => touchList[index];
-        public static Touch[] touches => touchList.ToArray();
         public static bool GetKeyDown(KeyCode key) => keysDown.Contains(key);
         public static bool GetKeyUp(KeyCode key) => keysUp.Contains(key);
-        public static bool GetKey(KeyCode key) => keysHeld.Contains(key);
         public static bool GetMouseButtonDown(int button) => buttonsDown.Contains(button);
-        public static bool GetMouseButtonUp(int button) => buttonsUp.Contains(button);
-        public static bool GetMouseButton(int button) => buttonsHeld.Contains(button);
 
         /// <summary>A key pressed and released within the next frame (the host's "key" command).</summary>
         public static void PressKey(KeyCode key) { keysDown.Add(key); keysUp.Add(key); }
@@ -244,14 +196,12 @@ namespace UnityEngine
         public static void SetMouseButton(int button, bool down, Vector3 position)
         {
             mousePosition = position;
-            if (down) { buttonsDown.Add(button); buttonsHeld.Add(button); }
-            else { buttonsUp.Add(button); buttonsHeld.Remove(button); }
+            if (down) buttonsDown.Add(button);
         }
-        public static void AddTouch(Touch touch) => touchList.Add(touch);
 
         internal static void EndFrame()
         {
-            keysDown.Clear(); keysUp.Clear(); buttonsDown.Clear(); buttonsUp.Clear(); touchList.Clear();
+            keysDown.Clear(); keysUp.Clear(); buttonsDown.Clear(); touchList.Clear();
         }
     }
 
@@ -259,23 +209,22 @@ namespace UnityEngine
     [AttributeUsage(AttributeTargets.Field)] public sealed class HideInInspector : Attribute { }
     [AttributeUsage(AttributeTargets.Field)] public sealed class HeaderAttribute : Attribute { public HeaderAttribute(string header) { } }
     [AttributeUsage(AttributeTargets.Field)] public sealed class TooltipAttribute : Attribute { public TooltipAttribute(string tooltip) { } }
-    [AttributeUsage(AttributeTargets.Field)] public sealed class SpaceAttribute : Attribute { public SpaceAttribute(float height = 8) { } }
     [AttributeUsage(AttributeTargets.Field)] public sealed class RangeAttribute : Attribute { public RangeAttribute(float min, float max) { } }
     [AttributeUsage(AttributeTargets.Class)] public sealed class ExecuteInEditMode : Attribute { }
     [AttributeUsage(AttributeTargets.Class)] public sealed class DisallowMultipleComponent : Attribute { }
     [AttributeUsage(AttributeTargets.Class)]
-    public sealed class CreateAssetMenuAttribute : Attribute { public string fileName, menuName; public int order; }
+    public sealed class CreateAssetMenuAttribute : Attribute { public string fileName, menuName; }
     [AttributeUsage(AttributeTargets.Class, AllowMultiple = true)]
     public sealed class RequireComponent : Attribute
     {
         public Type m_Type0, m_Type1;
         public RequireComponent(Type requiredComponent) { m_Type0 = requiredComponent; }
-        public RequireComponent(Type requiredComponent, Type requiredComponent2) { m_Type0 = requiredComponent; m_Type1 = requiredComponent2; }
     }
 }
 
 namespace UnityEngine.Serialization
 {
+    // kept for the game's "using UnityEngine.Serialization"
     [AttributeUsage(AttributeTargets.Field, AllowMultiple = true)]
-    public sealed class FormerlySerializedAsAttribute : Attribute { public FormerlySerializedAsAttribute(string oldName) { } }
+    public sealed class FormerlySerializedAsAttribute : Attribute { }
 }

@@ -27,7 +27,6 @@ namespace UnityEngine
             Fill(JObject.Parse(json), ref objectToOverwrite);
         }
 
-        public static string ToJson(object obj) => ToJson(obj, false);
         public static string ToJson(object obj, bool prettyPrint) =>
             obj == null ? "" : Write(obj).ToString(prettyPrint ? Formatting.Indented : Formatting.None);
 

@@ -10,7 +10,7 @@ using UnityEngine.SceneManagement;
 
 namespace UnityEngine
 {
-    public enum HideFlags { None = 0, HideInHierarchy = 1, NotEditable = 8, DontSave = 52, HideAndDontSave = 61 }
+    public enum HideFlags { HideInHierarchy = 1, NotEditable = 8, DontSave = 52 }
     public enum SendMessageOptions { RequireReceiver, DontRequireReceiver }
 
     public partial class Object
@@ -44,7 +44,6 @@ namespace UnityEngine
             return clone;
         }
         public static Object Instantiate(Object original) => Clone.Instantiate(original, null, false);
-        public static Object Instantiate(Object original, Transform parent) => Clone.Instantiate(original, parent, false);
 
         public static void Destroy(Object obj) => Destroy(obj, 0);
         public static void Destroy(Object obj, float t)
@@ -59,10 +58,8 @@ namespace UnityEngine
             obj.DestroyNow();
         }
         internal virtual void DestroyNow() { destroyed = true; }
-        public static void DontDestroyOnLoad(Object target) { }
 
         public static T FindObjectOfType<T>() where T : Object => FindObjectsOfType<T>().FirstOrDefault();
-        public static Object FindObjectOfType(Type type) => FindObjectsOfType(type).FirstOrDefault();
         public static T[] FindObjectsOfType<T>() where T : Object => FindObjectsOfType(typeof(T)).Cast<T>().ToArray();
         public static Object[] FindObjectsOfType(Type type) =>
             SceneManager.LoadedRoots().SelectMany(r => r.GetComponentsInChildren(type, false)).Cast<Object>().ToArray();
@@ -76,7 +73,6 @@ namespace UnityEngine
         public string tag = "Untagged";
         public int layer;
 
-        public GameObject() : this("New Game Object") { }
         public GameObject(string name) : this(name, new Type[0]) { }
         public GameObject(string name, params Type[] types)
         {
@@ -92,8 +88,6 @@ namespace UnityEngine
         }
 
         public Transform transform => (Transform)components[0];
-        public GameObject gameObject => this;
-        public Scene scene => new Scene(Root.sceneData);
         public bool activeSelf => active;
         public bool activeInHierarchy => active && (transform.parent == null || transform.parent.gameObject.activeInHierarchy);
         private GameObject Root => transform.root.gameObject;
@@ -139,7 +133,6 @@ namespace UnityEngine
 
         public T GetComponent<T>() => (T)(object)GetComponent(typeof(T));
         public Component GetComponent(Type type) => components.FirstOrDefault(c => type.IsInstanceOfType(c) && !c.destroyed);
-        public bool TryGetComponent<T>(out T component) { component = GetComponent<T>(); return component != null; }
         public T[] GetComponents<T>() => components.Where(c => c is T && !c.destroyed).Cast<T>().ToArray();
         public Component[] GetComponents(Type type) => components.Where(c => type.IsInstanceOfType(c) && !c.destroyed).ToArray();
         public T GetComponentInChildren<T>(bool includeInactive = false) => GetComponentsInChildren<T>(includeInactive).FirstOrDefault();
@@ -165,12 +158,6 @@ namespace UnityEngine
             }
             return default;
         }
-        public T[] GetComponentsInParent<T>(bool includeInactive = false)
-        {
-            var list = new List<T>();
-            for (var t = transform; t != null; t = t.parent) list.AddRange(t.gameObject.GetComponents<T>());
-            return list.ToArray();
-        }
 
         public void SendMessage(string methodName, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver)
         {
@@ -179,7 +166,6 @@ namespace UnityEngine
                 Messages.Send(c, methodName, value);
             }
         }
-        public void SendMessage(string methodName, SendMessageOptions options) => SendMessage(methodName, null, options);
 
         /// <summary>Finds an active object by name, or by a "parent/child" path, among the loaded scenes.</summary>
         public static GameObject Find(string name)
@@ -202,9 +188,6 @@ namespace UnityEngine
             }
             return null;
         }
-        public static GameObject FindWithTag(string tag) =>
-            SceneManager.LoadedRoots().SelectMany(r => r.GetComponentsInChildren<Transform>()).Select(t => t.gameObject).FirstOrDefault(g => g.tag == tag);
-        public static GameObject FindGameObjectWithTag(string tag) => FindWithTag(tag);
 
         internal override void DestroyNow()
         {
@@ -228,19 +211,14 @@ namespace UnityEngine
         internal void AttachTo(GameObject go) { owner = go; }
         public GameObject gameObject => owner;
         public Transform transform => owner.transform;
-        public string tag { get => owner.tag; set => owner.tag = value; }
+        public string tag { set => owner.tag = value; }
         public override string name { get => owner.name; set => owner.name = value; }
         public T GetComponent<T>() => owner.GetComponent<T>();
-        public Component GetComponent(Type type) => owner.GetComponent(type);
-        public bool TryGetComponent<T>(out T component) => owner.TryGetComponent(out component);
         public T[] GetComponents<T>() => owner.GetComponents<T>();
         public T GetComponentInChildren<T>(bool includeInactive = false) => owner.GetComponentInChildren<T>(includeInactive);
         public T[] GetComponentsInChildren<T>(bool includeInactive = false) => owner.GetComponentsInChildren<T>(includeInactive);
         public T GetComponentInParent<T>() => owner.GetComponentInParent<T>();
-        public T[] GetComponentsInParent<T>(bool includeInactive = false) => owner.GetComponentsInParent<T>(includeInactive);
         public bool CompareTag(string t) => owner.CompareTag(t);
-        public void SendMessage(string methodName, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver) =>
-            owner.SendMessage(methodName, value, options);
 
         internal override void DestroyNow()
         {
@@ -292,11 +270,6 @@ namespace UnityEngine
             PlayerLoop.StartCoroutine(co);
             return co;
         }
-        public Coroutine StartCoroutine(string methodName)
-        {
-            var m = Messages.Find(GetType(), methodName);
-            return StartCoroutine((IEnumerator)m.Invoke(this, null));
-        }
         public void StopCoroutine(Coroutine routine) { routine?.Stop(); }
         public void StopCoroutine(IEnumerator routine)
         {
@@ -305,13 +278,6 @@ namespace UnityEngine
         public void StopAllCoroutines() { foreach (var co in coroutines.ToArray()) co.Stop(); }
 
         public void Invoke(string methodName, float time) => PlayerLoop.Invoke(this, methodName, time, -1);
-        public void InvokeRepeating(string methodName, float time, float repeatRate) => PlayerLoop.Invoke(this, methodName, time, repeatRate);
-        public void CancelInvoke() => PlayerLoop.CancelInvoke(this, null);
-        public void CancelInvoke(string methodName) => PlayerLoop.CancelInvoke(this, methodName);
-        public bool IsInvoking() => PlayerLoop.IsInvoking(this, null);
-        public bool IsInvoking(string methodName) => PlayerLoop.IsInvoking(this, methodName);
-
-        public static void print(object message) => Debug.Log(message);
     }
 
     public partial class ScriptableObject : Object
@@ -342,7 +308,7 @@ namespace UnityEngine
         public Quaternion localRotation = Quaternion.identity;
         public Vector3 localScale = Vector3.one;
 
-        public Transform parent { get => parentTransform; set => SetParent(value, true); }
+        public Transform parent => parentTransform;
         public Transform root => parentTransform == null ? this : parentTransform.root;
         public int childCount => children.Count;
         public Transform GetChild(int index) => children[index];
@@ -390,12 +356,7 @@ namespace UnityEngine
             get => parentTransform == null ? localRotation : parentTransform.rotation * localRotation;
             set => localRotation = parentTransform == null ? value : Quaternion.Inverse(parentTransform.rotation) * value;
         }
-        public Vector3 eulerAngles { get => rotation.eulerAngles; set => rotation = Quaternion.Euler(value); }
-        public Vector3 localEulerAngles { get => localRotation.eulerAngles; set => localRotation = Quaternion.Euler(value); }
         public Vector3 lossyScale => parentTransform == null ? localScale : Vector3.Scale(parentTransform.lossyScale, localScale);
-        public Vector3 right => rotation * Vector3.right;
-        public Vector3 up => rotation * Vector3.up;
-        public Vector3 forward => rotation * Vector3.forward;
         public Matrix4x4 localToWorldMatrix => Matrix4x4.TRS(position, rotation, lossyScale);
 
         public Vector3 TransformPoint(Vector3 p) => position + rotation * Vector3.Scale(lossyScale, p);
@@ -406,13 +367,10 @@ namespace UnityEngine
             return new Vector3(Div(v.x, s.x), Div(v.y, s.y), Div(v.z, s.z));
         }
         public Vector3 TransformDirection(Vector3 d) => rotation * d;
-        public Vector3 InverseTransformDirection(Vector3 d) => Quaternion.Inverse(rotation) * d;
         public void Translate(Vector3 translation) => Translate(translation, Space.Self);
         public void Translate(Vector3 translation, Space relativeTo) =>
             position += relativeTo == Space.World ? translation : TransformDirection(translation);
         public void Translate(float x, float y, float z) => Translate(new Vector3(x, y, z));
-        public void Rotate(Vector3 euler) => localRotation = localRotation * Quaternion.Euler(euler);
-        public void Rotate(float x, float y, float z) => Rotate(new Vector3(x, y, z));
 
         public int GetSiblingIndex() => parentTransform == null ? 0 : parentTransform.children.IndexOf(this);
         public void SetSiblingIndex(int index)
@@ -423,13 +381,6 @@ namespace UnityEngine
             list.Insert(Math.Max(0, Math.Min(index, list.Count)), this);
         }
         public void SetAsFirstSibling() => SetSiblingIndex(0);
-        public void SetAsLastSibling() => SetSiblingIndex(int.MaxValue);
-        public void DetachChildren() { foreach (var c in children.ToArray()) c.SetParent(null); }
-        public bool IsChildOf(Transform p)
-        {
-            for (var t = this; t != null; t = t.parentTransform) if (t == p) return true;
-            return false;
-        }
 
         /// <summary>Finds a child by name, or by a "child/grandchild" path.</summary>
         public Transform Find(string n)
@@ -442,7 +393,6 @@ namespace UnityEngine
             }
             return t;
         }
-        public Transform FindChild(string n) => Find(n);
 
         internal bool PathEndsWith(string path)
         {
@@ -481,16 +431,12 @@ namespace UnityEngine
         public Vector2 pivot = new Vector2(0.5f, 0.5f);
         public Vector2 sizeDelta = new Vector2(100, 100);
 
-        public enum Axis { Horizontal, Vertical }
-        public enum Edge { Left, Right, Top, Bottom }
-
         /// <summary>The anchored position is the local position: anchors are taken as at the pivot.</summary>
         public Vector2 anchoredPosition
         {
             get => new Vector2(localPosition.x, localPosition.y);
             set => localPosition = new Vector3(value.x, value.y, localPosition.z);
         }
-        public Vector3 anchoredPosition3D { get => localPosition; set => localPosition = value; }
         public Rect rect
         {
             get
@@ -508,28 +454,8 @@ namespace UnityEngine
                 return new Rect(-pivot.x * size.x, -pivot.y * size.y, size.x, size.y);
             }
         }
-        public Vector2 offsetMin { get => anchoredPosition - Vector2.Scale(sizeDelta, pivot); set { } }
-        public Vector2 offsetMax { get => anchoredPosition + Vector2.Scale(sizeDelta, Vector2.one - pivot); set { } }
-        public void SetSizeWithCurrentAnchors(Axis axis, float size)
-        {
-            var s = sizeDelta;
-            if (axis == Axis.Horizontal) s.x = size; else s.y = size;
-            sizeDelta = s;
-        }
-        public void GetWorldCorners(Vector3[] corners)
-        {
-            var r = rect;
-            corners[0] = TransformPoint(new Vector3(r.xMin, r.yMin));
-            corners[1] = TransformPoint(new Vector3(r.xMin, r.yMax));
-            corners[2] = TransformPoint(new Vector3(r.xMax, r.yMax));
-            corners[3] = TransformPoint(new Vector3(r.xMax, r.yMin));
-        }
-        public void GetLocalCorners(Vector3[] corners)
-        {
-            var r = rect;
-            corners[0] = new Vector3(r.xMin, r.yMin); corners[1] = new Vector3(r.xMin, r.yMax);
-            corners[2] = new Vector3(r.xMax, r.yMax); corners[3] = new Vector3(r.xMax, r.yMin);
-        }
+        public Vector2 offsetMin => anchoredPosition - Vector2.Scale(sizeDelta, pivot);
+        public Vector2 offsetMax => anchoredPosition + Vector2.Scale(sizeDelta, Vector2.one - pivot);
         internal override void CopyFrom(Transform other)
         {
             base.CopyFrom(other);

@@ -83,7 +83,6 @@ namespace UnityEngine
             switch (co.waitingFor)
             {
                 case WaitForSeconds _: return Time.time >= co.resumeAt;
-                case WaitForSecondsRealtime _: return Time.realtimeSinceStartup >= co.resumeAt;
                 case WaitForEndOfFrame _: return false;
                 case WaitForFixedUpdate _: return false;
                 case Coroutine c: return c.done;
@@ -128,10 +127,6 @@ namespace UnityEngine
 
         internal static void Invoke(MonoBehaviour target, string method, float delay, float repeat) =>
             invocations.Add(new Invocation { target = target, method = method, at = Time.time + delay, repeat = repeat });
-        internal static void CancelInvoke(MonoBehaviour target, string method) =>
-            invocations.RemoveAll(i => i.target == target && (method == null || i.method == method));
-        internal static bool IsInvoking(MonoBehaviour target, string method) =>
-            invocations.Any(i => i.target == target && (method == null || i.method == method));
 
         /// <summary>Ends every scene and forgets all state, for a fresh start in the same process.</summary>
         public static void Reset()
@@ -286,7 +281,6 @@ namespace UnityEngine
                 var y = top.Current;
                 if (y is IEnumerator nested) { stack.Push(nested); continue; }
                 if (y is WaitForSeconds w) resumeAt = Time.time + w.seconds;
-                if (y is WaitForSecondsRealtime wr) resumeAt = Time.realtimeSinceStartup + wr.seconds;
                 waitingFor = y;
                 return;
             }
@@ -306,36 +300,8 @@ namespace UnityEngine
         public WaitForSeconds(float seconds) { this.seconds = seconds; }
     }
 
-    public class WaitForSecondsRealtime : YieldInstruction
-    {
-        internal readonly float seconds;
-        public WaitForSecondsRealtime(float time) { seconds = time; }
-    }
-
     public sealed class WaitForEndOfFrame : YieldInstruction { }
     public sealed class WaitForFixedUpdate : YieldInstruction { }
-
-    public abstract class CustomYieldInstruction : IEnumerator
-    {
-        public abstract bool keepWaiting { get; }
-        public object Current => null;
-        public bool MoveNext() => keepWaiting;
-        public void Reset() { }
-    }
-
-    public sealed class WaitUntil : CustomYieldInstruction
-    {
-        private readonly Func<bool> predicate;
-        public WaitUntil(Func<bool> predicate) { this.predicate = predicate; }
-        public override bool keepWaiting => !predicate();
-    }
-
-    public sealed class WaitWhile : CustomYieldInstruction
-    {
-        private readonly Func<bool> predicate;
-        public WaitWhile(Func<bool> predicate) { this.predicate = predicate; }
-        public override bool keepWaiting => predicate();
-    }
 
     public static class Time
     {
@@ -344,9 +310,6 @@ namespace UnityEngine
         public static float unscaledDeltaTime { get; private set; }
         public static float time { get; private set; }
         public static float unscaledTime { get; private set; }
-        public static float realtimeSinceStartup => unscaledTime;
-        public static float fixedDeltaTime = PlayerLoop.FrameTime;
-        public static float timeSinceLevelLoad => time;
         public static int frameCount { get; private set; }
         public static int renderedFrameCount => frameCount;
 

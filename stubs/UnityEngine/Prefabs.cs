@@ -22,9 +22,6 @@ namespace UnityEngine
             }
         }
 
-        /// <summary>A template with the component T on its root.</summary>
-        public static T Create<T>(string name) where T : Component => (T)Create(name, typeof(T)).GetComponent(typeof(T));
-
         /// <summary>
         /// Fills the component's empty Component and GameObject fields as a scene would: each with a child object named
         /// after the field holding that component, or, for a field named "...Prefab" or one of prefabFields, an inactive

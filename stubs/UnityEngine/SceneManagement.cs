@@ -28,12 +28,7 @@ namespace UnityEngine.SceneManagement
         public string path => data?.path;
         public bool isLoaded => data != null && data.isLoaded;
         public int handle => data?.handle ?? 0;
-        public int buildIndex => -1;
-        public int rootCount => data?.roots.Count ?? 0;
-        public bool IsValid() => data != null;
         public GameObject[] GetRootGameObjects() => data?.roots.ToArray() ?? new GameObject[0];
-        public static bool operator ==(Scene a, Scene b) => a.data == b.data;
-        public static bool operator !=(Scene a, Scene b) => a.data != b.data;
         public override bool Equals(object o) => o is Scene s && s.data == data;
         public override int GetHashCode() => handle;
     }
@@ -43,7 +38,6 @@ namespace UnityEngine.SceneManagement
         public bool isDone { get; internal set; }
         public float progress { get; internal set; }
         public bool allowSceneActivation = true;
-        public int priority;
         public event Action<AsyncOperation> completed;
         internal Action finish;
         internal void Complete()
@@ -68,9 +62,6 @@ namespace UnityEngine.SceneManagement
         /// <summary>Registers a scene by its path (e.g. "Assets/Scenes/Puzzles/x.unity") or name.</summary>
         public static void Register(string path, Action<Scene> build) { registry[path] = build; }
 
-        public static int sceneCount => loaded.Count;
-        public static Scene GetSceneAt(int index) => new Scene(loaded[index]);
-        public static Scene GetActiveScene() => new Scene(active);
         public static bool SetActiveScene(Scene scene)
         {
             if (!scene.isLoaded) return false;
@@ -83,7 +74,6 @@ namespace UnityEngine.SceneManagement
         public static void LoadScene(string scene) => LoadScene(scene, LoadSceneMode.Single);
         public static void LoadScene(string scene, LoadSceneMode mode) { Load(scene, mode, new AsyncOperation()); }
 
-        public static AsyncOperation LoadSceneAsync(string scene) => LoadSceneAsync(scene, LoadSceneMode.Single);
         public static AsyncOperation LoadSceneAsync(string scene, LoadSceneMode mode)
         {
             var op = new AsyncOperation();
