@@ -42,7 +42,7 @@ namespace DG.Tweening
 
         /// <summary>Called by the frame loop once a frame: advances every playing top-level tween by the scaled
         /// <paramref name="deltaTime"/>. Tweens created during this step get their first update on the next one.</summary>
-        internal static void Step(float deltaTime, float unscaledDeltaTime)
+        internal static void Step(float deltaTime)
         {
             foreach (var t in tweens.ToArray())
             {

@@ -56,7 +56,7 @@ namespace UnityEngine
                 if (inv.repeat > 0) inv.at += inv.repeat; else invocations.Remove(inv);
                 Messages.Send(inv.target, inv.method);
             }
-            DG.Tweening.DOTween.Step(Time.deltaTime, Time.unscaledDeltaTime);
+            DG.Tweening.DOTween.Step(Time.deltaTime);
             Animator.StepAll(Time.deltaTime);
             ParticleSystem.StepAll(Time.deltaTime);
             foreach (var mb in Running()) SendIfRunning(mb, "LateUpdate");
@@ -307,7 +307,6 @@ namespace UnityEngine
     {
         public static float timeScale = 1;
         public static float deltaTime { get; private set; }
-        public static float unscaledDeltaTime { get; private set; }
         public static float time { get; private set; }
         public static float unscaledTime { get; private set; }
         public static int frameCount { get; private set; }
@@ -316,7 +315,6 @@ namespace UnityEngine
         internal static void Advance(float dt)
         {
             frameCount++;
-            unscaledDeltaTime = dt;
             deltaTime = dt * timeScale;
             unscaledTime += dt;
             time += deltaTime;
@@ -324,7 +322,7 @@ namespace UnityEngine
 
         internal static void Reset()
         {
-            timeScale = 1; deltaTime = unscaledDeltaTime = time = unscaledTime = 0; frameCount = 0;
+            timeScale = 1; deltaTime = time = unscaledTime = 0; frameCount = 0;
         }
     }
 }

@@ -24,21 +24,12 @@ namespace UnityEngine.Events
     public delegate void UnityAction<T0>(T0 arg0);
     public delegate void UnityAction<T0, T1>(T0 arg0, T1 arg1);
 
-    /// <summary>What a persistent call passes to its method (Unity's enum).</summary>
-    public enum PersistentListenerMode { EventDefined, Void, Object, Int, Float, String, Bool }
-
-    /// <summary>One inspector-wired call: target, method name and an optional fixed argument.</summary>
+    /// <summary>One inspector-wired call: target and method name; it gets the event's arguments if it takes them.</summary>
     [Serializable]
     public class PersistentCall
     {
         [SerializeField] private Object m_Target;
         [SerializeField] private string m_MethodName;
-        [SerializeField] private PersistentListenerMode m_Mode;
-        [SerializeField] private Object m_ObjectArgument;
-        [SerializeField] private int m_IntArgument;
-        [SerializeField] private float m_FloatArgument;
-        [SerializeField] private string m_StringArgument;
-        [SerializeField] private bool m_BoolArgument;
 
         public PersistentCall() { }
 
@@ -46,26 +37,14 @@ namespace UnityEngine.Events
         {
             m_Target = target;
             m_MethodName = methodName;
-            m_Mode = PersistentListenerMode.EventDefined;
         }
 
         internal void Invoke(object[] eventArgs)
         {
             if (m_Target == null || string.IsNullOrEmpty(m_MethodName)) return;
-            object[] args;
-            switch (m_Mode)
-            {
-                case PersistentListenerMode.Void: args = Array.Empty<object>(); break;
-                case PersistentListenerMode.Int: args = new object[] { m_IntArgument }; break;
-                case PersistentListenerMode.Float: args = new object[] { m_FloatArgument }; break;
-                case PersistentListenerMode.String: args = new object[] { m_StringArgument }; break;
-                case PersistentListenerMode.Bool: args = new object[] { m_BoolArgument }; break;
-                case PersistentListenerMode.Object: args = new object[] { m_ObjectArgument == null ? null : m_ObjectArgument }; break;
-                default: args = eventArgs; break;
-            }
-
+            var args = eventArgs;
             var method = FindMethod(m_Target.GetType(), m_MethodName, args);
-            if (method == null && m_Mode == PersistentListenerMode.EventDefined && args.Length > 0)
+            if (method == null && args.Length > 0)
             {
                 args = Array.Empty<object>();
                 method = FindMethod(m_Target.GetType(), m_MethodName, args);
