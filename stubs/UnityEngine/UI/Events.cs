@@ -4,8 +4,8 @@
 // Two kinds of listeners, as in Unity:
 //  - runtime listeners: AddListener / RemoveListener / RemoveAllListeners. Kept in a [NonSerialized]
 //    field, so Instantiate does not copy them (as Unity).
-//  - persistent listeners: what the inspector wires (a target UnityEngine.Object + a method name,
-//    optionally one fixed argument). Kept as [Serializable] data in serializable fields, so the
+//  - persistent listeners: what the inspector wires (a target UnityEngine.Object + a method name).
+//    Kept as [Serializable] data in serializable fields, so the
 //    core's Instantiate copies them and remaps the target into the clone.
 //    Host API (Unity has none at runtime):
 //      event.AddPersistentListener(target, "MethodName")            // gets the event's arguments if
