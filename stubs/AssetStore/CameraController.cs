@@ -6,6 +6,5 @@ namespace LordaDex.Examples
 {
     public class CameraController : MonoBehaviour
     {
-        public float m_Speed = 5f;
     }
 }

@@ -8,13 +8,13 @@ namespace LordaDex.Screenshot
 {
     public class TextureExporter
     {
-        public enum ImageFormat { PNG, JPG }
+        public enum ImageFormat { PNG }
     }
 
     public class ScreenshotTaker : MonoBehaviour
     {
-        public enum CaptureMode { GAMEVIEW_RESIZING, RENDER_TO_TEXTURE, FIXED_GAMEVIEW }
-        public enum ColorFormat { RGB, RGBA }
+        public enum CaptureMode { GAMEVIEW_RESIZING, RENDER_TO_TEXTURE }
+        public enum ColorFormat { RGB }
 
         /// <summary>How many captures were asked for; for the host and tests.</summary>
         public int captureCount { get; private set; }
@@ -25,9 +25,8 @@ namespace LordaDex.Screenshot
             ColorFormat colorFormat, bool recomputeAlphaLayer)
         {
             captureCount++;
-            var extension = imageFormat == TextureExporter.ImageFormat.PNG ? ".png" : ".jpg";
             var path = string.IsNullOrEmpty(fullpath)
-                ? Path.Combine(Application.persistentDataPath, "Screenshots", "screenshot_" + captureCount + extension)
+                ? Path.Combine(Application.persistentDataPath, "Screenshots", "screenshot_" + captureCount + ".png")
                 : fullpath;
             Debug.Log(string.Format(
                 "ScreenshotTaker capture {0}x{1} to {2} as {3} (mode {4}, anti-aliasing {5}, game UI {6}, quality {7}, {8}, recompute alpha {9})",

@@ -7,15 +7,11 @@ namespace UnityEngine.Analytics
 {
     public enum AnalyticsResult
     {
-        Ok, NotInitialized, AnalyticsDisabled, TooManyItems, SizeLimitReached, TooManyRequests, InvalidData, UnsupportedPlatform
+        Ok, InvalidData
     }
 
     public static class Analytics
     {
-        public static bool enabled { get; set; } = true;
-
-        public static AnalyticsResult CustomEvent(string customEventName) => CustomEvent(customEventName, (IDictionary<string, object>)null);
-
         /// <summary>Logs "Analytics.CustomEvent name {key: value, ...}" and answers Ok.</summary>
         public static AnalyticsResult CustomEvent(string customEventName, IDictionary<string, object> eventData)
         {
@@ -24,7 +20,5 @@ namespace UnityEngine.Analytics
             Debug.Log(string.Format("Analytics.CustomEvent {0} {{{1}}}", customEventName, values));
             return AnalyticsResult.Ok;
         }
-
-        public static AnalyticsResult FlushEvents() => AnalyticsResult.Ok;
     }
 }

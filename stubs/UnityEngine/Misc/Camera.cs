@@ -7,20 +7,13 @@ using UnityEngine.SceneManagement;
 
 namespace UnityEngine
 {
-    public enum CameraClearFlags { Skybox = 1, Color = 2, SolidColor = 2, Depth = 3, Nothing = 4 }
-
     public partial class Camera : Behaviour
     {
         [SerializeField] private bool m_Orthographic = true;
         [SerializeField] private float m_OrthographicSize = 5f;
         [SerializeField] private float m_FieldOfView = 60f;
         [SerializeField] private float m_NearClipPlane = 0.3f;
-        [SerializeField] private float m_FarClipPlane = 1000f;
         [SerializeField] private Rect m_Rect = new Rect(0, 0, 1, 1);
-        [SerializeField] private float m_Depth;
-        [SerializeField] private Color m_BackgroundColor = new Color(0.19f, 0.3f, 0.47f, 0);
-        [SerializeField] private CameraClearFlags m_ClearFlags = CameraClearFlags.SolidColor;
-        [SerializeField] private int m_CullingMask = -1;
         [NonSerialized] private float m_Aspect = -1;
 
         public static Camera main
@@ -35,17 +28,8 @@ namespace UnityEngine
         /// <summary>The enabled cameras of the active objects in the loaded scenes.</summary>
         public static Camera[] allCameras =>
             SceneManager.LoadedRoots().SelectMany(r => r.GetComponentsInChildren<Camera>(false)).Where(c => c.enabled).ToArray();
-        public static int allCamerasCount => allCameras.Length;
 
-        public bool orthographic { get => m_Orthographic; set => m_Orthographic = value; }
         public float orthographicSize { get => m_OrthographicSize; set => m_OrthographicSize = value; }
-        public float fieldOfView { get => m_FieldOfView; set => m_FieldOfView = value; }
-        public float nearClipPlane { get => m_NearClipPlane; set => m_NearClipPlane = value; }
-        public float farClipPlane { get => m_FarClipPlane; set => m_FarClipPlane = value; }
-        public float depth { get => m_Depth; set => m_Depth = value; }
-        public Color backgroundColor { get => m_BackgroundColor; set => m_BackgroundColor = value; }
-        public CameraClearFlags clearFlags { get => m_ClearFlags; set => m_ClearFlags = value; }
-        public int cullingMask { get => m_CullingMask; set => m_CullingMask = value; }
 
         /// <summary>The viewport rect, normalized (0..1) on the screen.</summary>
         public Rect rect { get => m_Rect; set => m_Rect = value; }
@@ -54,8 +38,6 @@ namespace UnityEngine
             get => new Rect(m_Rect.x * Screen.width, m_Rect.y * Screen.height, m_Rect.width * Screen.width, m_Rect.height * Screen.height);
             set => m_Rect = new Rect(value.x / Screen.width, value.y / Screen.height, value.width / Screen.width, value.height / Screen.height);
         }
-        public int pixelWidth => (int)Math.Round(pixelRect.width);
-        public int pixelHeight => (int)Math.Round(pixelRect.height);
 
         /// <summary>Width over height of the viewport, unless set.</summary>
         public float aspect
@@ -63,7 +45,6 @@ namespace UnityEngine
             get => m_Aspect > 0 ? m_Aspect : pixelRect.height > 0 ? pixelRect.width / pixelRect.height : 1f;
             set => m_Aspect = value;
         }
-        public void ResetAspect() { m_Aspect = -1; }
 
         // camera space: x right, y up, z forward (distance in front of the camera)
         private Vector3 ToCamera(Vector3 world) => Quaternion.Inverse(transform.rotation) * (world - transform.position);

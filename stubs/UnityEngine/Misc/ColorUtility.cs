@@ -18,12 +18,6 @@ namespace UnityEngine
             { "teal", "008080FF" }, { "aqua", "00FFFFFF" }, { "magenta", "FF00FFFF" },
         };
 
-        public static string ToHtmlStringRGB(Color color)
-        {
-            Color32 c = color;
-            return string.Format("{0:X2}{1:X2}{2:X2}", c.r, c.g, c.b);
-        }
-
         public static string ToHtmlStringRGBA(Color color)
         {
             Color32 c = color;

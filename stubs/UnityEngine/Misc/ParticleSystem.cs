@@ -12,9 +12,7 @@ using UnityEngine.SceneManagement;
 
 namespace UnityEngine
 {
-    public enum ParticleSystemStopBehavior { StopEmittingAndClear = 0, StopEmitting = 1 }
-    public enum ParticleSystemStopAction { None = 0, Disable = 1, Destroy = 2, Callback = 3 }
-    public enum ParticleSystemCurveMode { Constant = 0, Curve = 1, TwoCurves = 2, TwoConstants = 3 }
+    public enum ParticleSystemStopAction { Destroy = 2 }
 
     [RequireComponent(typeof(ParticleSystemRenderer))]
     public partial class ParticleSystem : Component
@@ -22,19 +20,11 @@ namespace UnityEngine
         [Serializable]
         public struct MinMaxCurve
         {
-            [SerializeField] private ParticleSystemCurveMode m_Mode;
-            [SerializeField] private float m_ConstantMin, m_ConstantMax;
+            [SerializeField] private float m_ConstantMax;
 
-            public MinMaxCurve(float constant) { m_Mode = ParticleSystemCurveMode.Constant; m_ConstantMin = m_ConstantMax = constant; }
-            public MinMaxCurve(float min, float max) { m_Mode = ParticleSystemCurveMode.TwoConstants; m_ConstantMin = min; m_ConstantMax = max; }
+            public MinMaxCurve(float constant) { m_ConstantMax = constant; }
 
-            public ParticleSystemCurveMode mode { get => m_Mode; set => m_Mode = value; }
-            public float constant { get => m_ConstantMax; set { m_ConstantMin = m_ConstantMax = value; } }
-            public float constantMin { get => m_Mode == ParticleSystemCurveMode.Constant ? m_ConstantMax : m_ConstantMin; set => m_ConstantMin = value; }
             public float constantMax { get => m_ConstantMax; set => m_ConstantMax = value; }
-            public float Evaluate(float time) => m_ConstantMax;
-
-            public static implicit operator MinMaxCurve(float constant) => new MinMaxCurve(constant);
         }
 
         /// <summary>The main module: a view onto its system's values, as Unity's struct is.</summary>
@@ -44,14 +34,8 @@ namespace UnityEngine
             internal MainModule(ParticleSystem ps) { this.ps = ps; }
 
             public float duration { get => ps.m_Duration; set => ps.m_Duration = Math.Max(0.05f, value); }
-            public bool loop { get => ps.m_Loop; set => ps.m_Loop = value; }
-            public bool playOnAwake { get => ps.m_PlayOnAwake; set => ps.m_PlayOnAwake = value; }
             public MinMaxCurve startDelay { get => ps.m_StartDelay; set => ps.m_StartDelay = value; }
-            public float startDelayMultiplier { get => ps.m_StartDelay.constantMax; set => ps.m_StartDelay = value; }
-            public MinMaxCurve startLifetime { get => ps.m_StartLifetime; set => ps.m_StartLifetime = value; }
-            public float startLifetimeMultiplier { get => ps.m_StartLifetime.constantMax; set => ps.m_StartLifetime = value; }
             public float simulationSpeed { get => ps.m_SimulationSpeed; set => ps.m_SimulationSpeed = value; }
-            public int maxParticles { get => ps.m_MaxParticles; set => ps.m_MaxParticles = value; }
             public ParticleSystemStopAction stopAction { get => ps.m_StopAction; set => ps.m_StopAction = value; }
         }
 
@@ -61,7 +45,6 @@ namespace UnityEngine
         [SerializeField] private MinMaxCurve m_StartDelay = new MinMaxCurve(0f);
         [SerializeField] private MinMaxCurve m_StartLifetime = new MinMaxCurve(1f);
         [SerializeField] private float m_SimulationSpeed = 1f;
-        [SerializeField] private int m_MaxParticles = 1000;
         [SerializeField] private ParticleSystemStopAction m_StopAction;
 
         [NonSerialized] private bool playing, paused, emitting;
@@ -72,34 +55,9 @@ namespace UnityEngine
 
         public MainModule main => new MainModule(this);
 
-        /// <summary>Seconds since Play (the delay included).</summary>
-        public float time { get => systemTime; set => systemTime = Math.Max(0, value); }
-        public bool isPlaying => playing && !paused;
-        public bool isPaused => paused;
-        public bool isStopped => !playing && !paused;
-        public bool isEmitting => playing && emitting;
-        /// <summary>Particles alive now: one "particle" stands for the burst while the system is alive.</summary>
-        public int particleCount => IsAliveSelf() ? 1 : 0;
-
-        public void Play() => Play(true);
-        public void Play(bool withChildren) { foreach (var ps in Systems(withChildren)) ps.PlaySelf(); }
-        public void Stop() => Stop(true, ParticleSystemStopBehavior.StopEmitting);
-        public void Stop(bool withChildren) => Stop(withChildren, ParticleSystemStopBehavior.StopEmitting);
-        public void Stop(bool withChildren, ParticleSystemStopBehavior stopBehavior)
-        {
-            foreach (var ps in Systems(withChildren)) ps.StopSelf(stopBehavior == ParticleSystemStopBehavior.StopEmittingAndClear);
-        }
-        public void Pause() => Pause(true);
-        public void Pause(bool withChildren) { foreach (var ps in Systems(withChildren)) if (ps.playing) ps.paused = true; }
-        public void Clear() => Clear(true);
-        public void Clear(bool withChildren) { foreach (var ps in Systems(withChildren)) if (!ps.emitting) ps.Finish(); }
-        public bool IsAlive() => IsAlive(true);
         public bool IsAlive(bool withChildren) => Systems(withChildren).Any(ps => ps.IsAliveSelf());
-        public void Emit(int count) { }
 
         /// <summary>Fast-forwards by t seconds (from the start if restart), then pauses, as Unity does.</summary>
-        public void Simulate(float t) => Simulate(t, true, true);
-        public void Simulate(float t, bool withChildren) => Simulate(t, withChildren, true);
         public void Simulate(float t, bool withChildren, bool restart) => Simulate(t, withChildren, restart, true);
         public void Simulate(float t, bool withChildren, bool restart, bool fixedTimeStep)
         {
@@ -122,14 +80,6 @@ namespace UnityEngine
             playing = true;
             emitting = true;
             systemTime = 0;
-        }
-
-        private void StopSelf(bool clear)
-        {
-            paused = false;
-            if (!playing) return;
-            if (clear) { Finish(); return; }
-            if (emitting) { emitting = false; emitEnd = systemTime; }
         }
 
         private void Finish() { playing = paused = emitting = false; systemTime = emitEnd = 0; }

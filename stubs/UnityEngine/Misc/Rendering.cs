@@ -1,6 +1,7 @@
 // Stand-in for Unity's rendering types: Renderer, SpriteRenderer, TrailRenderer, Material, Shader, Sprite, Texture,
 // Texture2D (LoadImage reads the PNG/JPEG header for the size) and Gizmos. Plain: nothing is drawn; the values the
-// game sets are kept, and bounds come from the sprite's size (or a size the host gives) times the object's scale.
+// game sets are kept (not a material's: nothing reads them), and bounds come from the sprite's size (or a size the host
+// gives) times the object's scale.
 using System;
 using System.Collections.Generic;
 
@@ -8,20 +9,11 @@ namespace UnityEngine
 {
     public partial class Renderer : Component
     {
-        [SerializeField] private bool m_Enabled = true;
         [SerializeField] private int m_SortingOrder;
-        [SerializeField] private string m_SortingLayerName = "Default";
         [SerializeField] private Material m_Material;
         [NonSerialized] private bool m_Instanced;
 
-        public bool enabled { get => m_Enabled; set => m_Enabled = value; }
-        public bool isVisible => m_Enabled && gameObject.activeInHierarchy;
         public int sortingOrder { get => m_SortingOrder; set => m_SortingOrder = value; }
-        public string sortingLayerName { get => m_SortingLayerName; set => m_SortingLayerName = value ?? "Default"; }
-        public int sortingLayerID { get => m_SortingLayerName == "Default" ? 0 : Shader.PropertyToID(m_SortingLayerName); set { if (value == 0) m_SortingLayerName = "Default"; } }
-
-        public Material sharedMaterial { get => m_Material; set { m_Material = value; m_Instanced = false; } }
-        public Material[] sharedMaterials { get => m_Material != null ? new[] { m_Material } : new Material[0]; set => sharedMaterial = value != null && value.Length > 0 ? value[0] : null; }
 
         /// <summary>This renderer's own copy of its material, made on first use, as Unity does.</summary>
         public Material material
@@ -38,13 +30,10 @@ namespace UnityEngine
             }
             set { m_Material = value; m_Instanced = true; }
         }
-        public Material[] materials { get => new[] { material }; set => material = value != null && value.Length > 0 ? value[0] : null; }
 
         /// <summary>The world box; a renderer with nothing to draw has a point box at its position.</summary>
         public virtual Bounds bounds => new Bounds(transform.position, Vector3.zero);
     }
-
-    public enum SpriteDrawMode { Simple = 0, Sliced = 1, Tiled = 2 }
 
     public partial class SpriteRenderer : Renderer
     {
@@ -53,13 +42,9 @@ namespace UnityEngine
         [SerializeField] private bool m_FlipX, m_FlipY;
         [SerializeField] private Vector2 m_Size;
         [SerializeField] private bool m_HasSize;
-        [SerializeField] private SpriteDrawMode m_DrawMode;
 
         public Sprite sprite { get => m_Sprite; set => m_Sprite = value; }
         public Color color { get => m_Color; set => m_Color = value; }
-        public bool flipX { get => m_FlipX; set => m_FlipX = value; }
-        public bool flipY { get => m_FlipY; set => m_FlipY = value; }
-        public SpriteDrawMode drawMode { get => m_DrawMode; set => m_DrawMode = value; }
 
         /// <summary>The local size drawn: the sprite's, unless one was set (sprites are blank art, so the host may set it).</summary>
         public Vector2 size
@@ -93,61 +78,21 @@ namespace UnityEngine
 
     public partial class TrailRenderer : Renderer
     {
-        [SerializeField] private float m_Time = 5;
-        [SerializeField] private bool m_Emitting = true;
-
-        public float time { get => m_Time; set => m_Time = value; }
-        public bool emitting { get => m_Emitting; set => m_Emitting = value; }
-        public void Clear() { }
     }
 
     public partial class Material : Object
     {
-        private readonly Dictionary<string, float> floats = new Dictionary<string, float>();
-        private readonly Dictionary<string, Color> colors = new Dictionary<string, Color>();
-        private readonly Dictionary<string, Vector4> vectors = new Dictionary<string, Vector4>();
-        private readonly Dictionary<string, Texture> textures = new Dictionary<string, Texture>();
-        private readonly HashSet<string> keywords = new HashSet<string>();
-
         public Material(Shader shader)
         {
-            this.shader = shader;
             name = shader != null ? shader.name : "";
-            colors["_Color"] = Color.white;
         }
 
         public Material(Material source)
         {
-            shader = source.shader;
             name = source.name;
-            renderQueue = source.renderQueue;
-            foreach (var p in source.floats) floats[p.Key] = p.Value;
-            foreach (var p in source.colors) colors[p.Key] = p.Value;
-            foreach (var p in source.vectors) vectors[p.Key] = p.Value;
-            foreach (var p in source.textures) textures[p.Key] = p.Value;
-            keywords.UnionWith(source.keywords);
         }
 
-        public Shader shader { get; set; }
-        public int renderQueue { get; set; } = 3000;
-        public Color color { get => GetColor("_Color"); set => SetColor("_Color", value); }
-        public Texture mainTexture { get => GetTexture("_MainTex"); set => SetTexture("_MainTex", value); }
-
-        public void SetFloat(string name, float value) { floats[name] = value; }
-        public float GetFloat(string name) => floats.TryGetValue(name, out var v) ? v : 0f;
-        public void SetInt(string name, int value) { floats[name] = value; }
-        public int GetInt(string name) => (int)GetFloat(name);
-        public void SetColor(string name, Color value) { colors[name] = value; }
-        public Color GetColor(string name) => colors.TryGetValue(name, out var v) ? v : Color.clear;
-        public void SetVector(string name, Vector4 value) { vectors[name] = value; }
-        public Vector4 GetVector(string name) => vectors.TryGetValue(name, out var v) ? v : default;
-        public void SetTexture(string name, Texture value) { textures[name] = value; }
-        public Texture GetTexture(string name) => textures.TryGetValue(name, out var v) ? v : null;
-        public bool HasProperty(string name) =>
-            floats.ContainsKey(name) || colors.ContainsKey(name) || vectors.ContainsKey(name) || textures.ContainsKey(name);
-        public void EnableKeyword(string keyword) { keywords.Add(keyword); }
-        public void DisableKeyword(string keyword) { keywords.Remove(keyword); }
-        public bool IsKeywordEnabled(string keyword) => keywords.Contains(keyword);
+        public void SetFloat(string name, float value) { }
     }
 
     public partial class Shader : Object
@@ -161,10 +106,6 @@ namespace UnityEngine
             if (!found.TryGetValue(name, out var shader)) found[name] = shader = new Shader { name = name };
             return shader;
         }
-
-        /// <summary>A fixed id for a property name (32-bit FNV-1a, as Animator.StringToHash).</summary>
-        public static int PropertyToID(string name) => Animator.StringToHash(name);
-        public bool isSupported => true;
     }
 
     public partial class Texture : Object
@@ -195,8 +136,6 @@ namespace UnityEngine
         }
 
         public void Apply() { }
-        public void Apply(bool updateMipmaps) { }
-        public void Apply(bool updateMipmaps, bool makeNoLongerReadable) { }
 
         private static bool ReadPng(byte[] d, out int w, out int h)
         {
@@ -244,7 +183,6 @@ namespace UnityEngine
 
     public partial class Sprite : Object
     {
-        private Texture2D m_Texture;
         private Rect m_Rect;
         private Vector2 m_Pivot;
         private float m_PixelsPerUnit = 100;
@@ -255,20 +193,11 @@ namespace UnityEngine
         {
             return new Sprite
             {
-                m_Texture = texture,
                 m_Rect = rect,
                 m_Pivot = new Vector2(pivot.x * rect.width, pivot.y * rect.height),
                 m_PixelsPerUnit = pixelsPerUnit > 0 ? pixelsPerUnit : 100f,
             };
         }
-
-        public Texture2D texture => m_Texture;
-        public Rect rect => m_Rect;
-        public Rect textureRect => m_Rect;
-        /// <summary>The pivot in pixels from the rect's bottom-left corner.</summary>
-        public Vector2 pivot => m_Pivot;
-        public float pixelsPerUnit => m_PixelsPerUnit;
-        public Vector4 border => default;
 
         /// <summary>The local box in world units, around the pivot.</summary>
         public Bounds bounds
@@ -288,10 +217,7 @@ namespace UnityEngine
         public static Color color = Color.white;
         public static Matrix4x4 matrix = Matrix4x4.identity;
         public static void DrawLine(Vector3 from, Vector3 to) { }
-        public static void DrawRay(Vector3 from, Vector3 direction) { }
         public static void DrawCube(Vector3 center, Vector3 size) { }
         public static void DrawWireCube(Vector3 center, Vector3 size) { }
-        public static void DrawSphere(Vector3 center, float radius) { }
-        public static void DrawWireSphere(Vector3 center, float radius) { }
     }
 }
