@@ -20,7 +20,7 @@ namespace Tests
             using var play = new Play();
             // the motel's first level played; its second is the block-slide puzzle
             Play.Find<CacheSceneLevels>("cachedSceneLevels").OnGameModeComplete("motel", play.ProfileFolder);
-            play.Run("click startButton\nwait 3\nclick DialogHelp(Clone)/exitButton\nwait 1\nclick motel/playButton\nwait 2");
+            play.ToMap().Run("click motel/playButton\nwait 2");
             Assert.Contains("titleText \"Block Slide\"", play.Screen);
             var view = Play.Find<RoadTrip2017.Views.BlockSlide>("blockSlideView");
             for (var i = 0; i < 10 && !view.LightImage.gameObject.activeSelf; i++)

@@ -14,7 +14,7 @@ namespace Tests
         [Fact]
         public void FindingTheListedItemsCompletesTheSceneSavesTheFindsAndAdvancesTheLevel()
         {
-            using var play = ToMap(new Play());
+            using var play = new Play().ToMap();
             play.Run("click diner/playButton\nwait 2");
             Assert.DoesNotContain("[map]", play.Screen);
             Assert.Contains("itemsLeftCountLabel \"04\"", play.Screen);
@@ -84,7 +84,7 @@ namespace Tests
         [Fact]
         public void HintShowsAListedItemAndRefillsPauseStopsTheClockOptionsRelabelsAndMapLeaves()
         {
-            using var play = ToMap(new Play());
+            using var play = new Play().ToMap();
             play.Run("click diner/playButton\nwait 2\nclick hintButton");
             Assert.Single(Listed(), word => GameHost.FindAll(word).Count == 2);
             Assert.Contains("hintImage fill 0", play.Screen);
@@ -114,13 +114,6 @@ namespace Tests
             Assert.DoesNotContain("[diner]", play.Screen);
         }
 
-        /// <summary>From the landing screen to the map, past the help it shows on launch.</summary>
-        internal static Play ToMap(Play play)
-        {
-            play.Run("click startButton\nwait 3\nclick DialogHelp(Clone)/exitButton\nwait 1");
-            return play;
-        }
-
         /// <summary>A player back on the map, with cheats on and the scenes' levels as given.</summary>
         internal static Play Returning(params (string scene, int level)[] levels)
         {
@@ -136,7 +129,7 @@ namespace Tests
             var play = new Play(data, boot: false);
             PlayerPrefs.SetInt("cheats.enabled", 1);
             play.Run("wait 4");
-            return ToMap(play);
+            return play.ToMap();
         }
 
         /// <summary>The words of the list not crossed out.</summary>

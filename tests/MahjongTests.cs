@@ -109,7 +109,7 @@ namespace Tests
         private static Play StartMuseum()
         {
             var play = new Play();
-            play.Run("click startButton\nwait 2\nclick exitButton\nwait 1\nclick museum/playButton\nwait 2");
+            play.ToMap().Run("click museum/playButton\nwait 2");
             return play;
         }
 

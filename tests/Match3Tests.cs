@@ -22,9 +22,7 @@ namespace Tests
             var levels = Play.Find<CacheSceneLevels>("cachedSceneLevels");
             levels.OnGameModeComplete("diner", play.ProfileFolder);
             levels.OnGameModeComplete("diner", play.ProfileFolder);
-            var gameManager = Play.Find<GameManager>("gameManager");
-            gameManager.LoadMap("map", () => gameManager.UnloadMap("landing"));
-            play.Run("wait 2");
+            play.ToMap();
             UnityEngine.Random.InitState(1);
             play.Run("click diner/playButton\nwait 3");
             var screen = play.Screen;

@@ -34,6 +34,13 @@ namespace Tests
 
         public string Screen => Game.Screen();
 
+        /// <summary>From the landing screen to the map by its Start button, past the help it shows on launch.</summary>
+        public Play ToMap()
+        {
+            Run("click startButton\nwait 3\nclick DialogHelp(Clone)/exitButton\nwait 1");
+            return this;
+        }
+
         public static T Find<T>(string name) where T : Component =>
             GameHost.FindAll(name).Select(g => g.GetComponent<T>()).First(c => c != null);
 

@@ -13,7 +13,7 @@ namespace Tests
         {
             // the museum's first level is the Mahjong puzzle
             using var play = new Play();
-            play.Run("click startButton\nwait 2\nclick exitButton\nwait 1\nclick museum/playButton\nwait 2");
+            play.ToMap().Run("click museum/playButton\nwait 2");
             Assert.Contains("skipButton [button, not interactable]", play.Screen);
 
             play.Run("wait 30\nclick skipButton\nwait 1");
@@ -37,7 +37,8 @@ namespace Tests
         {
             using var play = new Play(boot: false);
             PlayerPrefs.SetInt("cheats.enabled", 1);
-            play.Run("wait 4\nclick startButton\nwait 2\nclick exitButton\nwait 1\nkey B\nwait 1\nclick bonusButton\nwait 2");
+            play.Run("wait 4");
+            play.ToMap().Run("key B\nwait 1\nclick bonusButton\nwait 2");
             Assert.Equal(2, Regex.Matches(play.Screen, "puzzleName \"Match 3\"").Count);
             Assert.DoesNotContain("played", play.Screen);
 

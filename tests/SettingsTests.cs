@@ -19,7 +19,7 @@ namespace Tests
         private static Play ToSettings()
         {
             var play = new Play();
-            play.Run("click startButton\nwait 3\nclick DialogHelp(Clone)/exitButton\nwait 1\nclick optionsButton\nwait 1");
+            play.ToMap().Run("click optionsButton\nwait 1");
             return play;
         }
 
