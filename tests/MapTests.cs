@@ -117,6 +117,28 @@ namespace Tests
             Assert.False(Asks(false));
         }
 
+        [Fact]
+        public void RateUsDayRuleCarriesOverARelaunch()
+        {
+            string data;
+            using (var first = new Play().ToMap())
+            {
+                data = first.Data;
+                PlayerPrefs.SetInt("rateus.launches", 5);
+                PlayerPrefs.SetString("rateus.date", DateTime.Now.AddDays(-4).ToString("o"));
+            }
+
+            // four days back: the next launch asks; Later keeps it two days back, short of the three
+            using (var second = ToMap(new Play(data)))
+            {
+                Assert.Contains("DialogRateUs", second.Screen);
+                second.Run("click laterButton\nwait 1");
+            }
+            using var third = ToMap(new Play(data));
+            Assert.DoesNotContain("DialogRateUs", third.Screen);
+            Assert.Contains("rejected by 2 < minDays 3", third.Game.Log);
+        }
+
         /// <summary>From the landing screen to the map, by its Start button; the help is up on a first launch.</summary>
         private static Play ToMap(Play play, string before = "")
         {

@@ -89,7 +89,8 @@ namespace UnityEngine
                 {
                     loadedFrom = FileName;
                     values = File.Exists(FileName)
-                        ? JsonConvert.DeserializeObject<Dictionary<string, object>>(File.ReadAllText(FileName))
+                        ? JsonConvert.DeserializeObject<Dictionary<string, object>>(File.ReadAllText(FileName),
+                            new JsonSerializerSettings { DateParseHandling = DateParseHandling.None })
                         : new Dictionary<string, object>();
                 }
                 return values;
