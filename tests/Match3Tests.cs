@@ -27,17 +27,18 @@ namespace Tests
             play.Run("click diner/playButton\nwait 3");
             var screen = play.Screen;
             Assert.Contains("titleText \"Match 3\"", screen);
-            Assert.Contains("goalText \"Score 150 points in 3 moves\"", screen);
-            Assert.Contains("targetCounter \"150\"", screen);
+            Assert.Contains("goalText \"Score 200 points in 3 moves\"", screen);
+            Assert.Contains("targetCounter \"200\"", screen);
             Assert.Contains("movesCounter \"3\"", screen);
             play.Run("wait 5");
             Assert.Matches(@"hint[HV]\(Clone\)", play.Screen);
 
-            play.Run("drag tire R1 C2\nwait 2");
+            // four maps in the top row make a power-up; two plain matches then reach the goal
+            play.Run("drag cup#10 R4 C2\nwait 2");
             Assert.Contains("movesCounter \"2\"", play.Screen);
-            Assert.Contains("scoreCounter \"50\"", play.Screen);
-            play.Run("drag map R1 C4\nwait 2\ndrag key R1 C3\nwait 3");
-            Assert.Contains("scoreCounter \"150\"", play.Screen);
+            Assert.Contains("scoreCounter \"100\"", play.Screen);
+            play.Run("drag tire R1 C2\nwait 2\ndrag map R1 C4\nwait 3");
+            Assert.Contains("scoreCounter \"200\"", play.Screen);
             Assert.Contains("DialogPuzzleComplete(Clone)", play.Screen);
 
             play.Run("click homeButton\nwait 2");
@@ -100,10 +101,11 @@ namespace Tests
         }
 
         [Fact]
-        public void RunningOutOfMovesBelowTheTargetOpensNoMoreMovesThenBackToTheMap()
+        public void ThreePlainMatchesFallShortOfTheGoalOpenOutOfMovesThenBackToTheMap()
         {
-            using var play = Open(Layout(". t . . . . . / t c t s s k s", moves: 1));
-            play.Run("drag cup R1 C1\nwait 3");
+            using var play = Open("match3_1");
+            play.Run("drag tire R1 C2\nwait 2\ndrag map R1 C4\nwait 2\ndrag key R1 C3\nwait 3");
+            Assert.Contains("scoreCounter \"150\"", play.Screen);
             Assert.Contains("movesCounter \"0\"", play.Screen);
             Assert.Contains("title \"Out of moves!\"", play.Screen);
             Assert.DoesNotContain("DialogPuzzleComplete(Clone)", play.Screen);
@@ -137,9 +139,9 @@ namespace Tests
         /// <summary>
         /// A layout asset of these rows (top row first, split by '/'; t c m k s tiles or '.'; after a letter '#' a
         /// barrier, '~' an oil slick, a digit its power-up), laid out from the top row, with the score goal of 1000 in
-        /// those moves; with dropIn, drops above each column fill the board at the start.
+        /// five moves; with dropIn, drops above each column fill the board at the start.
         /// </summary>
-        private static string Layout(string rows, int moves = 5, bool dropIn = false)
+        private static string Layout(string rows, bool dropIn = false)
         {
             var cells = rows.Split('/').Select(r => r.Trim().Split(' ')).ToArray();
             int n = cells.Length, m = cells[0].Length;
@@ -150,7 +152,7 @@ namespace Tests
                     $"\"matchType\":{(x.s.Length > 1 && char.IsDigit(x.s[1]) ? x.s[1] - '0' : 0)}}}");
             var drops = Enumerable.Range(0, dropIn ? m : 0).Select(c => $"{{\"row\":{n},\"col\":{c}}}");
             var json = $"{{\"gridLayout\":[{string.Join(",", grid)}],\"boardLayout\":[{string.Join(",", tiles)}]," +
-                $"\"dropsLayout\":[{string.Join(",", drops)}],\"tileTypes\":[\"tire\",\"cup\",\"map\"],\"numMoves\":{moves}," +
+                $"\"dropsLayout\":[{string.Join(",", drops)}],\"tileTypes\":[\"tire\",\"cup\",\"map\"],\"numMoves\":5," +
                 $"\"animateDropIn\":{(dropIn ? "true" : "false")}," +
                 $"\"targetScore\":1000,\"maxRows\":{n},\"maxCols\":{m},\"goal\":{{\"$type\":\"MinScoreInNumMovesGoal\"," +
                 "\"goalTerm\":\"MATCH3_GOAL_SCORE\",\"targetLabelTerm\":\"MATCH3_TARGET_SCORE\"}}";
