@@ -1,5 +1,5 @@
-// One run of the game, as the player runs it: the host's commands (frames, wait, click, drag, key, slider, type,
-// screen, quit) drive the frame loop and the input; the log goes to a writer and is kept for reading back.
+// One run of the game, as the player runs it: the host's commands (frames, wait, click, drag, touch, key, slider,
+// type, screen, quit) drive the frame loop and the input; the log goes to a writer and is kept for reading back.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -53,6 +53,7 @@ namespace Host
                 case "wait": Frames((int)Math.Ceiling(float.Parse(arg, CultureInfo.InvariantCulture) / PlayerLoop.FrameTime)); return "";
                 case "click": return Click(arg);
                 case "drag": var names = TwoNames(arg); return Drag(names.Item1, names.Item2);
+                case "touch": return Touch(arg);
                 case "key": Input.PressKey((KeyCode)Enum.Parse(typeof(KeyCode), arg, true)); Frames(1); return "";
                 case "slider": return Slide(arg);
                 case "type": return Type(arg);
@@ -181,6 +182,35 @@ namespace Host
             return "";
         }
 
+        /// <summary>
+        /// One or two fingers, each "X,Y X,Y" (screen pixels, from and to): down together, moved over 5 frames, lifted.
+        /// </summary>
+        private string Touch(string arg)
+        {
+            var points = arg.Split(' ', StringSplitOptions.RemoveEmptyEntries).Select(p => p.Split(','))
+                .Select(p => new Vector2(float.Parse(p[0], CultureInfo.InvariantCulture), float.Parse(p[1], CultureInfo.InvariantCulture))).ToArray();
+            if (points.Length != 2 && points.Length != 4) return "unknown command: touch " + arg + "\n";
+            var fingers = Enumerable.Range(0, points.Length / 2)
+                .Select(f => new UnityEngine.Touch { position = points[2 * f], phase = TouchPhase.Began }).ToArray();
+            Input.SetTouches(fingers);
+            Frames(1);
+            const int steps = 5;
+            for (var i = 1; i <= steps; i++)
+            {
+                for (var f = 0; f < fingers.Length; f++)
+                {
+                    Vector2 at = Vector3.Lerp(points[2 * f], points[2 * f + 1], i / (float)steps);
+                    fingers[f] = new UnityEngine.Touch { position = at, deltaPosition = at - fingers[f].position, phase = TouchPhase.Moved };
+                }
+                Input.SetTouches(fingers);
+                Frames(1);
+            }
+            for (var f = 0; f < fingers.Length; f++) fingers[f].phase = TouchPhase.Ended;
+            Input.SetTouches(fingers);
+            Frames(1);
+            return "";
+        }
+
         private string Slide(string arg)
         {
             var i = arg.LastIndexOf(' ');
@@ -223,7 +253,7 @@ namespace Host
             foreach (var h in go.GetComponents<T>()) handle(h);
         }
 
-        /// <summary>Each loaded scene's active objects, with their texts, images' fill, toggles, sliders and buttons.</summary>
+        /// <summary>Each loaded scene's active objects, with their texts, images' fill, toggles, sliders, buttons and the main camera.</summary>
         public string Screen()
         {
             var sb = new StringBuilder();
@@ -250,6 +280,10 @@ namespace Host
                     case Button button: parts.Add(button.IsInteractable() ? "[button]" : "[button, not interactable]"); break;
                     case Toggle toggle: parts.Add(toggle.isOn ? "[on]" : "[off]"); break;
                     case Slider slider: parts.Add("slider " + slider.value.ToString("0.##", CultureInfo.InvariantCulture)); break;
+                    case Camera camera when camera == Camera.main:
+                        var p = camera.transform.position;
+                        parts.Add(string.Format(CultureInfo.InvariantCulture, "size {0:0.##} at ({1:0.##}, {2:0.##}, {3:0.##})", camera.orthographicSize, p.x, p.y, p.z));
+                        break;
                 }
             }
             sb.Append(new string(' ', depth * 2)).AppendLine(string.Join(" ", parts));

@@ -1,4 +1,4 @@
-// The hidden-object scene: finding the listed items to scene complete, the modes' item labels, hint and pause.
+// The hidden-object scene: finding the listed items to scene complete, the modes' item labels, hint, pause and pinch zoom.
 using System.IO;
 using System.Linq;
 using Host;
@@ -112,6 +112,22 @@ namespace Tests
             play.Run("click mapButton\nwait 2");
             Assert.Contains("[map]", play.Screen);
             Assert.DoesNotContain("[diner]", play.Screen);
+        }
+
+        [Fact]
+        public void TwoFingersZoomInAndOneFingerPansTheCameraWhichEasesBackInsideTheScene()
+        {
+            using var play = new Play().ToMap();
+            play.Run("click diner/playButton\nwait 2");
+            Assert.Contains("Main Camera size 7.2 at (0, 0, -10)", play.Screen);
+
+            // the spread zooms in as far as it goes; a drag left past the scene's right edge eases back to it
+            play.Run("touch 960,540 860,540 960,540 1060,540");
+            Assert.Contains("Main Camera size 3.5 at (0, 0, -10)", play.Screen);
+            play.Run("touch 1800,540 100,540");
+            Assert.True(Camera.main.transform.position.x > 10);
+            play.Run("wait 2");
+            Assert.Contains("Main Camera size 3.5 at (6.58, 0, -10)", play.Screen);
         }
 
         /// <summary>A player back on the map, with cheats on and the scenes' levels as given.</summary>

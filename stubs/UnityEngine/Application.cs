@@ -168,7 +168,7 @@ namespace UnityEngine
         F6 = 287, F7 = 288
     }
 
-    public enum TouchPhase { Began, Moved, Stationary }
+    public enum TouchPhase { Began, Moved, Stationary, Ended }
 
     public struct Touch
     {
@@ -197,6 +197,13 @@ namespace UnityEngine
         {
             mousePosition = position;
             if (down) buttonsDown.Add(button);
+        }
+        /// <summary>The fingers on the screen for the next frame; the mouse follows the first, as on a phone.</summary>
+        public static void SetTouches(params Touch[] touches)
+        {
+            touchList.Clear();
+            touchList.AddRange(touches);
+            if (touches.Length > 0) mousePosition = touches[0].position;
         }
 
         internal static void EndFrame()
