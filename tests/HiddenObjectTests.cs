@@ -112,6 +112,7 @@ namespace Tests
             play.Run("click mapButton\nwait 2");
             Assert.Contains("[map]", play.Screen);
             Assert.DoesNotContain("[diner]", play.Screen);
+            Assert.DoesNotContain("HudPause", play.Screen);
         }
 
         [Fact]

@@ -61,23 +61,44 @@ namespace Host
             var sfx = ((SfxPlayer)audio.Get("sfxPlayer")).Set("audioMixer", mixer);
             foreach (var sound in Sounds) new GameObject(sound, typeof(AudioSource)).transform.SetParent(sfx.transform, false);
 
-            var ui = Add<UserInterfaceInstaller>(context.transform, "UserInterfaceInstaller", "scoreFloatPrefab");
-            var views = (ViewManager)ui.Get("viewManager");
-            views.gameObject.AddComponent<Canvas>();
-            var scores = (ScoreFloatManager)ui.Get("scoreFloatManager");
-            scores.Set("canvas", views.GetComponent<Canvas>());
-            ((ScoreFloat)scores.Get("scoreFloatPrefab")).Set("floatDistance", 50f).Set("duration", 1f).Set("minFontSize", 24f);
-            ((ScoreFloat)scores.Get("scoreFloatPrefab")).gameObject.AddComponent<RectTransform>();
-
-            context.Installers.AddRange(new MonoInstaller[] { installer, audio, ui });
+            context.Installers.AddRange(new MonoInstaller[] { installer, audio });
+            UserInterface(context, true);
 
             var hockeyApp = Root<HockeyAppLoader>("HockeyAppLoader");
             hockeyApp.Set("hockeyAppPrefab", Prefabs.Create("HockeyApp"));
         }
 
-        /// <summary>The landing view and its controller on one object, with the select-player dialog.</summary>
+        /// <summary>
+        /// A scene's own user-interface installer on its context: the view manager (on a canvas) that its views load
+        /// under, and with scoreFloats the score pop-ups, so what the scene loads goes when it unloads.
+        /// </summary>
+        private static void UserInterface(SceneContext context, bool scoreFloats)
+        {
+            var ui = Add<UserInterfaceInstaller>(context.transform, "UserInterfaceInstaller", "scoreFloatPrefab");
+            var views = (ViewManager)ui.Get("viewManager");
+            views.gameObject.AddComponent<Canvas>();
+            var scores = (ScoreFloatManager)ui.Get("scoreFloatManager");
+            if (scoreFloats)
+            {
+                scores.Set("canvas", views.GetComponent<Canvas>());
+                ((ScoreFloat)scores.Get("scoreFloatPrefab")).Set("floatDistance", 50f).Set("duration", 1f).Set("minFontSize", 24f);
+                ((ScoreFloat)scores.Get("scoreFloatPrefab")).gameObject.AddComponent<RectTransform>();
+            }
+            else
+            {
+                Object.DestroyImmediate(scores.gameObject);
+                ui.Set("scoreFloatManager", null);
+            }
+            context.Installers.Add(ui);
+        }
+
+        /// <summary>A scene's own context, with its user-interface installer.</summary>
+        private static void SceneViews(bool scoreFloats = false) => UserInterface(Root<SceneContext>("SceneContext"), scoreFloats);
+
+        /// <summary>The landing view and its controller on one object, with the select-player dialog; its own views.</summary>
         private static void Landing(Scene scene)
         {
+            SceneViews();
             var view = Root<Landing>("Landing");
             view.gameObject.AddComponent<Canvas>();
             Label(view.StartButton, "START");

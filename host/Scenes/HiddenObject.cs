@@ -94,6 +94,7 @@ namespace Host
 
         private static void HiddenObjectScene(string name, string[] items, string hidden)
         {
+            SceneViews(true);
             var camera = Root<Camera>("Main Camera");
             camera.tag = "MainCamera";
             camera.orthographicSize = 8;

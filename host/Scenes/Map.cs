@@ -26,6 +26,7 @@ namespace Host
 
         private static void MapScene(UnityEngine.SceneManagement.Scene scene)
         {
+            SceneViews();
             var map = Root<Controllers.Map>("Map");
             map.gameObject.AddComponent<Canvas>();
             map.Set("mapInfos", SceneNames.Select(name => new MapInfo().Set("name", name).Set("textId", name.ToUpper())).ToList());

@@ -38,6 +38,7 @@ namespace Host
         /// </summary>
         public static T PuzzleScene<T>(string name, params string[] prefabFields) where T : Controllers.MiniGameBase
         {
+            SceneViews(true);
             var controller = Root<T>(name, prefabFields);
             controller.Set("skipDuration", 30f).Set("fadeInDuration", 0.5f).Set("fadeOutDuration", 0.5f);
 
@@ -94,6 +95,7 @@ namespace Host
 
         private static void BonusMap(UnityEngine.SceneManagement.Scene scene)
         {
+            SceneViews();
             var bonusMap = Root<Controllers.BonusMap>("BonusMap");
             bonusMap.Set("maxContainerSize", 6).Set("padding", new RectOffset()).Set("cellSize", new Vector2(200, 200))
                 .Set("spacing", new Vector2(20, 20)).Set("constraint", GridLayoutGroup.Constraint.FixedRowCount);
