@@ -121,6 +121,33 @@ namespace Tests
         }
 
         [Fact]
+        public void PlayedWellPastAMinuteTheBoardSaysNoMoreMatchesOnlyWithNoMoveLeft()
+        {
+            // thirty moves, each once the board has been full and still for ten frames, and 3 s or more after the last
+            using var play = Open(Layout(string.Join(" / ", Enumerable.Repeat(". . . . . .", 6)), moves: 30, dropIn: true));
+            var start = Time.time;
+            int shown = 0, still = 0;
+            for (var move = 0; move < 30; move++)
+            {
+                var from = Time.time;
+                for (var i = 0; i < 300 && (still < 10 || Time.time - from < 3); i++)
+                {
+                    play.Run("frames 1");
+                    still = Tiles().Count(t => !t.IsMoving && !t.IsClearing) < 36 ? 0 : still + 1;
+                    // "No more matches!" (the game logs it as it opens) only on a board where no swap makes a match
+                    var n = play.Game.Log.Split("NO MORE MATCHES").Length - 1;
+                    if (n > shown) Assert.Null(Swap());
+                    shown = n;
+                }
+                var (a, b) = Swap().Value;
+                play.Run($"drag {a.name}#{GameHost.FindAll(a.name).IndexOf(a.gameObject) + 1} R{b.Row} C{b.Col}");
+            }
+            play.Run("wait 2");
+            Assert.True(Time.time - start > 90);
+            Assert.Contains("movesCounter \"0\"", play.Screen);
+        }
+
+        [Fact]
         public void CheatCCompletesThePuzzle()
         {
             using var play = new Play(boot: false);
@@ -178,8 +205,11 @@ namespace Tests
             play.Run("wait 2");
         }
 
-        private static IEnumerable<BoardTile> Tiles() => GameHost.FindAll("board").Single().GetComponentsInChildren<BoardTile>()
-            .Where(t => Play.Find<Board>("board").GetTileAt(t.Row, t.Col) == t);
+        private static IEnumerable<BoardTile> Tiles()
+        {
+            var board = Play.Find<Board>("board");
+            return board.GetComponentsInChildren<BoardTile>().Where(t => board.GetTileAt(t.Row, t.Col) == t);
+        }
 
         /// <summary>The board, top row first: each cell's first letter of its type ('.' none), '#' or '~' if locked.</summary>
         private static string Board()
@@ -188,6 +218,22 @@ namespace Tests
             var grid = Play.Find<RoadTrip2017.MiniGames.Match3.Grid>("grid");
             return string.Join("\n", Enumerable.Range(0, grid.MaxRows).Reverse().Select(r => string.Join(" ", Enumerable.Range(0, grid.MaxCols)
                 .Select(c => board.GetTileAt(r, c) is BoardTile t ? t.name.Substring(0, 1) + (t.LockTile is BarrierLockTile ? "#" : t.IsLocked ? "~" : "") : "."))));
+        }
+
+        /// <summary>Two neighbours, neither locked nor clearing, whose swap makes a match; null if there are none.</summary>
+        private static (BoardTile, BoardTile)? Swap()
+        {
+            var board = Play.Find<Board>("board");
+            var tiles = Tiles().Where(t => !t.IsLocked && !t.IsClearing).ToList();
+            foreach (var a in tiles)
+            {
+                foreach (var b in tiles.Where(a.GetIsAdjacent))
+                {
+                    board.GetMatches(a, b.Row, b.Col, out var match);
+                    if (match != MatchType.None) return (a, b);
+                }
+            }
+            return null;
         }
 
         private static void Until(Play play, Func<bool> done)

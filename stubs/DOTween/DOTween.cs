@@ -2,8 +2,9 @@
 // the tween starts, after its delay) to an end value over a duration, through an ease (Penner formulas),
 // with delays, loops (Restart, Yoyo), callbacks, and Sequences (Append, Insert, Join, AppendInterval,
 // AppendCallback) that drive nested tweens on one timeline. Tweens play on creation, on scaled time; the frame
-// loop calls DOTween.Step once a frame. As in DOTween's safe mode, a tween whose target was destroyed is
-// killed, and an exception in a callback is logged as a warning.
+// loop calls DOTween.Step once a frame, in Update (before coroutines), as DOTween's own component does. As in
+// DOTween's safe mode, a tween whose target was destroyed is killed, and an exception in a callback is logged as a
+// warning.
 using System;
 using System.Collections;
 using System.Collections.Generic;

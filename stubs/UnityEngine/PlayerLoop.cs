@@ -1,7 +1,8 @@
 // Stand-in for Unity's player loop: a fixed frame time; each frame, in Unity's order, Start of new behaviours,
-// FixedUpdate, mouse events, Update, coroutines, Invoke, tweens, animation and particles, LateUpdate, end-of-frame
-// coroutines, then deferred destroys. Messages (Awake, OnEnable, Update, ...) are found by name, public or not, as
-// Unity does.
+// FixedUpdate, mouse events, Update with DOTween's tweens, coroutines, Invoke, animation and particles, LateUpdate,
+// end-of-frame coroutines, then deferred destroys. Coroutines due in one pass resume in the order they fell due, and
+// one that waits on another resumes the moment that one ends. Messages (Awake, OnEnable, Update, ...) are found by
+// name, public or not, as Unity does.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -21,6 +22,8 @@ namespace UnityEngine
         private static List<Coroutine> running = new List<Coroutine>();
         private static List<Invocation> invocations = new List<Invocation>();
         private static List<(Object target, float at)> destroyQueue = new List<(Object, float)>();
+        /// <summary>Counts the waits of coroutines, so that those due at one time resume in the order they began.</summary>
+        private static long waits;
 
         /// <summary>Set by Application.Quit; the host ends when it sees it.</summary>
         public static bool QuitRequested { get; internal set; }
@@ -49,6 +52,7 @@ namespace UnityEngine
             ResumeCoroutines(co => co.waitingFor is WaitForFixedUpdate);
             SendMouseEvents.Step();
             foreach (var mb in behaviours) SendIfRunning(mb, "Update");
+            DG.Tweening.DOTween.Step(Time.deltaTime);
             ResumeCoroutines(Ready);
             foreach (var inv in invocations.Where(i => i.at <= Time.time).ToArray())
             {
@@ -56,7 +60,6 @@ namespace UnityEngine
                 if (inv.repeat > 0) inv.at += inv.repeat; else invocations.Remove(inv);
                 Messages.Send(inv.target, inv.method);
             }
-            DG.Tweening.DOTween.Step(Time.deltaTime);
             Animator.StepAll(Time.deltaTime);
             ParticleSystem.StepAll(Time.deltaTime);
             foreach (var mb in Running()) SendIfRunning(mb, "LateUpdate");
@@ -82,7 +85,7 @@ namespace UnityEngine
         {
             switch (co.waitingFor)
             {
-                case WaitForSeconds _: return Time.time >= co.resumeAt;
+                case WaitForSeconds _: return Time.time >= co.dueAt;
                 case WaitForEndOfFrame _: return false;
                 case WaitForFixedUpdate _: return false;
                 case Coroutine c: return c.done;
@@ -91,23 +94,41 @@ namespace UnityEngine
             }
         }
 
+        /// <summary>Resumes the coroutines that are ready as this pass begins, in the order they fell due. A wait begun
+        /// in this frame lasts into the next, but one for the end of this frame.</summary>
         private static void ResumeCoroutines(Func<Coroutine, bool> ready)
         {
-            foreach (var co in running.ToArray())
+            running.RemoveAll(co => co.done || co.owner.destroyed);
+            var due = running
+                .Where(co => (co.waitFrame < Time.frameCount || co.waitingFor is WaitForEndOfFrame) && ready(co))
+                .OrderBy(co => co.dueAt).ThenBy(co => co.wait).Select(co => (co, co.wait)).ToArray();
+            foreach (var (co, wait) in due)
             {
-                if (co.done || co.owner.destroyed) { running.Remove(co); continue; }
-                if (co.startedFrame == Time.frameCount && !(co.waitingFor is WaitForEndOfFrame)) continue;
-                if (!ready(co)) continue;
-                co.Advance();
-                if (co.done) running.Remove(co);
+                if (!co.done && !co.owner.destroyed && co.wait == wait) co.Advance();
             }
         }
 
         internal static void StartCoroutine(Coroutine co)
         {
-            co.startedFrame = Time.frameCount;
             co.Advance();
             if (!co.done) running.Add(co);
+        }
+
+        /// <summary>A coroutine begins to wait on what it yielded: due now, or when its seconds are up.</summary>
+        internal static void BeginWait(Coroutine co)
+        {
+            co.wait = ++waits;
+            co.waitFrame = Time.frameCount;
+            co.dueAt = co.waitingFor is WaitForSeconds w ? Time.time + w.seconds : Time.time;
+        }
+
+        /// <summary>A coroutine ran to its end: those that wait on it resume at once.</summary>
+        internal static void Ended(Coroutine co)
+        {
+            foreach (var waiter in running.Where(w => w.waitingFor == co).OrderBy(w => w.wait).ToArray())
+            {
+                if (!waiter.done && !waiter.owner.destroyed && waiter.waitingFor == co) waiter.Advance();
+            }
         }
 
         internal static void StopCoroutines(MonoBehaviour mb)
@@ -136,6 +157,7 @@ namespace UnityEngine
             running = new List<Coroutine>();
             invocations = new List<Invocation>();
             destroyQueue = new List<(Object, float)>();
+            waits = 0;
             QuitRequested = false;
             deferAwake = 0;
             Time.Reset();
@@ -250,8 +272,10 @@ namespace UnityEngine
         private readonly Stack<IEnumerator> stack = new Stack<IEnumerator>();
         internal object waitingFor;
         internal bool done;
-        internal int startedFrame;
-        internal float resumeAt;
+        /// <summary>The current wait: its number, the frame it began in, and when it falls due.</summary>
+        internal long wait;
+        internal int waitFrame;
+        internal float dueAt;
 
         internal Coroutine(MonoBehaviour owner, IEnumerator routine)
         {
@@ -280,11 +304,14 @@ namespace UnityEngine
                 if (!moved) { stack.Pop(); continue; }
                 var y = top.Current;
                 if (y is IEnumerator nested) { stack.Push(nested); continue; }
-                if (y is WaitForSeconds w) resumeAt = Time.time + w.seconds;
+                if (y is Coroutine c && c.done) continue;
                 waitingFor = y;
+                PlayerLoop.BeginWait(this);
                 return;
             }
+            if (done) return;
             Stop();
+            PlayerLoop.Ended(this);
         }
 
         internal void Stop()
