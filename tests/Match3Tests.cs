@@ -166,9 +166,9 @@ namespace Tests
         /// <summary>
         /// A layout asset of these rows (top row first, split by '/'; t c m k s tiles or '.'; after a letter '#' a
         /// barrier, '~' an oil slick, a digit its power-up), laid out from the top row, with the score goal of 1000 in
-        /// five moves; with dropIn, drops above each column fill the board at the start.
+        /// those moves; with dropIn, drops above each column fill the board at the start.
         /// </summary>
-        private static string Layout(string rows, bool dropIn = false)
+        private static string Layout(string rows, int moves = 5, bool dropIn = false)
         {
             var cells = rows.Split('/').Select(r => r.Trim().Split(' ')).ToArray();
             int n = cells.Length, m = cells[0].Length;
@@ -179,7 +179,7 @@ namespace Tests
                     $"\"matchType\":{(x.s.Length > 1 && char.IsDigit(x.s[1]) ? x.s[1] - '0' : 0)}}}");
             var drops = Enumerable.Range(0, dropIn ? m : 0).Select(c => $"{{\"row\":{n},\"col\":{c}}}");
             var json = $"{{\"gridLayout\":[{string.Join(",", grid)}],\"boardLayout\":[{string.Join(",", tiles)}]," +
-                $"\"dropsLayout\":[{string.Join(",", drops)}],\"tileTypes\":[\"tire\",\"cup\",\"map\"],\"numMoves\":5," +
+                $"\"dropsLayout\":[{string.Join(",", drops)}],\"tileTypes\":[\"tire\",\"cup\",\"map\"],\"numMoves\":{moves}," +
                 $"\"animateDropIn\":{(dropIn ? "true" : "false")}," +
                 $"\"targetScore\":1000,\"maxRows\":{n},\"maxCols\":{m},\"goal\":{{\"$type\":\"MinScoreInNumMovesGoal\"," +
                 "\"goalTerm\":\"MATCH3_GOAL_SCORE\",\"targetLabelTerm\":\"MATCH3_TARGET_SCORE\"}}";
