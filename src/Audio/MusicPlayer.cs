@@ -50,14 +50,20 @@ namespace RoadTrip2017.Audio
 		}
 
 		/// <summary>
-		/// An unknown id is ignored. With a duration above zero, the track starts silent and fades
-		/// up to maxVolume; otherwise its current volume is kept.
+		/// An unknown id is ignored. A different track that is playing is stopped. With a duration
+		/// above zero, the track starts silent and fades up to maxVolume; otherwise its current
+		/// volume is kept.
 		/// </summary>
 		public void Play(string musicId, float duration = 0.0f)
 		{
 			if (!audioSources.ContainsKey(musicId))
 			{
 				return;
+			}
+
+			if (audioSource != null && audioSource != audioSources[musicId])
+			{
+				audioSource.Stop();
 			}
 
 			audioSource = audioSources[musicId];
@@ -67,6 +73,8 @@ namespace RoadTrip2017.Audio
 				log.LogFormat(LogType.Warning, "{0} already playing!", musicId);
 			}
 
+			// Kills a fade left from a cross-fade, whose completion would stop this track.
+			audioSource.DOKill();
 			audioSource.Play();
 
 			if (duration > 0.0f)
@@ -102,6 +110,7 @@ namespace RoadTrip2017.Audio
 			newAudioSource.Play();
 			// Killing running tweens first stops an earlier fade from fighting this one.
 			newAudioSource.DOKill();
+			newAudioSource.volume = 0.0f;
 			newAudioSource.DOFade(maxVolume, crossFadeTime);
 			oldAudioSource.DOKill();
 			// The old track keeps playing until its fade-out completes.
