@@ -1,6 +1,8 @@
 using System.IO;
+using System.Linq;
 using System.Text.RegularExpressions;
 using RoadTrip2017.Game;
+using RoadTrip2017.MiniGames.Mahjong;
 using UnityEngine;
 using Xunit;
 
@@ -54,6 +56,21 @@ namespace Tests
             Assert.Contains("[map]", play.Screen);
             Assert.DoesNotContain("[bonusMap]", play.Screen);
             Assert.DoesNotContain("Exception", play.Game.Log);
+        }
+
+        [Fact]
+        public void APuzzleWhoseNameHoldsAssetLoadsItsOwnLayout()
+        {
+            // only the ".asset" extension is stripped from the level's path, not "asset" in "basset"
+            var layout = ScriptableObject.CreateInstance<TileLayout>();
+            layout.Save(Enumerable.Range(0, 4).Select(i => new TilePosition { Col = i * 2 }).ToList());
+            layout.TileSetTypes.Add(TileSetType.Circle);
+            layout.PairIndices.AddRange(new[] { 0, 1, 2, 3 });
+            Resources.Register("Puzzles/Mahjong/basset", layout);
+            using var play = new Play();
+            Play.Find<GameManager>("gameManager").LoadPuzzleMode(PuzzleMode.Mahjong, "Assets/Resources/Puzzles/Mahjong/basset.asset", null);
+            play.Run("wait 2");
+            Assert.Contains("tilesRemaining \"4\"", play.Screen);
         }
     }
 }

@@ -94,6 +94,9 @@ namespace RoadTrip2017.Game
             {
                 if (gameModeType == GameModeType.Scene)
                 {
+                    // A scene level has no puzzle path, so a mini-game in it falls back to the
+                    // scene's own path rather than a puzzle's loaded earlier.
+                    resourcePath = null;
                     Metrics.LevelLoading(sceneName, gameMode);
                     LoadScene(sceneName, onGameModeLoadedAction);
                 }
@@ -259,10 +262,9 @@ namespace RoadTrip2017.Game
 
         public string GetResourcesRelativePath(string fullPath)
         {
-            // Strips the "Assets/Resources/" prefix and the extension for Resources.Load. The dot
-            // is unescaped, so it matches any character followed by "asset". For example,
-            // "Assets/Resources/Lv/A.asset" becomes "Lv/A".
-            return Regex.Replace(fullPath, "Assets\\/Resources\\/|.asset", string.Empty);
+            // Strips the "Assets/Resources/" prefix and the ".asset" extension for Resources.Load.
+            // For example, "Assets/Resources/Lv/A.asset" becomes "Lv/A".
+            return Regex.Replace(fullPath, "Assets\\/Resources\\/|\\.asset", string.Empty);
         }
 
         private void OnSceneUnloaded(UnityEngine.SceneManagement.Scene sceneUnloaded)
