@@ -19,8 +19,8 @@ namespace RoadTrip2017.Game
 		public void Load()
 		{
 			var fileName = GetFileName(playerProfiles.GetPlayerProfileDataPath());
-			// With no file the set keeps its current contents, which may belong to a profile
-			// loaded earlier.
+			// With no file the profile has played none, whatever a profile loaded earlier had.
+			puzzlesPlayed.Clear();
 			if (File.Exists(fileName))
 			{
 				LoadFromJson(fileName);

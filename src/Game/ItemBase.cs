@@ -45,6 +45,7 @@ namespace RoadTrip2017.Game
 
 		public void Reset()
 		{
+			IsFound = false;
 			var cf = GetComponent<_2dxFX_ColorChange>();
 			if (cf != null)
 			{
