@@ -58,7 +58,7 @@ namespace RoadTrip2017
         {
             // Restarts the simulation so the system jumps straight to the given time, including
             // children.
-            this.particleSystem.Simulate(time, true, false);
+            this.particleSystem.Simulate(time, true, true);
         }
 
         private IEnumerator CheckIsAlive(float duration)

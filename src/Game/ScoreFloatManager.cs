@@ -51,11 +51,10 @@ namespace RoadTrip2017.Game
 			var scoreFloat = InstantiatePrefab(position);
 			if (scoreFloat != null)
 			{
-				// The clamp runs before the body text is set, so it measures the width of the
-				// prefab's earlier text.
+				// The body text is set before the clamp, so it measures the width of this text.
+				scoreFloat.SetBody(string.Format("+{0:N0}", score));
 				AdjustPositionToFitOnScreen(scoreFloat.RectTransform, scoreFloat.Body);
-				scoreFloat.SetBody(string.Format("+{0:N0}", score))
-					.Float(true);
+				scoreFloat.Float(true);
 			}
 		}
 
@@ -64,9 +63,9 @@ namespace RoadTrip2017.Game
 			var scoreFloat = InstantiatePrefab(position + speedBonusOffset);
 			if (scoreFloat != null)
 			{
+				scoreFloat.SetBody(string.Format("{0}\n<color=yellow>+{1:N0}</color>", ScriptLocalization.Get("SPEEDBONUS"), speedBonus));
 				AdjustPositionToFitOnScreen(scoreFloat.RectTransform, scoreFloat.Body);
-				scoreFloat.SetBody(string.Format("{0}\n<color=yellow>+{1:N0}</color>", ScriptLocalization.Get("SPEEDBONUS"), speedBonus))
-					.Float(false);
+				scoreFloat.Float(false);
 			}
 		}
 

@@ -82,9 +82,9 @@ namespace RoadTrip2017.Game
 				.Insert(0.0f, clone.DOFade(1.0f, fadeDuration));
 
 			sequence.Append(cloneRectTransform.DOPunchScale(punchScale, punchDuration));
-			// totalTime uses fadeOutDuration, not fadeDuration; the rotate and scale inserts start
-			// from this time.
-			var totalTime = fadeOutDuration + punchDuration;
+			// totalTime is when the move out starts, after the fade and the punch; the rotate and
+			// scale inserts start from this time.
+			var totalTime = fadeDuration + punchDuration;
 			sequence.Append(clone.gameObject.transform.DOMove(position, moveOutDuration));
 			// Starting at totalTime plus moveOut minus rotation makes the rotation end with the
 			// move when the two durations match.
