@@ -3,6 +3,7 @@ using System.IO;
 using System.Linq;
 using Host;
 using Newtonsoft.Json.Linq;
+using RoadTrip2017.Game;
 using RoadTrip2017.Views;
 using UnityEngine;
 using Xunit;
@@ -79,6 +80,28 @@ namespace Tests
             play.Run("key C\nwait 1");
             Assert.Contains("DialogSceneComplete(Clone)", play.Screen);
             Assert.Equal(2, (int)Saved(play, "museum_levels")["levelCount"]);
+        }
+
+        [Fact]
+        public void ALevelOfFewerSetsThanSlotsLeavesASlotEmptyAndItsItemsAndALanguageChangeStillWork()
+        {
+            using var play = new Play().ToMap();
+            // here the diner's and the motel's first levels ask two sets; the lists have three slots
+            var levels = Play.Find<CacheSceneLevels>("cachedSceneLevels");
+            foreach (var scene in new[] { "diner", "motel" }) levels.GetSceneLevels(scene).Levels[0].Set("data", "{ \"totalSets\": 2, \"amount\": 1.0 }");
+
+            play.Run("click diner/playButton\nwait 2");
+            play.Run("click " + Listed().First(w => !string.IsNullOrEmpty(w)) + "\nwait 1");
+            Assert.Contains("itemsLeftCountLabel \"01\"", play.Screen);
+            play.Run("click pauseButton\nwait 1\nclick optionsButton\nwait 1\nclick nextButton\nwait 1\nclick applyButton\nwait 1");
+            Assert.Subset(new[] { "Juke-box", "Hamburger", "Serviette", "Ketchup" }.ToHashSet(), Listed().Where(w => !string.IsNullOrEmpty(w)).ToHashSet());
+
+            play.Run("click mapButton\nwait 2\nclick motel/playButton\nwait 2");
+            var silhouettes = Object.FindObjectsOfType<ItemSilhouette>().Where(s => s.Set != null).ToArray();
+            Assert.Equal(2, silhouettes.Length);
+            play.Run("click " + silhouettes[0].Set.Items[0].name + "\nwait 1");
+            Assert.Contains("itemsLeftCountLabel \"01\"", play.Screen);
+            Assert.DoesNotContain("Exception", play.Game.Log);
         }
 
         [Fact]

@@ -49,7 +49,7 @@ namespace RoadTrip2017.Views
         {
             // The tab is matched by Set. More than one match makes SingleOrDefault throw, and no
             // match throws here.
-            var tab = itemSilhouettes.SingleOrDefault(t => t.Set.Equals(item.Set));
+            var tab = itemSilhouettes.SingleOrDefault(t => item.Set.Equals(t.Set));
             if (tab == null)
             {
                 throw new ArgumentNullException();

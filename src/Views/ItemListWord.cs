@@ -42,7 +42,9 @@ namespace RoadTrip2017.Views
 
             foreach (var tab in itemLabels)
             {
-                tab.Text = GetText(tab.Set);
+                // A slot left empty by a short queue has no set to show.
+                if (tab.Set != null)
+                    tab.Text = GetText(tab.Set);
             }
         }
 
@@ -66,7 +68,7 @@ namespace RoadTrip2017.Views
         public override void UpdateItemList(Item item, Queue<Set> sets,
             Func<Set> dequeueSets, Action<Set> activeAction, Action<Item> updateAction)
         {
-            var tab = itemLabels.SingleOrDefault(t => t.Set.Equals(item.Set));
+            var tab = itemLabels.SingleOrDefault(t => item.Set.Equals(t.Set));
             if (tab == null)
             {
                 throw new ArgumentNullException();
