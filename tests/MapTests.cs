@@ -19,6 +19,8 @@ namespace Tests
         {
             using var play = ToMap(new Play());
             Assert.Contains("titleLabel \"The map\"", play.Screen);
+            // a second press in the same frame (a second finger on next) still moves one page
+            Play.Find<DialogHelp>("DialogHelp(Clone)").GotoNext();
             play.Run("click nextButton\nwait 1");
             Assert.Contains("titleLabel \"Hidden objects\"", play.Screen);
             play.Run("click exitButton\nwait 1");

@@ -98,11 +98,14 @@ namespace RoadTrip2017.Views
         {
             if(helpItem != null)
             {
-                helpItem.Group
+                // Cleared while it fades, so a second press before the next page loads is ignored.
+                var fadingItem = helpItem;
+                helpItem = null;
+                fadingItem.Group
                     .DOFade(0, fadeOut)
                     .OnComplete(() =>
                     {
-                        Destroy(helpItem.gameObject);
+                        Destroy(fadingItem.gameObject);
                         onComplete();
                     });
             }
