@@ -202,8 +202,8 @@ namespace RoadTrip2017.User
 
         public float ConvertFromDb(float value)
         {
-            var intensity = Mathf.Pow(value, 10);
-            return Mathf.InverseLerp(minVolume, maxVolume, intensity);
+            var intensity = Mathf.InverseLerp(minVolume, maxVolume, value);
+            return Mathf.Pow(10, intensity - 1);
         }
 
         public bool GetIsSceneLevelsCompleted(string sceneName)

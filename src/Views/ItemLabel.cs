@@ -211,8 +211,7 @@ namespace RoadTrip2017.Views
         {
             var array = text.ToCharArray();
 
-            // If the current language has no vowel table, the label is left unchanged. It is not
-            // even set to the plain text.
+            // If the current language has no vowel table, the label shows the plain text.
             if (vowels.ContainsKey(LocalizationManager.CurrentLanguageCode))
             {
                 var vowel = vowels[LocalizationManager.CurrentLanguageCode];
@@ -224,9 +223,9 @@ namespace RoadTrip2017.Views
                         array[i] = replacement;
                     }
                 }
-
-                label.text = new string(array);
             }
+
+            label.text = new string(array);
         }
 
         private List<int> GetRandomSequence(int length, int minValue, int maxValue)

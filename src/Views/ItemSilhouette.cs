@@ -20,13 +20,23 @@ namespace RoadTrip2017.Views
         [SerializeField] [Range(0f, 5f)] private float effectInDuration;
         [SerializeField] [Range(0f, 1f)] private float delay;
 
+        private Material material;
+
         public Set Set { get; set; }
 
         public void Start()
         {
             // Each slot gets its own material instance so the per-slot shader values don't affect
             // the others.
-            image.material = new Material(Shader.Find("Custom/Silhouette"));
+            image.material = material = new Material(Shader.Find("Custom/Silhouette"));
+        }
+
+        /// <summary>
+        /// Releases the slot's material; DestroyImmediate, as Destroy does nothing in edit mode.
+        /// </summary>
+        public void OnDestroy()
+        {
+            DestroyImmediate(material);
         }
 
         public void Update()
