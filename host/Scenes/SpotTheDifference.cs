@@ -34,9 +34,9 @@ namespace Host
             var rightSide = Picture(canvas.transform, "rightSide", 480);
 
             var controller = PuzzleScene<Controllers.SpotTheDifference>("SpotTheDifference", "foundFx", "hintEffect");
-            // the visible part of a picture: the items must lie inside it (left = 1 - 912/960, top = 1026/1080)
+            // the margins of a picture's clipped view: the items must lie inside it (left = 48/960, bottom = 54/1080)
             controller.Set("foundFx", Effect("foundFx", 0.5f)).Set("hintEffect", Effect("hintEffect", 3f))
-                .Set("leftSide", leftSide).Set("rightSide", rightSide).Set("clip", new Vector2(912, 1026)).Set("hintInactiveTimer", 10f);
+                .Set("leftSide", leftSide).Set("rightSide", rightSide).Set("clip", new Vector2(48, 54)).Set("hintInactiveTimer", 10f);
             foreach (var (camera, x, rect) in new[] { ("leftCamera", left, new Rect(0, 0, 0.5f, 1)), ("rightCamera", left + width, new Rect(0.5f, 0, 0.5f, 1)) })
             {
                 var c = (Camera)controller.Get(camera);

@@ -123,11 +123,11 @@ namespace RoadTrip2017.Controllers
 
             // Viewport bounds used by the on-screen test, with the clip size taken as a fraction
             // of the left panel. For example, a clip of (100, 50) on an 800x400 panel gives left
-            // 0.875, top 0.125 and bottom 0.875.
-            left = 1 - (clip.x / leftSide.sizeDelta.x);
-            right = 1;
-            top = clip.y / leftSide.sizeDelta.y;
-            bottom = 1 - top;
+            // 0.125, right 0.875, bottom 0.125 and top 0.875.
+            left = clip.x / leftSide.sizeDelta.x;
+            right = 1 - left;
+            bottom = clip.y / leftSide.sizeDelta.y;
+            top = 1 - bottom;
 
             // The scenes must exist before items are set up, because item selection queries both
             // copies.
