@@ -11,6 +11,7 @@ namespace RoadTrip2017.MiniGames.BlockSlide
     public class HintBlock : MonoBehaviour
     {
         GameObject destinationBlock;
+        Sequence sequence;
 
         #region Implementation
         #region Attributes
@@ -52,7 +53,7 @@ namespace RoadTrip2017.MiniGames.BlockSlide
             // tween reads its position.
             CreateDestinationBlock(sourceBlock, direction, distance, getPosition);
 
-            var sequence = DOTween.Sequence();
+            sequence = DOTween.Sequence();
             sequence.Append(block.DOFade(alpha, fadeDuration));
             // The arrow fades in at time 0, alongside the block fade. It fades out at fadeDuration
             // + moveDuration, which is the moment the block fade-out starts.
@@ -60,8 +61,7 @@ namespace RoadTrip2017.MiniGames.BlockSlide
             sequence.Append(transform.DOLocalMove(destinationBlock.transform.localPosition, moveDuration, false));
             sequence.Append(block.DOFade(0f, fadeDuration));
             sequence.Insert(fadeDuration + moveDuration, arrow.DOFade(0, fadeDuration));
-            // A loop count of -1 repeats forever, so the tween keeps running until this object is
-            // destroyed.
+            // A loop count of -1 repeats forever, so the tween keeps running until Clear kills it.
             sequence.SetLoops(-1);
         }
 
@@ -71,6 +71,7 @@ namespace RoadTrip2017.MiniGames.BlockSlide
         /// </summary>
         public void Clear()
         {
+            sequence.Kill();
             var destinationBlockImage = destinationBlock.GetComponent<Image>();
 
             destinationBlockImage.DOFade(0f, fadeDuration);
