@@ -2,6 +2,7 @@ using System;
 using System.IO;
 using System.Linq;
 using System.Text.RegularExpressions;
+using Host;
 using RoadTrip2017.Game;
 using RoadTrip2017.MiniGames.BlockSlide;
 using RoadTrip2017.MiniGames.BlockSlide.Solver;
@@ -84,6 +85,42 @@ namespace Tests
             Assert.Equal(new Vector2(300, 550), h2.RectTransform.anchoredPosition);
             Assert.Equal(new Vector2(450, 450), v3.RectTransform.anchoredPosition);
             Assert.Contains("movesCount \"0\"", play.Screen);
+        }
+
+        [Fact]
+        public void AHintClearedByAMoveStopsWhereItIs()
+        {
+            using var play = Open("blockslide_1");
+            play.Run("click hintButton");
+            var hint = WaitFor(play, () => Object.FindObjectOfType<HintBlock>());
+            var block = Object.FindObjectsOfType<Block>().Single(b => b.transform.localPosition == hint.transform.localPosition);
+            var arrow = new[] { "Up", "Down", "Left", "Right" }.Single(a => hint.transform.Find("arrow" + a).gameObject.activeSelf);
+            // past its slide (0.2 s fade-in, 0.5 s move), short of starting over at 0.9 s
+            play.Run("frames 24");
+            var shown = hint.transform.localPosition;
+
+            play.Run("drag " + block.name + " " + arrow.ToLower());
+            Assert.Null(Object.FindObjectOfType<HintBlock>());
+            Assert.Equal(shown, hint.transform.localPosition);
+        }
+
+        [Fact]
+        public void TheExitLightFadesFromFullOrDarkAndStaysOnWhenTheExitReopensWhileItFades()
+        {
+            using var play = Open("blockslide_1");
+            // the light's fade at the longest its range allows, 1 s
+            var light = Play.Find<RoadTrip2017.Views.BlockSlide>("blockSlideView").Set("fadeDuration", 1f).LightImage;
+            play.Run("drag BlockH2(Clone) left\nwait 1\ndrag BlockV2(Clone) up\nwait 1\ndrag BlockV3(Clone) down\nframes 4");
+            Assert.True(light.gameObject.activeSelf);
+
+            // closed while it still fades in: it fades out from full
+            play.Run("drag BlockV2(Clone) down");
+            Assert.True(light.color.a > 0.5f);
+            // reopened while it still fades out: it stays on
+            play.Run("drag BlockV2(Clone) up");
+            play.Run("wait 2");
+            Assert.True(light.gameObject.activeSelf);
+            Assert.Equal(1f, light.color.a);
         }
 
         [Fact]

@@ -53,22 +53,27 @@ namespace RoadTrip2017.Views
         /// <summary>
         /// Opening activates the light before fading it up from 0. Closing fades it down from 1 and
         /// deactivates it only when the tween ends. ChangeStartValue makes each fade start from a
-        /// fixed alpha, not the current one.
+        /// fixed alpha, not the current one; the fade tweens the colour, so it takes a colour.
+        /// A fade still running is killed first, so a closing one cannot hide a reopened light.
         /// </summary>
         public void ShowExitOpen(bool isOpen)
         {
+            lightImage.DOKill();
+            var color = lightImage.color;
             if (isOpen)
             {
                 lightImage.gameObject.SetActive(true);
+                color.a = 0f;
                 lightImage
                     .DOFade(1, fadeDuration)
-                    .ChangeStartValue(0f);
+                    .ChangeStartValue(color);
             }
             else
             {
+                color.a = 1f;
                 lightImage
                     .DOFade(0, fadeDuration)
-                    .ChangeStartValue(1f)
+                    .ChangeStartValue(color)
                     .OnComplete(() => lightImage.gameObject.SetActive(false));
             }
         }

@@ -600,6 +600,7 @@ namespace DG.Tweening
     {
         internal static float Float(float a, float b, float k) => a + (b - a) * k;
         internal static int Int(int a, int b, float k) => (int)Math.Round(a + (b - a) * (double)k);
+        internal static Color Alpha(Color a, Color b, float k) => new Color(a.r, a.g, a.b, a.a + (b.a - a.a) * k);
         internal static Vector2 V2(Vector2 a, Vector2 b, float k) => new Vector2(a.x + (b.x - a.x) * k, a.y + (b.y - a.y) * k);
         internal static Vector3 V3(Vector3 a, Vector3 b, float k) =>
             new Vector3(a.x + (b.x - a.x) * k, a.y + (b.y - a.y) * k, a.z + (b.z - a.z) * k);

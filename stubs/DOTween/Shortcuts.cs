@@ -15,10 +15,11 @@ namespace DG.Tweening
         public static Tweener DOFade(this CanvasGroup target, float endValue, float duration) =>
             new TweenerCore<float>(target, () => target.alpha, x => target.alpha = x, endValue, duration, Interp.Float);
 
-        /// <summary>Image, Text, TextMeshProUGUI: the alpha of color.</summary>
+        /// <summary>Image, Text, TextMeshProUGUI: a tween of color whose alpha alone changes (DOTween's ToAlpha), so
+        /// its start value is a Color.</summary>
         public static Tweener DOFade(this Graphic target, float endValue, float duration) =>
-            new TweenerCore<float>(target, () => target.color.a, x => { var c = target.color; c.a = x; target.color = c; },
-                endValue, duration, Interp.Float);
+            new TweenerCore<Color>(target, () => target.color, x => { var c = target.color; c.a = x.a; target.color = c; },
+                new Color(0, 0, 0, endValue), duration, Interp.Alpha);
 
         public static Tweener DOFade(this SpriteRenderer target, float endValue, float duration) =>
             new TweenerCore<float>(target, () => target.color.a, x => { var c = target.color; c.a = x; target.color = c; },
