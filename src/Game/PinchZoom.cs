@@ -13,6 +13,7 @@ namespace RoadTrip2017.Game
         private Vector3 currentVelocity;
         private Vector3 initialCameraPosition;
         private Vector2 initialTouchPosition;
+        private int previousTouchCount;
 
         private Vector3 startingPosition;
 
@@ -96,7 +97,9 @@ namespace RoadTrip2017.Game
 
                 if(touch.phase == TouchPhase.Began || touch.phase == TouchPhase.Moved || touch.phase == TouchPhase.Stationary)
                 {
-                    if(touch.phase == TouchPhase.Began)
+                    // A finger left on the screen after a pinch pans from where it is now, as no
+                    // Began phase comes for it.
+                    if(touch.phase == TouchPhase.Began || previousTouchCount != 1)
                     {
                         initialTouchPosition = touch.position;
                         initialCameraPosition = PinchZoomCamera.transform.position;
@@ -115,6 +118,7 @@ namespace RoadTrip2017.Game
                     IsDragging = true;
                 }
             }
+            previousTouchCount = Input.touchCount;
 
             var pinchZoomCameraPos = (Vector2)PinchZoomCamera.transform.position;
             var startingPos = (Vector2)startingPosition;
