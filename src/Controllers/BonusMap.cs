@@ -108,10 +108,10 @@ namespace RoadTrip2017.Controllers
                    
                 }
             }
-            // Assumes three rows. Example: cell 200, spacing 20, 10 levels gives floor(220*10/3) =
-            // 733, plus 1*200 for the remainder, so width 933.
+            // Assumes three rows: a column per three levels, plus one for a remainder. Example: cell
+            // 200, spacing 20, 10 levels gives 3 + 1 columns of 220, so width 880.
             int count = puzzleLevels.Count % 3;
-            float width = Mathf.FloorToInt((cellSize.x + spacing.x) * puzzleLevels.Count/3f) + count * cellSize.x;
+            float width = (cellSize.x + spacing.x) * (puzzleLevels.Count / 3 + (count > 0 ? 1 : 0));
             bonusMapView.Content.sizeDelta = new Vector2(width, bonusMapView.Content.sizeDelta.y);
             Debug.LogFormat("width {0}", width);
             // Set after the content width, so the normalized value maps onto the final width.

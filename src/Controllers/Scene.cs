@@ -855,7 +855,7 @@ namespace RoadTrip2017.Controllers
 
 			while(t <= 1.0f)
 			{			
-				if (IsPaused)
+				while (IsPaused)
 					yield return null;
 
 				t += Time.deltaTime / hintTimer;
