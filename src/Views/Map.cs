@@ -129,8 +129,10 @@ namespace RoadTrip2017.Views
                 IsInteractable = false;
                 shade.gameObject.SetActive(true);
                 // ChangeStartValue forces the fade to begin fully opaque whatever alpha the image
-                // had.
-                shade.DOFade(0, fadeInDuration).ChangeStartValue(1f).OnComplete(OnFadeInComplete);
+                // had; the fade tweens the colour, so it takes a colour.
+                var color = shade.color;
+                color.a = 1f;
+                shade.DOFade(0, fadeInDuration).ChangeStartValue(color).OnComplete(OnFadeInComplete);
             }
 
             if (horizontalScrollSnap != null)

@@ -92,7 +92,7 @@ namespace RoadTrip2017.Views
             overlay.color = Color.black;
             // The overlay is forced to black and fully opaque before fading, so it always starts
             // as a full cover.
-            return overlay.DOFade(0, duration).ChangeStartValue(1f);
+            return overlay.DOFade(0, duration).ChangeStartValue(Color.black);
         }
 
 
@@ -103,7 +103,9 @@ namespace RoadTrip2017.Views
         {
             overlay.gameObject.SetActive(true);
             // Keeps the overlay's current color; only alpha animates from 0 to 1.
-            return overlay.DOFade(1, duration).ChangeStartValue(0f);
+            var color = overlay.color;
+            color.a = 0f;
+            return overlay.DOFade(1, duration).ChangeStartValue(color);
         }
 
 
