@@ -86,6 +86,42 @@ namespace Tests
         }
 
         [Fact]
+        public void TheHintShowsTheSwapOfAPowerUpThatMakesTheLongerLine()
+        {
+            // the tire power-up makes three in the top row; the key power-up, moved up, four in the middle one
+            using var play = Open(Layout("t3 c t t / k k m k / . . k3 ."));
+            play.Run("wait 5");
+            Assert.Contains("hintV(Clone)", play.Screen);
+        }
+
+        [Theory]
+        [InlineData("ClearAllTilesGoal", "MATCH3_GOAL_CLEAR", 1)]
+        [InlineData("ClearAllTilesMinScoreGoal", "MATCH3_TARGET_SCORE", 2)]
+        [InlineData("ClearOfTypeMinScoreGoal", "MATCH3_GOAL_CLEAR", 1)]
+        [InlineData("MinScoreInNumMovesGoal", "MATCH3_GOAL_SCORE", 1)]
+        public void AGoalPlayedAgainRaisesItsEventsAgain(string goal, string term, int perPlay)
+        {
+            // both rows match at once: three tires (one on a filled cell) and three cups, 100 points, the only move
+            var name = Layout("c t c / t c t", moves: 1);
+            var layout = Resources.Load<Layout>("Puzzles/Match3/" + name);
+            JsonUtility.FromJsonOverwrite($"{{\"targetScore\":50,\"goal\":{{\"$type\":\"{goal}\",\"goalTerm\":\"{term}\"," +
+                "\"numToClear\":3,\"tileType\":\"tire\"}}", layout);
+            layout.GetGridLayoutInfo(0, 0).TileType = GridTileType.Filled;
+            var raised = 0;
+            layout.Goal.TileGoalCompleteEvent += () => raised++;
+            layout.Goal.ScoreGoalCompleteEvent += () => raised++;
+            using var play = new Play();
+            for (var n = 1; n <= 2; n++)
+            {
+                Open(play, name);
+                play.Run("drag tire R0 C1\nwait 3");
+                Assert.Contains("DialogPuzzleComplete(Clone)", play.Screen);
+                Assert.Equal(n * perPlay, raised);
+                play.Run("click homeButton\nwait 2");
+            }
+        }
+
+        [Fact]
         public void ALockComesOffOnlyAsItsRuleSays()
         {
             using var play = Open(Layout(". m# k . / k k# c s~"));

@@ -15,6 +15,12 @@ namespace RoadTrip2017.MiniGames.Match3
 
         public override bool ShowNumMoves => false;
 
+        public override void Setup(int targetScore, int numMoves)
+        {
+            base.Setup(targetScore, numMoves);
+            this.isTileGoalComplete = false;
+        }
+
         public override bool GetIsGoalComplete(Board board, int score, int tilesRemain, int numMoves)
         {
             // The completion event fires only the first time no tiles remain. Later calls just

@@ -9,6 +9,12 @@ namespace RoadTrip2017.MiniGames.Match3
     {
         private bool isScoreGoalComplete = false;
 
+        public override void Setup(int targetScore, int numMoves)
+        {
+            base.Setup(targetScore, numMoves);
+            this.isScoreGoalComplete = false;
+        }
+
         /// <summary>
         /// The score event fires the first time MinScore is reached, even while tiles remain. The
         /// goal as a whole also needs the board to be cleared.

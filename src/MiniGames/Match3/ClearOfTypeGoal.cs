@@ -93,10 +93,15 @@ namespace RoadTrip2017.MiniGames.Match3
         /////////////////////////////////////////////
         #region Public Methods, Interface Implementations
 
+        public override void Setup(int targetScore, int numMoves)
+        {
+            base.Setup(targetScore, numMoves);
+            this.isScoreGoalComplete = false;
+        }
+
         public override bool GetIsGoalComplete(Board board, int score, int tilesRemain, int numMoves)
         {
-            // Raises the score event once per Setup-less lifetime. The flag is never reset here,
-            // so a reused asset will not raise it again.
+            // Raises the score event once per Setup; Setup resets the flag, as the asset is shared.
             if (score >= this.MinScore && !this.isScoreGoalComplete)
             {
                 this.isScoreGoalComplete = true;

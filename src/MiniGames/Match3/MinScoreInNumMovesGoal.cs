@@ -25,6 +25,12 @@ namespace RoadTrip2017.MiniGames.Match3
         /////////////////////////////////////////////
         #region Public Methods, Interface Implementations
 
+        public override void Setup(int targetScore, int numMoves)
+        {
+            base.Setup(targetScore, numMoves);
+            this.isScoreGoalComplete = false;
+        }
+
         public override bool GetIsGoalComplete(Board board, int score, int tilesRemain, int numMoves)
         {
             // The score event fires the first time the score passes MinScore. Play goes on until

@@ -65,11 +65,13 @@ namespace RoadTrip2017.MiniGames.Match3
                 }
                 // x and y are both not null and not the same.
 
-                if (y.First.IsPowerUp)
+                // A pair moving a power-up ranks above one that doesn't; two such pairs rank as
+                // any other two.
+                if (y.First.IsPowerUp && !x.First.IsPowerUp)
                 {
                     return -1;
                 }
-                if (x.First.IsPowerUp)
+                if (x.First.IsPowerUp && !y.First.IsPowerUp)
                 {
                     return 1;
                 }
