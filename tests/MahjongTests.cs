@@ -105,6 +105,33 @@ namespace Tests
             Assert.True(Play.Find<Tile>(free[0].Name).IsInteractable);
         }
 
+        [Fact]
+        public void TheHintShinesOnASecondPressHoldsStillWhilePausedAndStopsWhenCleared()
+        {
+            using var play = StartMuseum();
+            play.Run("click hintButton\nframes 1\nclick hintButton\nframes 3");
+            // the pair and their faces
+            var shines = GameHost.FindAll("board").SelectMany(b => b.GetComponentsInChildren<_2dxFX_Shiny_Reflect>()).ToList();
+            Assert.Equal(4, shines.Count);
+            var light = shines[0].Light;
+            play.Run("frames 3");
+            Assert.NotEqual(light, shines[0].Light);
+
+            play.Run("click optionsButton\nframes 1");
+            light = shines[0].Light;
+            play.Run("wait 1");
+            Assert.Equal(light, shines[0].Light);
+            play.Run("click cancelButton\nwait 1");
+            Assert.NotEqual(light, shines[0].Light);
+
+            // picking a tile clears the hint
+            play.Run($"click {shines.First(s => s.GetComponent<Tile>() != null).name}\nframes 1");
+            light = shines[0].Light;
+            play.Run("frames 3");
+            Assert.Equal(light, shines[0].Light);
+            Assert.Empty(GameHost.FindAll("board").SelectMany(b => b.GetComponentsInChildren<_2dxFX_Shiny_Reflect>()));
+        }
+
         /// <summary>From the start to the museum's first level, the Mahjong puzzle, through the map; waits for the fade-in.</summary>
         private static Play StartMuseum()
         {

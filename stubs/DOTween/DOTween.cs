@@ -97,6 +97,16 @@ namespace DG.Tweening
             return n;
         }
 
+        public static int Play(object targetOrId)
+        {
+            int n = 0;
+            foreach (var t in tweens.ToArray())
+            {
+                if (t.active && t.Matches(targetOrId) && !t.isPlaying && !t.isComplete) { t.DoPlay(); n++; }
+            }
+            return n;
+        }
+
         /// <summary>Runs a callback as DOTween's safe mode does: an exception is logged as a warning.</summary>
         internal static bool Fire(TweenCallback callback)
         {
@@ -490,6 +500,12 @@ namespace DG.Tweening
                 t.delay = delay;
                 t.delayComplete = delay <= 0;
             }
+            return t;
+        }
+
+        public static T SetTarget<T>(this T t, object target) where T : Tween
+        {
+            if (t != null) t.target = target;
             return t;
         }
 

@@ -122,17 +122,25 @@ namespace RoadTrip2017.MiniGames.Mahjong {
 			}
 			fxShinyReflect.Light = lightMin;
 			fxShinyReflect.LightSize = lightSize;
-			// Yoyo loop that never ends. It is not killed here when the component is destroyed.
-			DOTween.To(() => fxShinyReflect.Light, (newValue) => fxShinyReflect.Light = newValue, lightMax, lightDuration).SetLoops(-1, LoopType.Yoyo);
+			// Yoyo loop that never ends. Its target is this Tile, so OnPause pauses it and
+			// RemoveHintEffect kills it.
+			DOTween.To(() => fxShinyReflect.Light, (newValue) => fxShinyReflect.Light = newValue, lightMax, lightDuration).SetLoops(-1, LoopType.Yoyo).SetTarget(this);
 		}
 
 		private void RemoveHintEffect(GameObject go) {
-			Destroy(go.GetComponent<_2dxFX_Shiny_Reflect>());
+			DOTween.Kill(this);
+			// Removed at once, so a hint shown again in the same frame gets a new effect.
+			DestroyImmediate(go.GetComponent<_2dxFX_Shiny_Reflect>());
 		}
 		
 		public void OnPause(bool isPaused) {
-			// Pauses only the tweens whose id or target is this Tile, and ignores isPaused.
-			DOTween.Pause(this);
+			// Pauses or resumes the tweens whose target is this Tile: the hint's light loops.
+			if (isPaused) {
+				DOTween.Pause(this);
+			}
+			else {
+				DOTween.Play(this);
+			}
 		}
 	
 		public void UpdateTileFace() {
@@ -172,6 +180,8 @@ namespace RoadTrip2017.MiniGames.Mahjong {
 		public void SetIsSelected(bool isSelected) {
 			IsSelected = isSelected;
 			if (isSelected) {
+				// A fade-out still running would hide the highlight again when it completes.
+				highlight.DOKill();
 				highlight.gameObject.SetActive(true);
 				highlight.color = transparent;
 				highlight.DOFade(1f, 0.2f);
