@@ -212,12 +212,12 @@ namespace RoadTrip2017.Controllers {
 			UnityEngine.Gizmos.matrix = transform.localToWorldMatrix;
 			UnityEngine.Gizmos.color = Color.green;
 
-			// Draw out available matches
+			// Draw out available matches, at the tiles' positions in this object's space
 			foreach( var tilePair in this.availableMatches ) {
 				if( tilePair.First != null )
-					UnityEngine.Gizmos.DrawWireCube( tilePair.First.transform.position, this.grid.TileSize );
+					UnityEngine.Gizmos.DrawWireCube( transform.InverseTransformPoint( tilePair.First.transform.position ), this.grid.TileSize );
 				if( tilePair.Second != null )
-					UnityEngine.Gizmos.DrawWireCube( tilePair.Second.transform.position, this.grid.TileSize );
+					UnityEngine.Gizmos.DrawWireCube( transform.InverseTransformPoint( tilePair.Second.transform.position ), this.grid.TileSize );
 			}
 
 			UnityEngine.Gizmos.color = backupColor;

@@ -64,8 +64,12 @@ namespace RoadTrip2017.Views
         /// </summary>
         public void ShowTarget(string text, bool showPunch = false)
         {
-            // showPunch has no effect here; the target text only changes.
             targetCounter.text = text;
+
+            if (showPunch)
+            {
+                PunchText(targetCounter, targetCounterScale);
+            }
         }
 
 
