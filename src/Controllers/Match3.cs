@@ -277,6 +277,15 @@ namespace RoadTrip2017.Controllers {
 			this.OnOutOfMoves();
 		}
 
+		void OnDestroy() {
+			// The goal is a shared asset, so a later play's events must not reach this controller.
+			if( this.goalBase != null ) {
+				this.goalBase.OutOfMovesEvent -= this.OnOutOfMovesEvent;
+				this.goalBase.ScoreGoalCompleteEvent -= this.OnScoreGoalCompleteEvent;
+				this.goalBase.TileGoalCompleteEvent -= this.OnTileGoalCompleteEvent;
+			}
+		}
+
 		void OnFadeInAnimComplete() {
 			if (this.grid.Layout.AnimateDropIn) {
 				StartFill( this.grid.Layout.AnimateDropIn, CheckForHint );
