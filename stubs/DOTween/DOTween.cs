@@ -67,42 +67,23 @@ namespace DG.Tweening
             new TweenerCore<int>(null, getter, setter, endValue, duration, Interp.Int);
 
         /// <summary>Kills the tweens whose target is <paramref name="targetOrId"/>; returns how many.</summary>
-        public static int Kill(object targetOrId, bool complete = false)
-        {
-            int n = 0;
-            foreach (var t in tweens.ToArray())
-            {
-                if (t.active && t.Matches(targetOrId)) { t.DoKill(complete); n++; }
-            }
-            return n;
-        }
+        public static int Kill(object targetOrId, bool complete = false) =>
+            Each(t => t.Matches(targetOrId), t => t.DoKill(complete));
 
-        public static int KillAll(bool complete = false)
-        {
-            int n = 0;
-            foreach (var t in tweens.ToArray())
-            {
-                if (t.active) { t.DoKill(complete); n++; }
-            }
-            return n;
-        }
+        public static int KillAll(bool complete = false) => Each(t => true, t => t.DoKill(complete));
 
-        public static int Pause(object targetOrId)
-        {
-            int n = 0;
-            foreach (var t in tweens.ToArray())
-            {
-                if (t.active && t.Matches(targetOrId) && t.isPlaying) { t.DoPause(); n++; }
-            }
-            return n;
-        }
+        public static int Pause(object targetOrId) => Each(t => t.Matches(targetOrId) && t.isPlaying, t => t.DoPause());
 
-        public static int Play(object targetOrId)
+        public static int Play(object targetOrId) =>
+            Each(t => t.Matches(targetOrId) && !t.isPlaying && !t.isComplete, t => t.DoPlay());
+
+        /// <summary>Does <paramref name="act"/> to each live tween that <paramref name="pick"/> picks; returns how many.</summary>
+        private static int Each(Func<Tween, bool> pick, Action<Tween> act)
         {
             int n = 0;
             foreach (var t in tweens.ToArray())
             {
-                if (t.active && t.Matches(targetOrId) && !t.isPlaying && !t.isComplete) { t.DoPlay(); n++; }
+                if (t.active && pick(t)) { act(t); n++; }
             }
             return n;
         }
