@@ -163,10 +163,10 @@ namespace RoadTrip2017.Controllers {
                 string name = mapInfo.Name;
                 specialItemCountStore.Load(name, profilePath);
                 int count = specialItemCountStore.Count;
-                int num = cachedSceneLevels.GetNumSpecialItems(name);
-                if (num != count)
+                int cachedCount = cachedSceneLevels.GetNumSpecialItems(name);
+                if (cachedCount != count)
                 {
-                    Debug.LogFormat("mismatch special item count expected {0} actual {1}", new object[] { num, count });
+                    Debug.LogFormat("mismatch special item count expected {0} actual {1}", cachedCount, count);
                     cachedSceneLevels.SetNumSpecialItems(name, count);
                     cachedSceneLevels.Save(name, profilePath);
                 }
