@@ -573,14 +573,14 @@ namespace RoadTrip2017.Controllers
 			item.Set.OnItemFound ();
 
 			itemList.UpdateItemList (item, setQueue, DequeueSets, @set => {
-				foreach (var item1 in @set.Items)
+				foreach (var setItem in @set.Items)
 				{
-					item1.SetSelectatble(OnItemFound, OnItemFoundComplete);
+					setItem.SetSelectatble(OnItemFound, OnItemFoundComplete);
 				}
 
 				activeItems.AddRange (@set.Items);
 			},
-			item1 => {
+			foundItem => {
 				var count = selectedSets.Count(set => set.IsClicked);
 				sceneView.ShowItemCount((selectedSets.Count - count), true);
 			});
