@@ -90,7 +90,7 @@ namespace RoadTrip2017.Controllers
 			startingOrthographicSize = pinchZoom.StartingSize;
 			pinchZoom.IsEnabled = userSettings.IsPinchZoomEnabled;
 
-            float sceneUnitsH = 2560.0f / (float)Screen.width * Screen.height;
+            float sceneUnitsH = 2560.0f / Screen.width * Screen.height;
             float size = sceneUnitsH * 0.5f / 100.0f;
 
 			if (size < pinchZoom.PinchZoomCamera.orthographicSize)
@@ -680,7 +680,7 @@ namespace RoadTrip2017.Controllers
 			sceneView.GetComponent<CanvasGroup>().interactable = false;
 
 			// calculate bonus
-			var accuracy = numItemClicks > 0 ? Mathf.Clamp01((float)numItemClicks / (float)(numMissClicks + numItemClicks)) : 0.0f;
+			var accuracy = numItemClicks > 0 ? Mathf.Clamp01((float)numItemClicks / (numMissClicks + numItemClicks)) : 0.0f;
 			var accBonus = isHintUsed ? 0 : (int)(accuracyBonus * accuracy);
 
 			score += accBonus;
@@ -756,7 +756,7 @@ namespace RoadTrip2017.Controllers
 					{
 						var mousePos = Camera.main.ScreenToWorldPoint (Input.mousePosition);
 
-						var instance = Instantiate (missClickEffect) as GameObject;
+						var instance = Instantiate (missClickEffect);
 						instance.transform.position = new Vector3 (mousePos.x, mousePos.y, 0.0f);
 						instance.transform.SetParent (scene.transform, false);
 					}
