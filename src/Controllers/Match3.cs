@@ -401,8 +401,8 @@ namespace RoadTrip2017.Controllers {
 				scoreInfo = this.scoring.GetScoreInfo( MatchType.MatchSingle );
 
 				if ( scoreInfo != null ) {
-					foreach (var pair in this.tilesToClear) {
-						this.scoreFloatManager.ShowScoreWithColorAndFadeOut( scoreInfo.Score, scoreInfo.Color, pair.transform.position );
+					foreach (var tile in this.tilesToClear) {
+						this.scoreFloatManager.ShowScoreWithColorAndFadeOut( scoreInfo.Score, scoreInfo.Color, tile.transform.position );
 						this.score += scoreInfo.Score;
 					}
 				}
