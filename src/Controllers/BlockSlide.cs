@@ -271,7 +271,7 @@ namespace RoadTrip2017.Controllers {
             if (block != null) {
                 hintBlock = Instantiate(hintBlockPrefab, grid.transform);
                 if (hintBlock != null) {
-                    hintBlock.Setup(block, direction, distance, (block1, row, col) => GetPosition(block1, row, col));
+                    hintBlock.Setup(block, direction, distance, (sourceBlock, row, col) => GetPosition(sourceBlock, row, col));
                 }
             }
         }
@@ -421,8 +421,8 @@ namespace RoadTrip2017.Controllers {
             IsMoving = true;
             Debug.LogFormat("moving {0} to row {1} col {2} distance {3}", block, row, col, distance);
             // Time scales with cells travelled, e.g. duration 0.1 over 3 cells gives 0.3 s.
-            var duration1 = duration * distance;
-            block.Move(GetPosition(block, row, col), duration1, easing, () => {
+            var moveDuration = duration * distance;
+            block.Move(GetPosition(block, row, col), moveDuration, easing, () => {
                 block.Row = row;
                 block.Col = col;
                 IsMoving = false;
