@@ -423,10 +423,10 @@ namespace RoadTrip2017.Controllers
 
             Debug.LogFormat("item {0} position {1}", item.name, item.transform.localPosition);
 
-            var fx1 = Instantiate(foundFx, item.transform.localPosition, Quaternion.identity);
-            fx1.transform.SetParent(leftScene.transform, false);
-            var fx2 = Instantiate(foundFx, item.transform.localPosition, Quaternion.identity);
-            fx2.transform.SetParent(rightScene.transform, false);
+            var leftFx = Instantiate(foundFx, item.transform.localPosition, Quaternion.identity);
+            leftFx.transform.SetParent(leftScene.transform, false);
+            var rightFx = Instantiate(foundFx, item.transform.localPosition, Quaternion.identity);
+            rightFx.transform.SetParent(rightScene.transform, false);
 
             KillItemHint(item);
 
