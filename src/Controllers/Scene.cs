@@ -401,9 +401,9 @@ namespace RoadTrip2017.Controllers
 			if (!sceneModeInfo.SpecialItem)
 				return;
 			
-			var found = scene.SpecialItems.Select(item => item.name).ToList ();
-			var previouslyFound = specialItemCountStore.GetPreviouslyFound (found).ToList ();
-			var filtered = found.Except (previouslyFound);
+			var allItems = scene.SpecialItems.Select(item => item.name).ToList ();
+			var previouslyFound = specialItemCountStore.GetPreviouslyFound (allItems).ToList ();
+			var filtered = allItems.Except (previouslyFound);
 
 			var specialItemList = scene.SpecialItems.Where(item => filtered.Contains(item.name)).ToList();
 
