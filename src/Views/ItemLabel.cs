@@ -152,23 +152,23 @@ namespace RoadTrip2017.Views
         /// </summary>
         private string ScrambleWord(string word)
         {
-            var array = word.ToCharArray();
-            var scrambleLength = GetScrambleLength(array.Length);
+            var chars = word.ToCharArray();
+            var scrambleLength = GetScrambleLength(chars.Length);
             string newWord;
             var retryCount = 10;
 
             do
             {
-                var range = GetUniqueRandom(0, array.Length - 1).ToList();
+                var range = GetUniqueRandom(0, chars.Length - 1).ToList();
                 for (var i = 0; i < scrambleLength; i++)
                 {
                     var j = range[i];
-                    var tmp = array[i];
-                    array[i] = array[j];
-                    array[j] = tmp;
+                    var tmp = chars[i];
+                    chars[i] = chars[j];
+                    chars[j] = tmp;
                 }
 
-                newWord = new string(array);
+                newWord = new string(chars);
                 retryCount--;
             } while (word.Equals(newWord) && retryCount > 0);
 
@@ -209,23 +209,23 @@ namespace RoadTrip2017.Views
 
         public void Alternate()
         {
-            var array = text.ToCharArray();
+            var chars = text.ToCharArray();
 
             // If the current language has no vowel table, the label shows the plain text.
             if (vowels.ContainsKey(LocalizationManager.CurrentLanguageCode))
             {
                 var vowel = vowels[LocalizationManager.CurrentLanguageCode];
 
-                for (var i = 0; i < array.Length; i++)
+                for (var i = 0; i < chars.Length; i++)
                 {
-                    if (char.IsLetter(array[i]) && vowel.Contains(char.ToLower(array[i])))
+                    if (char.IsLetter(chars[i]) && vowel.Contains(char.ToLower(chars[i])))
                     {
-                        array[i] = replacement;
+                        chars[i] = replacement;
                     }
                 }
             }
 
-            label.text = new string(array);
+            label.text = new string(chars);
         }
 
         private List<int> GetRandomSequence(int length, int minValue, int maxValue)
