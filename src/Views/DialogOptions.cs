@@ -96,20 +96,20 @@ namespace RoadTrip2017.Views
 
             foreach (var langInfo in showLanguages)
             {
-                var obj = Instantiate(languagePrefab, Vector3.zero, Quaternion.identity);
-                if (obj != null)
+                var language = Instantiate(languagePrefab, Vector3.zero, Quaternion.identity);
+                if (language != null)
                 {
-                    obj.transform.SetParent(content, false);
-                    obj.name = langInfo.Code;
+                    language.transform.SetParent(content, false);
+                    language.name = langInfo.Code;
                     // The label is the localized language name followed by a TextMesh Pro sprite
                     // tag, so the flag sprite renders inline.
-                    obj.Label.text = string.Format("{0} <sprite name=\"{1}\">", ScriptLocalization.Get(langInfo.Term), langInfo.SpriteId);
+                    language.Label.text = string.Format("{0} <sprite name=\"{1}\">", ScriptLocalization.Get(langInfo.Term), langInfo.SpriteId);
                 }
             }
 
-            var screen = horizontalScrollSnap.Pagination.transform.GetChild(0);
+            var bullet = horizontalScrollSnap.Pagination.transform.GetChild(0);
             for (var i = 1; i < showLanguages.Count; i++)
-                Instantiate(screen, horizontalScrollSnap.Pagination.transform);
+                Instantiate(bullet, horizontalScrollSnap.Pagination.transform);
 
             horizontalScrollSnap.Setup(showLanguages.Count, horizontalScrollSnap.DistributePages4Languages);
         }
@@ -141,8 +141,7 @@ namespace RoadTrip2017.Views
         public LanguageInfo GetSelectedLanguageInfo()
         {
             var curScreen = horizontalScrollSnap.CurrentScreen();
-            var langInfo = languageInfos.Where(GetShowLanguage).ToList()[curScreen];
-            return langInfo;
+            return languageInfos.Where(GetShowLanguage).ToList()[curScreen];
         }
     }
 }

@@ -57,10 +57,10 @@ namespace RoadTrip2017.Views
         }
       }
 
-      var pageDistance = horizontalScrollSnap.Pagination.transform.GetChild(0);
+      var bullet = horizontalScrollSnap.Pagination.transform.GetChild(0);
       for (int index = 1; index < showLanguageInfos.Count; index++)
       {
-        Instantiate(pageDistance, horizontalScrollSnap.Pagination.transform);
+        Instantiate(bullet, horizontalScrollSnap.Pagination.transform);
       }
 
       horizontalScrollSnap.Setup(showLanguageInfos.Count, horizontalScrollSnap.DistributePages4Languages);
