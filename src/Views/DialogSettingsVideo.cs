@@ -66,22 +66,22 @@ namespace RoadTrip2017.Views
     {
       // Read before the children are destroyed, since it depends on the current page.
       var index = screenResolutionsContent.childCount > 0 ? Mathf.Min(screenResolutionsScrollSnap.CurrentScreen(), resolutions.Count - 1) : resolutions.Count - 1;
-      for (int index1 = screenResolutionsContent.childCount - 1; index1 >= 0; index1--)
+      for (int childIndex = screenResolutionsContent.childCount - 1; childIndex >= 0; childIndex--)
       {
         // Destroyed immediately so the child count is right when the snap is set up below.
-        DestroyImmediate(screenResolutionsContent.GetChild(index1).gameObject);
+        DestroyImmediate(screenResolutionsContent.GetChild(childIndex).gameObject);
       }
 
       foreach (var resolution in resolutions)
       {
-        var quality = Instantiate(screenResolutionsTemplate, Vector3.zero, Quaternion.identity);
-        if (quality != null)
+        var resolutionLabel = Instantiate(screenResolutionsTemplate, Vector3.zero, Quaternion.identity);
+        if (resolutionLabel != null)
         {
           var resolutionText = string.Format("{0} x {1}", resolution.width, resolution.height);
-          quality.transform.SetParent(screenResolutionsContent, false);
-          quality.name = resolutionText;
-          quality.text = resolutionText;
-          quality.gameObject.SetActive(true);
+          resolutionLabel.transform.SetParent(screenResolutionsContent, false);
+          resolutionLabel.name = resolutionText;
+          resolutionLabel.text = resolutionText;
+          resolutionLabel.gameObject.SetActive(true);
         }
       }
 
