@@ -44,7 +44,7 @@ namespace RoadTrip2017.Views
         private UnityEngine.UI.ProceduralImage.ProceduralImage background;
 
 
-        private string temp;
+        private string typedName;
         private Mode currentMode;
 
 
@@ -186,7 +186,7 @@ namespace RoadTrip2017.Views
         public void OnValueChanged(string s)
         {
             // Keeps the latest typed text, which OnEditEdit commits as the new name.
-            temp = s;
+            typedName = s;
         }
 
 
@@ -194,8 +194,8 @@ namespace RoadTrip2017.Views
         {
             SetButtonInteractable(true);
             // Commits the last value seen by OnValueChanged, not the argument; if none arrived,
-            // temp is still null.
-            playerName.text = temp;
+            // typedName is still null.
+            playerName.text = typedName;
             CurrentMode = Mode.Normal;
 
             // Inform we have changed.
