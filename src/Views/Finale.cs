@@ -30,12 +30,12 @@ namespace RoadTrip2017.Views
 
       IsInteractable = false;
 
-      Sequence mySequence = DOTween.Sequence();
+      Sequence sequence = DOTween.Sequence();
 
-      mySequence.Append(canvasGroup.DOFade(1f, duration));
-      mySequence.AppendInterval(delay);
-      mySequence.Append(textCanvasGroup.DOFade(1f, fadeIn));
-      mySequence.OnComplete(() => { IsInteractable = true; });
+      sequence.Append(canvasGroup.DOFade(1f, duration));
+      sequence.AppendInterval(delay);
+      sequence.Append(textCanvasGroup.DOFade(1f, fadeIn));
+      sequence.OnComplete(() => { IsInteractable = true; });
 
       // Clearing first keeps a repeated Start from adding Close twice.
       continueButton.onClick.RemoveAllListeners();
