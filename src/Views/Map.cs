@@ -227,22 +227,22 @@ namespace RoadTrip2017.Views
             var result = new List<int>();
 
             const int max = 3;
-            var differece = Math.Min(max, count);
+            var pageSize = Math.Min(max, count);
 
             while (count > 0)
             {
                 // Exactly 4 left becomes 2 + 2 instead of 3 + 1.
                 if (count == 4)
                 {
-                    differece = 2;
+                    pageSize = 2;
                 }
 
-                result.Add(differece);
-                count -= differece;
+                result.Add(pageSize);
+                count -= pageSize;
                 // The last page takes whatever remains, so sizes always sum to the count.
-                if (count < differece)
+                if (count < pageSize)
                 {
-                    differece = count;
+                    pageSize = count;
                 }
             }
 
