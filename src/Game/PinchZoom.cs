@@ -81,9 +81,9 @@ namespace RoadTrip2017.Game
 
                 // A positive value means the fingers moved closer together, which increases the
                 // size and zooms out.
-                var deltaMA = prevTouchDeltaMag - touchDeltaMag;
+                var deltaMagnitudeDiff = prevTouchDeltaMag - touchDeltaMag;
 
-                PinchZoomCamera.orthographicSize += deltaMA * orthoZoomSpeed;
+                PinchZoomCamera.orthographicSize += deltaMagnitudeDiff * orthoZoomSpeed;
 
 
                 // Keep the orthographic size within the allowed range.
@@ -131,12 +131,12 @@ namespace RoadTrip2017.Game
                 var height = 8 - PinchZoomCamera.orthographicSize;
 
                 var adjHeight = (12.8f - PinchZoomCamera.orthographicSize / 8 * width);
-                var y = -height;
-                var yy = -adjHeight;
+                var minY = -height;
+                var minX = -adjHeight;
 
                 var limit = startingPosition;
-                limit.x = Mathf.Clamp(pinchZoomCameraPos.x, yy, adjHeight);
-                limit.y = Mathf.Clamp(pinchZoomCameraPos.y, y, height);
+                limit.x = Mathf.Clamp(pinchZoomCameraPos.x, minX, adjHeight);
+                limit.y = Mathf.Clamp(pinchZoomCameraPos.y, minY, height);
 
                 PinchZoomCamera.transform.position = Vector3.SmoothDamp(PinchZoomCamera.transform.position, limit, ref currentVelocity, smoothTime);
             }
