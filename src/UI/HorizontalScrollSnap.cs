@@ -135,12 +135,12 @@ namespace RoadTrip2017.UI
 		{
 			screensContainer.sizeDelta = new Vector2( width * screens, screensContainer.sizeDelta.y);            
 
-            int pagination = 0;
+            int paginationIndex = 0;
 			for (int i = 0; i < screensContainer.transform.childCount; i += 2)
 			{
 				// Pages are counted from the right end. With 3 screens this gives 1, 0.5, 0. A
 				// single screen uses 0, which avoids dividing by zero.
-				scrollRect.horizontalNormalizedPosition = screens > 1 ? 1 - (float)pagination / (screens - 1) : 0;
+				scrollRect.horizontalNormalizedPosition = screens > 1 ? 1 - (float)paginationIndex / (screens - 1) : 0;
 
 				RectTransform rtLeft = screensContainer.transform.GetChild(i).gameObject.GetComponent<RectTransform>();
 				RectTransform rtRight = screensContainer.transform.GetChild(i + 1).gameObject.GetComponent<RectTransform>();
@@ -148,7 +148,7 @@ namespace RoadTrip2017.UI
 				rtLeft.anchoredPosition = new Vector2(screensContainer.localPosition.x - offset, rtLeft.anchoredPosition.y);
 				rtRight.anchoredPosition = new Vector2(screensContainer.localPosition.x + offset, rtRight.anchoredPosition.y);
 
-				pagination++;
+				paginationIndex++;
 			}
 		}
 
