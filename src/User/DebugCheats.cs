@@ -28,13 +28,13 @@ namespace RoadTrip2017.User
 
         private static bool GetHasArg(string name)
         {
-            var cla = Environment.GetCommandLineArgs();
-            for(var i = 0; i < cla.Length; ++i)
+            var args = Environment.GetCommandLineArgs();
+            for(var i = 0; i < args.Length; ++i)
             {
                 // Logs every launch argument with its index.
-                Debug.LogFormat("{0} : {1}", i, cla[i]);
+                Debug.LogFormat("{0} : {1}", i, args[i]);
             }
-            return cla.Contains(name);
+            return args.Contains(name);
         }
 
         public void Update()
