@@ -189,8 +189,7 @@ namespace RoadTrip2017.Game
 
         public Scene GetScenePrefabForMiniGame()
         {
-            var scene = Resources.Load<Scene>(string.Format("Scenes/{0}", userSettings.CurrentSceneName));
-            return scene;
+            return Resources.Load<Scene>(string.Format("Scenes/{0}", userSettings.CurrentSceneName));
         }
 
         public TileLayout GetLayoutForMahjong()
@@ -201,8 +200,7 @@ namespace RoadTrip2017.Game
             {
                 resourcePath = cachedSceneLevels.GetResourcePath(userSettings.CurrentSceneName);
             }
-            var layout = Resources.Load<TileLayout>(GetResourcesRelativePath(ResourcePath));
-            return layout;
+            return Resources.Load<TileLayout>(GetResourcesRelativePath(ResourcePath));
         }
 
         public Layout GetLayoutForMatch3()
@@ -211,8 +209,7 @@ namespace RoadTrip2017.Game
             {
                 resourcePath = cachedSceneLevels.GetResourcePath(userSettings.CurrentSceneName);
             }
-            var layout = Resources.Load<Layout>(GetResourcesRelativePath(ResourcePath));
-            return layout;
+            return Resources.Load<Layout>(GetResourcesRelativePath(ResourcePath));
         }
 
         public BlockSlideLayout GetLayoutForBlockSlide()
@@ -221,8 +218,7 @@ namespace RoadTrip2017.Game
             {
                 resourcePath = cachedSceneLevels.GetResourcePath(userSettings.CurrentSceneName);
             }
-            var layout = Resources.Load<BlockSlideLayout>(GetResourcesRelativePath(ResourcePath));
-            return layout;
+            return Resources.Load<BlockSlideLayout>(GetResourcesRelativePath(ResourcePath));
         }
 
         public void ResetPlayerData(bool isBonusReset = true)
@@ -236,10 +232,10 @@ namespace RoadTrip2017.Game
             {
                 // Every .json file in the profile folder is deleted, including the item count
                 // files that ItemCountStore writes there.
-                string[] profiles = Directory.GetFiles(playerProfilePath, "*.json");
-                foreach (var profile in profiles)
+                string[] files = Directory.GetFiles(playerProfilePath, "*.json");
+                foreach (var file in files)
                 {
-                    File.Delete(profile);
+                    File.Delete(file);
                 }
             }
             catch (Exception e)
