@@ -93,7 +93,7 @@ namespace RoadTrip2017.Game
             return gameMode == GameMode.MissingLetters
                 || gameMode == GameMode.NightMissingLetters
                 || gameMode == GameMode.Scramble
-                || Game.GameMode.NightScramble == gameMode;
+                || gameMode == GameMode.NightScramble;
         }
     }
 }
