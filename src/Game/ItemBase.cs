@@ -46,29 +46,29 @@ namespace RoadTrip2017.Game
 		public void Reset()
 		{
 			IsFound = false;
-			var cf = GetComponent<_2dxFX_ColorChange>();
-			if (cf != null)
+			var colorChange = GetComponent<_2dxFX_ColorChange>();
+			if (colorChange != null)
 			{
-				cf.enabled = false;
+				colorChange.enabled = false;
 			}
 		}
 
         public void ShowFound()
         {
-            var cf = GetComponent<_2dxFX_ColorChange>();
-			if (cf == null)
+            var colorChange = GetComponent<_2dxFX_ColorChange>();
+			if (colorChange == null)
 			{
 				gameObject.AddComponent<_2dxFX_ColorChange>();
 				// The lookup is repeated because the new component is read back with GetComponent.
-				cf = GetComponent<_2dxFX_ColorChange>();
+				colorChange = GetComponent<_2dxFX_ColorChange>();
 			}
 
-            if (cf != null)
+            if (colorChange != null)
 			{
-				cf.enabled = true;
-				cf._HueShift = 0f;
-				cf._Saturation = colorSaturation;
-				cf._ValueBrightness = brightness;
+				colorChange.enabled = true;
+				colorChange._HueShift = 0f;
+				colorChange._Saturation = colorSaturation;
+				colorChange._ValueBrightness = brightness;
 			}
 
 			MoveToFrontLayer();
