@@ -67,24 +67,24 @@ namespace LordaDex
 			float maxX1 = 0;
 			if (S1.x < 0)
 			{
-				maxX1 = p2.x;
-				minX1 = p1.x;
-			}
-			else
-			{
 				minX1 = p2.x;
 				maxX1 = p1.x;
 			}
+			else
+			{
+				maxX1 = p2.x;
+				minX1 = p1.x;
+			}
 			if (S2.x > 0)
 			{
-				if (minX1 < p4.x || p3.x < maxX1)
+				if (maxX1 < p4.x || p3.x < minX1)
 				{
 					return false;
 				}
 			}
 			else
 			{
-				if (minX1 < p3.x || p4.x < maxX1)
+				if (maxX1 < p3.x || p4.x < minX1)
 				{
 					return false;
 				}
@@ -95,24 +95,24 @@ namespace LordaDex
 			float maxY1 = 0;
 			if (S1.y < 0)
 			{
-				maxY1 = p2.y;
-				minY1 = p1.y;
-			}
-			else
-			{
 				minY1 = p2.y;
 				maxY1 = p1.y;
 			}
+			else
+			{
+				maxY1 = p2.y;
+				minY1 = p1.y;
+			}
 			if (S2.y > 0)
 			{
-				if (minY1 < p4.y || p3.y < maxY1)
+				if (maxY1 < p4.y || p3.y < minY1)
 				{
 					return false;
 				}
 			}
 			else
 			{
-				if (minY1 < p3.y || p4.y < maxY1)
+				if (maxY1 < p3.y || p4.y < minY1)
 				{
 					return false;
 				}
