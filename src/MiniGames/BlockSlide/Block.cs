@@ -137,12 +137,12 @@ namespace RoadTrip2017.MiniGames.BlockSlide
         {
             // The ray has no length limit, so it reports the nearest collider anywhere in that
             // direction. The debug ray vector is only updated when something is hit.
-            RaycastHit2D ofR = Physics2D.Raycast(origin, dir);
-            if (ofR.collider != null)
+            RaycastHit2D hit = Physics2D.Raycast(origin, dir);
+            if (hit.collider != null)
             {
-                ray = ofR.point - origin;
+                ray = hit.point - origin;
             }
-            return ofR;
+            return hit;
         }
 
         public void OnMouseDown()
