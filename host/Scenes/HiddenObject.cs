@@ -65,7 +65,7 @@ namespace Host
 
         private static T SceneItem<T>(GameObject scene, string name, Vector2 place) where T : Item
         {
-            // no collider yet: an item gets its BoxCollider2D when it becomes one to find (Item.SetSelectatble)
+            // no collider yet: an item gets its BoxCollider2D when it becomes one to find (Item.SetSelectable)
             var go = new GameObject(name, typeof(SpriteRenderer));
             go.transform.SetParent(scene.transform, false);
             go.transform.localPosition = place;

@@ -192,7 +192,7 @@ namespace RoadTrip2017.Controllers
 			itemList.FillItemList (setQueue, DequeueSets, @set => {
 				foreach (var item in @set.Items)
 				{
-					item.SetSelectatble(OnItemFound, OnItemFoundComplete);
+					item.SetSelectable(OnItemFound, OnItemFoundComplete);
 				}
 
 				activeItems.AddRange (@set.Items);
@@ -245,7 +245,7 @@ namespace RoadTrip2017.Controllers
 		void OnEnterAnimCompleteEvent()
 		{
 			sceneView.GetComponent<Animator> ().enabled = false;
-			sceneView.SetInteracterable (true);
+			sceneView.SetInteractable (true);
 
 			itemList.gameObject.SetActive (true);
 		}
@@ -360,7 +360,7 @@ namespace RoadTrip2017.Controllers
 
 				if (isHiddenItemEnabled) 
 				{
-					hiddenItem.SetSelectatble(OnHiddenItemFound, OnHiddenItemFoundComplete);
+					hiddenItem.SetSelectable(OnHiddenItemFound, OnHiddenItemFoundComplete);
 
 					activeHiddenItems.Add(hiddenItem);
 				}
@@ -411,7 +411,7 @@ namespace RoadTrip2017.Controllers
 				var item = specialItemList.ElementAt (random.Next (0, specialItemList.Count));
 
 				item.gameObject.SetActive (true);
-				item.SetSelectatble (OnSpecialItemFound, OnSpecialItemFoundComplete);
+				item.SetSelectable (OnSpecialItemFound, OnSpecialItemFoundComplete);
 
 				item.ShowShieldEvent -= SpecialItemOnShowShieldEvent;
 				item.ShowShieldEvent += SpecialItemOnShowShieldEvent;
@@ -575,7 +575,7 @@ namespace RoadTrip2017.Controllers
 			itemList.UpdateItemList (item, setQueue, DequeueSets, @set => {
 				foreach (var setItem in @set.Items)
 				{
-					setItem.SetSelectatble(OnItemFound, OnItemFoundComplete);
+					setItem.SetSelectable(OnItemFound, OnItemFoundComplete);
 				}
 
 				activeItems.AddRange (@set.Items);

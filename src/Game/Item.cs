@@ -112,7 +112,7 @@ namespace RoadTrip2017.Game
         /// Replaces every FoundEvent subscriber with onFoundAction. The completion handler is
         /// removed and then added so it is never registered twice.
         /// </summary>
-        public void SetSelectatble(Action<Item> onFoundAction, Action<ItemBase> onFoundCompleteAction)
+        public void SetSelectable(Action<Item> onFoundAction, Action<ItemBase> onFoundCompleteAction)
         {
             FoundEvent = onFoundAction;
 

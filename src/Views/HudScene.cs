@@ -279,7 +279,7 @@ namespace RoadTrip2017.Views
         /// <summary>
         /// Needs a CanvasGroup on this object; every call looks it up again.
         /// </summary>
-        public void SetInteracterable(bool isInteractable)
+        public void SetInteractable(bool isInteractable)
         {
             GetComponent<CanvasGroup>().interactable = isInteractable;
         }
