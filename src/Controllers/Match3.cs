@@ -171,7 +171,7 @@ namespace RoadTrip2017.Controllers {
 			this.Setup();
 
 			// Get type info
-			this.selectedTileTypeInfos = this.tileTypes.GeTypeInfos(this.grid.Layout.TileTypes).ToList();
+			this.selectedTileTypeInfos = this.tileTypes.GetTypeInfos(this.grid.Layout.TileTypes).ToList();
 
 			// Prepopulate
 			if (this.grid.Layout.BoardLayout.Count > 0 || this.grid.Layout.FillEmptyPrePopulate) {
@@ -833,7 +833,7 @@ namespace RoadTrip2017.Controllers {
 		void ClearTilesOfSameType(BoardTile tile)
 		{
 			var pos = new Vector2(tile.Col, tile.Row);
-			var tilesOfSameType = this.board.GetTIlesOfType(tile.name).ToList();
+			var tilesOfSameType = this.board.GetTilesOfType(tile.name).ToList();
 			var maxDelay = 0.0f;
 
 			foreach (var boardTile in tilesOfSameType)

@@ -203,16 +203,16 @@ namespace RoadTrip2017.MiniGames.Match3
             var numMatchesH = matchesH.Count;
             var numMatchesV = matchesV.Count;
 
-            var prioritzeH = GetMatchHorizOrVert(matchesH, matchesV);
+            var prioritizeH = GetMatchHorizOrVert(matchesH, matchesV);
 
             // Equal lengths override the power-up rule and the choice becomes a coin flip, so
             // results on ties are not deterministic.
             if (numMatchesH == numMatchesV)
             {
-                prioritzeH = Random.value <= 0.5f;
+                prioritizeH = Random.value <= 0.5f;
             }
 
-            if (prioritzeH)
+            if (prioritizeH)
             {
                 if (numMatchesH >= 3)
                 {
@@ -700,7 +700,7 @@ namespace RoadTrip2017.MiniGames.Match3
         /// <summary>
         /// Matches by name, which is the same as the tile type.
         /// </summary>
-        public IEnumerable<BoardTile> GetTIlesOfType(string tileType)
+        public IEnumerable<BoardTile> GetTilesOfType(string tileType)
         {
             for (var r = 0; r < grid.MaxRows; ++r)
             {

@@ -74,7 +74,7 @@ namespace RoadTrip2017.MiniGames.Match3
 
         public override Sprite GetTargetSprite()
         {
-            return TileTypes.Instance.GeTileTypeInfo(this.tileType).BaseSprite;
+            return TileTypes.Instance.GetTileTypeInfo(this.tileType).BaseSprite;
         }
         #endregion
         /////////////////////////////////////////////

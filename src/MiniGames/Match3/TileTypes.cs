@@ -36,14 +36,14 @@ namespace RoadTrip2017.MiniGames.Match3
         /// <summary>
         /// An empty name list means every type is allowed, not none.
         /// </summary>
-        public IEnumerable<TileTypeInfo> GeTypeInfos(List<string> tileTypeNames)
+        public IEnumerable<TileTypeInfo> GetTypeInfos(List<string> tileTypeNames)
         {
             return tileTypeNames.Count == 0
                 ? this.tileTypeInfos
                 : this.tileTypeInfos.Where(info => tileTypeNames.Contains(info.Name));
         }
 
-        public TileTypeInfo GeTileTypeInfo(string tileTypeName)
+        public TileTypeInfo GetTileTypeInfo(string tileTypeName)
         {
             // Case-insensitive. Returns null if the name is not listed and throws if two entries
             // share it.
