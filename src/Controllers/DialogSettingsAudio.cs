@@ -48,13 +48,13 @@ namespace RoadTrip2017.Controllers
             dialogView.SfxSlider.onValueChanged.AddListener( OnSfxVolumeChanged );
 
             dialogView.CancelButton.onClick.RemoveAllListeners();
-            dialogView.CancelButton.onClick.AddListener( OnCancelButtonCLicked );
+            dialogView.CancelButton.onClick.AddListener( OnCancelButtonClicked );
 
             dialogView.ApplyButton.onClick.RemoveAllListeners();
             dialogView.ApplyButton.onClick.AddListener( OnApplyButtonClicked );
         }
 
-        private void OnCancelButtonCLicked() {
+        private void OnCancelButtonClicked() {
 
             // Replays the stored volumes through the handlers to undo any live preview; the
             // sliders keep their moved values until the next Setup resets them.

@@ -93,7 +93,7 @@ namespace RoadTrip2017.Controllers {
             mapView.BuyButton.gameObject.SetActive(!hasFullGameUnlock);
 
             if (gameManager.IsFromLaunch) {
-                CheckpecialItemCount();
+                CheckSpecialItemCount();
             }
 
             foreach (var mapInfo in mapInfos) {
@@ -156,7 +156,7 @@ namespace RoadTrip2017.Controllers {
         /// levels is overwritten with the count stored in the profile's special-item store, and
         /// saved whenever the two disagree.
         /// </summary>
-        private void CheckpecialItemCount() {
+        private void CheckSpecialItemCount() {
             string profilePath = playerProfiles.GetPlayerProfileDataPath();
             ItemCountStore specialItemCountStore = new ItemCountStore("specialitem");
             foreach (MapInfo mapInfo in mapInfos) {
