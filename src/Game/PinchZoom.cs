@@ -128,15 +128,15 @@ namespace RoadTrip2017.Game
             if (!IsDragging && pinchZoomCameraPos != startingPos)
             {
                 var width = 8 * PinchZoomCamera.aspect;
-                var height = 8 - PinchZoomCamera.orthographicSize;
+                var maxY = 8 - PinchZoomCamera.orthographicSize;
 
-                var adjHeight = (12.8f - PinchZoomCamera.orthographicSize / 8 * width);
-                var minY = -height;
-                var minX = -adjHeight;
+                var maxX = (12.8f - PinchZoomCamera.orthographicSize / 8 * width);
+                var minY = -maxY;
+                var minX = -maxX;
 
                 var limit = startingPosition;
-                limit.x = Mathf.Clamp(pinchZoomCameraPos.x, minX, adjHeight);
-                limit.y = Mathf.Clamp(pinchZoomCameraPos.y, minY, height);
+                limit.x = Mathf.Clamp(pinchZoomCameraPos.x, minX, maxX);
+                limit.y = Mathf.Clamp(pinchZoomCameraPos.y, minY, maxY);
 
                 PinchZoomCamera.transform.position = Vector3.SmoothDamp(PinchZoomCamera.transform.position, limit, ref currentVelocity, smoothTime);
             }
