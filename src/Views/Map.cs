@@ -116,8 +116,8 @@ namespace RoadTrip2017.Views
         {
             // The splash scene being loaded means the map opened from it, so the shade fade is
             // skipped.
-            var isMainScene = SceneManager.GetSceneByName("splash").isLoaded;
-            if (isMainScene)
+            var isSplashLoaded = SceneManager.GetSceneByName("splash").isLoaded;
+            if (isSplashLoaded)
             {
                 // Coming from the splash screen, show the map straight away.
                 shade.gameObject.SetActive(false);
